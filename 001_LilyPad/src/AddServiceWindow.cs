@@ -1,0 +1,29 @@
+/*
+ * Loads the XAML controls, keeps the window above others, and closes it from the Cancel handler.
+ */
+using System.Windows;
+using System.Windows.Controls;
+
+namespace LilyPad
+{
+    /// <summary>
+    /// AddServiceWindow.xaml ¿¡ ´ëÇÑ »óÈ£ÀÛ¿ë ³í¸®
+    /// </summary>
+    public partial class AddServiceWindow : Window
+    {
+        /// <summary>
+        /// Defaults to 0, and nothing in this class reads or sets it.
+        /// </summary>
+        public int servertype;
+        public AddServiceWindow()
+        {
+            InitializeComponent();
+            this.Topmost = true;
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }    
+    }
+}

@@ -1,0 +1,1128 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.IO;
+using Microsoft.Win32;
+
+
+
+namespace LilyPad
+{
+    public class ClientFileConn : BaseUserConn
+    {
+        private string uname = "";
+        public TcpClient client;
+        public Socket sock;
+        public NetworkStream netstream;
+        public StreamWriter swriter;
+        public StreamReader sreader;
+        public TcpClient clientRecv;
+        public Socket sockRecv;
+        public NetworkStream netstreamRecv;
+        public StreamWriter swriterRecv;
+        public StreamReader sreaderRecv;
+        public IPAddress[] ipaddy;
+        public IPEndPoint ipep;
+        public Thread recvThread;
+        public Thread sendThread;
+        public int useport;
+        public string msg;
+        public bbox isstop;
+        public bbox isstop2;
+        public citem connitem;
+        public Window1 parentwnd;
+        public FileBrowser fb3;
+        public FileSearchWindow fsw3;
+        public string sitename;
+        public Dictionary<int, List<string>> msgs;
+        private intholder ih;
+        private FileStream fs;
+        private System.IO.FileInfo fi2;
+        private bool errorcaught;
+        public fileinfos1 sresults = new fileinfos1();
+        private StringBuilder curpath;
+        private string remotepath;
+        private List<siteinfo> filesites;
+        private ListViewItem listViewItem;
+        private string prevpath;
+        public StringBuilder dlpath;
+        private citem selsiteinfo;
+        private bool isstopstats2;
+        public bbox isstopstats = new bbox(false);
+        private bbox isok;
+        private bool islocal;
+        private bbox issearching;
+        private List<dirpath> comboassoc1;
+        private List<string> comboassoc2;
+        private int selid;
+        private speedrates rates;
+        public bool sendstopdl;
+        public bool sendstopul;
+        private Dictionary<string, siteinfo> recentsites;
+        private Thread athread;
+        private Thread athread2;
+        private string strcode;
+        public List<string> msgbox;
+        private object locker = new object();
+        public bool abortsent;
+        public int clientnum;
+        public bbox isstartrecv;
+        public bbox isstartsend;
+        public BoxBool isxfer;
+
+
+        public ClientFileConn(Window1 parentwnd, ref citem connitem, ref FileBrowser fb3, ref Dictionary<int, List<string>> msgs, int clientnum, ref BoxBool isxfer)
+        {
+            this.isxfer = isxfer;
+            this.clientnum = clientnum;
+            this.msgs = msgs;
+            this.isconnected = new BoxBool(false);
+            this.dlpath = fb3.dlpath;
+            this.curpath = fb3.curpath;
+            this.parentwnd = parentwnd;
+            this.connitem = connitem;
+            this.fb3 = fb3;
+        }
+
+        public override bool connect()
+        {
+            Thread athread = new Thread(ConnectThread2);
+            athread.Start();
+            return true;
+        }
+
+        public void ConnectThread2()
+        {
+            this.isstop = new bbox(false);
+            try
+            {
+                if (connitem.port == null || connitem.port == "")
+                {
+                    MessageBox.Show("Error: Connection requires a valid port.");
+                    return;
+                }
+                int usport = Convert.ToInt32(connitem.port);
+                if (usport > 65535 || usport < 0)
+                {
+                    MessageBox.Show("Error: Connection requires a valid port.");
+                    return;
+                }
+                client = new TcpClient();
+                IPAddress[] serverIP = Dns.GetHostAddresses(connitem.address);
+                ipep = new IPEndPoint(serverIP[0], Convert.ToInt32(connitem.port));
+                client.Connect(ipep);
+                if (client.Connected)
+                {
+                    isstop.ab = false;
+                    netstream = client.GetStream();
+                    sreader = new StreamReader(netstream);
+                    swriter = new StreamWriter(netstream);
+                    String hostname = Dns.GetHostName();
+                    IPHostEntry hostnamedetail = Dns.GetHostByName(hostname);
+                    IPAddress[] addresses = hostnamedetail.AddressList;
+                    string localaddress = addresses[0].ToString();
+                    swriter.WriteLine("/" + connitem.login.uname + "/" + connitem.login.pass + "/" + localaddress + "/0/0/0");
+                    swriter.Flush();
+                    useport = Convert.ToInt32(sreader.ReadLine());
+                    if (useport == 0)
+                    {
+                        MessageBox.Show("Username in use, choose a different one.");
+                        swriter.Close();
+                        sreader.Close();
+                        netstream.Close();
+                        client.Close();
+                        return;
+                    }
+
+                    long ratetemp = 0, ratefinal = 0, totalread = 0, filelength = 0;
+                    DateTime dtstart = new DateTime();
+                    rates = new speedrates(ref ratetemp, ref ratefinal, ref totalread, ref filelength, ref dtstart);
+                    isstop = new bbox(false);
+                    abortsent = false;
+                    isstartrecv = new bbox(false);
+                    isstartsend = new bbox(false);
+
+                    recvThread = new Thread(this.fileClientRecv);
+                    recvThread.Start();
+                    lock (isstartrecv)
+                    {
+                        Monitor.Wait(isstartrecv);
+                    }
+                    sendThread = new Thread(this.fileClientSend);
+                    sendThread.Start();
+                    lock (isstartsend)
+                    {
+                        Monitor.Wait(isstartsend);
+                    }
+                    curpath.Remove(0, curpath.Length);
+                    curpath.Append("/");
+                    addmsg(((int)FileCommands.showdir).ToString() + "//");
+                    reloadLocalList();
+                    ((FileBrowser)(object)parentwnd.selfcsubfolder.panel1).swriter = swriter;
+                    (parentwnd.Resources["ccselconnstatus"] as BoxBool).Bool1 = true;
+                    isconnected.Bool1 = true;
+                    parentwnd.fileselstreamwriter = swriter;
+                }
+            }
+            catch (SocketException e)
+            {
+                MessageBox.Show("Error: " + e.Message);
+            }
+        }
+
+        public override void disconnect()
+        {
+            Thread athread = new Thread(this.disconnecter);
+            athread.Start();
+        }
+
+
+        public void disconnecter()
+        {
+            swriter.WriteLine("end2");
+            swriter.Flush();
+            isstop.ab = true;
+            if (isxfer.Bool1)
+            {
+                sendstopdl = true;
+                sendstopul = true;
+            }
+
+            lock (msgs[clientnum]) { Monitor.Pulse(msgs[clientnum]); }
+            recvThread.Join();
+            sendThread.Join();
+            sreaderRecv.Close();
+            swriterRecv.Close();
+            netstreamRecv.Close();
+            sockRecv.Close();
+            clientRecv.Close();
+            swriter.Close();
+            sreader.Close();
+            netstream.Close();
+            client.Close();
+            (parentwnd.Resources["ccselconnstatus"] as BoxBool).Bool1 = false;
+            isconnected.Bool1 = false;
+            clearlocalfile();
+            clearremotefile();
+        }
+
+
+        public void fileClientSend()
+        {
+            lock (isstartsend)
+            {
+                Monitor.Pulse(isstartsend);
+            }
+            while (!isstop.ab)
+            {
+                lock (msgs[clientnum])
+                {
+                    Monitor.Wait(msgs[clientnum]);
+                    if (!isxfer.bool1)
+                    {
+                        if (isstop.ab)
+                            break;
+
+                        if (msgs[clientnum].Count > 0)
+                        {
+                            swriter.WriteLine(msgs[clientnum][0]);
+                            swriter.Flush();
+                            sreader.ReadLine();
+                            msgs[clientnum].RemoveAt(0);
+                            Monitor.Pulse(msgs[clientnum]);
+                        }
+                    }
+                    else
+                    {
+                        lock (isxfer)
+                        {
+                            Monitor.Wait(isxfer);
+                        }
+                    }
+                }
+            }
+            isconnected.Bool1 = false;
+        }
+
+
+        public void fileClientRecv()
+        {
+            lock (isstartrecv)
+            {
+                Monitor.Pulse(isstartrecv);
+            }
+            try
+            {
+                clientRecv = new TcpClient();
+                ipaddy = Dns.GetHostAddresses(connitem.address);
+                ipep = new IPEndPoint(ipaddy[0], useport);
+                clientRecv.Connect(ipep);
+                sockRecv = clientRecv.Client;
+                netstreamRecv = clientRecv.GetStream();
+                sreaderRecv = new StreamReader(netstreamRecv);
+                swriterRecv = new StreamWriter(netstreamRecv);
+                sreaderRecv.ReadLine();
+            }
+            catch (SocketException e)
+            {
+                MessageBox.Show("Error: " + e.Message);
+            }
+
+
+            while (!isstop.ab)
+            {
+                if (!isxfer.bool1)
+                {
+                    if (sockRecv.Poll(1, SelectMode.SelectRead))
+                    {
+                        try
+                        {
+                            msg = sreaderRecv.ReadLine();
+                        }
+                        catch (SocketException e)
+                        {
+                            MessageBox.Show("Error: " + e.Message);
+                        }
+                        if (msg != null && msg.Length > 0)
+                        {
+                            if (msg == "end")
+                            {
+                                swriterRecv.WriteLine("end2");
+                                swriterRecv.Flush();
+                                isstop.ab = true;
+                            }
+                            else if (msg == "end2")
+                            {
+                                isstop.ab = true;
+                            }
+                            else if (msg == ((int)FileCommands.beginxfer).ToString() + "/")
+                            {
+                                isxfer.Bool1 = true;
+                                (parentwnd.Resources["fcseltransstatus"] as BoxBool).Bool1 = true;
+                                swriterRecv.WriteLine("Informative3");
+                                swriterRecv.Flush();
+                            }
+                            else if (msg != null && msg.Length > 0)
+                            {
+                                messageParser2(msg, false);
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    bool stop = false;
+                    bool stopped = false;
+                    sendstopdl = false;
+                    sendstopul = false;
+                    isstopstats.ab = false;
+                    athread2 = new Thread(speedMonitor);
+                    athread2.Start();
+                    while (fb3.queuelist.Count > 0 && !stop && !stopped)
+                    {
+                        if (fb3.queuelist[0].isupload)
+                        {
+                            if (fb3.queuelist[0].file.type == (int)FileType.Directory)
+                            {
+                                try
+                                {
+                                    swriter.WriteLine(((int)FileCommands.createdir).ToString() + "/" + fb3.queuelist[0].file.type.ToString() + fb3.queuelist[0].dest + fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name);
+                                    swriter.Flush();
+                                    sreader.ReadLine();
+                                }
+                                catch (IOException)
+                                {
+                                    isstop.ab = true;
+                                    break;
+                                }
+                                curpath.Remove(0, curpath.Length);
+                                curpath.Append(fb3.queuelist[0].dest + fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name);
+                                remotepath = curpath.ToString();
+                                clearremotefile();
+                                string spath = fb3.queuelist[0].file.path + "\\" + fb3.queuelist[0].file.name;
+                                System.IO.DirectoryInfo ac = new System.IO.DirectoryInfo(spath);
+                                System.IO.DirectoryInfo[] ad = ac.GetDirectories("*.*");
+                                int j = 1;
+                                foreach (System.IO.DirectoryInfo di in ad)
+                                {
+                                    inserttoqueue(j, new queueitem(new fileinfo(di.Name, spath, 0, (int)FileType.Directory, fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name), fb3.queuelist[0].dest, true));
+                                    j++;
+                                }
+                                System.IO.FileInfo[] af = ac.GetFiles("*.*");
+                                foreach (System.IO.FileInfo fi in af)
+                                {
+                                    inserttoqueue(j, new queueitem(new fileinfo(fi.Name, spath, fi.Length, (int)FileType.File, fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name), fb3.queuelist[0].dest, true));
+                                    j++;
+                                }
+                            }
+                            else if (fb3.queuelist[0].file.type == (int)FileType.File)
+                            {
+                                curpath.Remove(0, curpath.Length);
+                                curpath.Append(fb3.queuelist[0].dest + fb3.queuelist[0].file.subdir);
+                                remotepath = curpath.ToString();
+
+                                if (prevpath != remotepath)
+                                {
+                                    clearremotefile();
+                                    swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + remotepath);
+                                    swriter.Flush();
+                                    msg = sreaderRecv.ReadLine();
+                                    messageParser2(msg, false);
+                                    sreader.ReadLine();
+                                    swriterRecv.WriteLine("affirm7");
+                                    swriterRecv.Flush();
+                                    prevpath = remotepath;
+                                }
+                                
+                                System.IO.FileInfo fi3 = new System.IO.FileInfo(fb3.queuelist[0].file.path + "\\" + fb3.queuelist[0].file.name);
+                                fs = fi3.OpenRead();
+                                
+                                try
+                                {
+                                    swriter.WriteLine(((int)FileCommands.beginupload).ToString() + "/" + fb3.queuelist[0].file.type.ToString() + fb3.queuelist[0].dest + fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name + ":" + fs.Length.ToString());
+                                    swriter.Flush();
+                                }
+                                catch (IOException)
+                                {
+                                    isstop.ab = true;
+                                    break;
+                                }
+
+
+                                string tempmsgline = sreaderRecv.ReadLine();
+                                if (tempmsgline == "011")
+                                {
+                                    curpath.Remove(0, curpath.Length);
+                                    curpath.Append(fb3.queuelist[0].dest);
+                                    if (fb3.queuelist[0].file.subdir.Length > 0)
+                                    {
+                                        curpath.Append(fb3.queuelist[0].file.subdir);
+                                    }
+                                    addremotefile(new fileinfo(fb3.queuelist[0].file));
+
+                                    Int32 readbytes = 0;
+                                    Int32 bufferlength = 60000;
+                                    Int32 readyhlength = 8;
+                                    Int32 typelength = 2;
+                                    Int32 numlength = 6;
+                                    byte[] data = new byte[bufferlength];
+                                    long remainingbytes = fs.Length;
+                                    long totalbytesread = 0;
+                                    strcode = "12";
+                                    rates.dtstart = DateTime.Now;
+                                    rates.filelength = remainingbytes;
+                                    rates.ratetemp = 0;
+                                    rates.totalread = 0;
+
+                                    Socket tsock = client.Client;
+
+                                    while (remainingbytes > totalbytesread && !stopped)
+                                    {
+                                        if (tsock.Poll(0, SelectMode.SelectRead))
+                                        {
+                                            if (!stopped)
+                                            {
+                                                string auxmsg = sreader.ReadLine();
+                                                if (auxmsg == "21")
+                                                {
+                                                    strcode = "21";
+                                                    stopped = true;
+                                                }
+                                            }
+                                            
+                                        }
+                                        if (sendstopul)
+                                        {
+                                            strcode = "21";
+                                            stopped = true;
+                                        }
+                                        readbytes = fs.Read(data, 0, bufferlength);
+                                        totalbytesread += readbytes;
+                                        byte[] cpylen = new byte[numlength];
+                                        byte[] cpycode = new byte[typelength];
+                                        byte[] mergedbytes = new byte[readyhlength];
+                                        Array.Copy(Encoding.ASCII.GetBytes(readbytes.ToString()), cpylen, readbytes.ToString().Length);
+                                        Array.Copy(Encoding.ASCII.GetBytes(strcode), cpycode, strcode.Length);
+                                        Array.Copy(cpycode, 0, mergedbytes, 0, typelength);
+                                        Array.Copy(cpylen, 0, mergedbytes, 2, numlength);
+                                        rates.ratetemp += readbytes;
+                                        rates.totalread += readbytes;
+                                        netstream.Write(mergedbytes, 0, readyhlength);
+                                        netstream.Write(data, 0, readbytes);
+                                    }
+                                }
+                                fs.Close();
+                                sreader.ReadLine();
+                            }
+                            if (!stopped)
+                            {
+                                popfrontqueue();
+                            }
+                        }
+                        else
+                        {
+                            if (fb3.queuelist[0].file.type == (int)FileType.Directory)
+                            {
+                                string localdir = fb3.queuelist[0].dest + "\\" + fb3.queuelist[0].file.subdir.Replace('/', '\\') + fb3.queuelist[0].file.name;
+                                if (!isunderfolder(fb3.queuelist[0].dest, localdir))
+                                {
+                                    popfrontqueue();
+                                    continue;
+                                }
+                                System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(fb3.queuelist[0].dest + "\\" + fb3.queuelist[0].file.subdir.Replace('/', '\\'));
+                                di.CreateSubdirectory(fb3.queuelist[0].file.name);
+                                string usesubdir = "";
+                                if (fb3.queuelist[0].file.subdir.Length > 0)
+                                {
+                                    usesubdir = fb3.queuelist[0].file.subdir;
+                                }
+                                dlpath.Remove(0, dlpath.Length);
+                                dlpath.Append(fb3.queuelist[0].dest + "\\" + fb3.queuelist[0].file.subdir.Replace('/', '\\') + fb3.queuelist[0].file.name);
+                                clearlocalfile();
+                                reloadLocalList();
+                                remotepath = fb3.queuelist[0].file.path + "/" + usesubdir + fb3.queuelist[0].file.name;
+                                prevpath = remotepath;
+                                swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + fb3.queuelist[0].file.path + "/" + usesubdir + fb3.queuelist[0].file.name);
+                                swriter.Flush();
+                                clearremotefile();
+                                msg = sreaderRecv.ReadLine();
+                                messageParser2(msg, true);
+                                sreader.ReadLine();
+                                swriterRecv.WriteLine("affirm9");
+                                swriterRecv.Flush();
+                                fb3.insertToLocalCombobox(dlpath.ToString());
+                            }
+                            else
+                            {
+                                string subsubdir = "";
+                                if (fb3.queuelist[0].file.subdir.Length > 0)
+                                {
+                                    subsubdir = "/" + fb3.queuelist[0].file.subdir.Remove(fb3.queuelist[0].file.subdir.Length - 1);
+                                }
+                                if (prevpath != fb3.queuelist[0].file.path + subsubdir)
+                                {
+                                    clearremotefile();
+                                    swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + fb3.queuelist[0].file.path + subsubdir);
+                                    swriter.Flush();
+                                    msg = sreaderRecv.ReadLine();
+                                    messageParser2(msg, false);
+                                    sreader.ReadLine();
+                                    swriterRecv.WriteLine("affirm8");
+                                    swriterRecv.Flush();
+                                    reloadLocalList();
+                                    remotepath = fb3.queuelist[0].file.path + subsubdir;
+                                    prevpath = remotepath;
+                                }
+                                string userdestpath = "";
+                                if (fb3.queuelist[0].file.subdir.Length > 0)
+                                {
+                                    string tempur = fb3.queuelist[0].file.subdir.Replace('/', '\\');
+                                    userdestpath = "\\" + tempur.Remove(tempur.Length - 1);
+                                }
+                                if (!isunderfolder(fb3.queuelist[0].dest, fb3.queuelist[0].dest + userdestpath + "\\" + fb3.queuelist[0].file.name))
+                                {
+                                    popfrontqueue();
+                                    sreader.ReadLine();
+                                    continue;
+                                }
+                                dlpath.Remove(0, dlpath.Length);
+                                dlpath.Append(fb3.queuelist[0].dest + userdestpath);
+                                reloadLocalList();
+                                string usedestpath = fb3.queuelist[0].dest + userdestpath;
+                                if (!Directory.Exists(usedestpath))
+                                {
+                                    Directory.CreateDirectory(usedestpath);
+                                }
+                                long startpos = 0;
+                                string fpath = dlpath.ToString() + "\\" + fb3.queuelist[0].file.name;
+                                bool dlstatus = false;
+                                if (File.Exists(fpath))
+                                {
+                                    fs = new FileStream(fpath, FileMode.Open);
+                                    fi2 = new System.IO.FileInfo(fpath);
+                                    startpos = fi2.Length;
+                                    fs.Position = fi2.Length;
+                                    dlstatus = true;
+                                }
+                                swriter.WriteLine(((int)FileCommands.recvfile).ToString() + "/" + startpos.ToString() + "/" + fb3.queuelist[0].file.path + "/" + fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name);
+                                swriter.Flush();
+                                string tempmsgline = sreader.ReadLine();
+                                if (tempmsgline == "011")
+                                {
+                                    if (!dlstatus)
+                                    {
+                                        fs = new FileStream(fpath, FileMode.OpenOrCreate);
+                                        fi2 = new System.IO.FileInfo(fpath);
+                                        reloadLocalList();
+                                    }
+
+                                    string templ = sreader.ReadLine();
+                                    long longdowntotal = Int64.Parse(templ);
+                                    rates.dtstart = DateTime.Now;
+                                    rates.filelength = longdowntotal;
+                                    rates.ratetemp = 0;
+                                    rates.totalread = 0;
+                                
+                                    int recvbytes = 0;
+                                    long downloaded = startpos;
+                                    bool flag = true;
+                                    bool readyh = true;
+                                    Int32 bufferlength = 60000;
+                                    Int32 prevlen = 0;
+                                    Int32 readyhlength = 8;
+                                    Int32 lengthofnumlength = 6;
+                                    Int32 lengthofcommand = 2;
+                                    byte[] data = new byte[bufferlength];
+                                    byte[] predata = new byte[readyhlength];
+                                    byte[] typedata = new byte[lengthofcommand];
+                                    byte[] lengthdata = new byte[lengthofnumlength];
+                                    Int32 len = 0;
+                                    Int32 activelen = 0;
+                                    Int32 activecommand = 0;
+                                    Int32 i1 = 0;
+                                    Int32 i2 = 0;
+
+                                    while (longdowntotal > downloaded && !stop)
+                                    {
+                                        if (sendstopdl)
+                                        {
+                                            swriterRecv.WriteLine("21");
+                                            swriterRecv.Flush();
+                                            sendstopdl = false;
+                                        }
+                                        recvbytes = netstreamRecv.Read(data, 0, bufferlength);
+                                        int iin = 0, iout = 0;
+                                        while (iin < recvbytes && longdowntotal > downloaded && !stop)
+                                        {
+                                            if (readyh)
+                                            {
+                                                if (iin + (readyhlength - activelen) <= recvbytes)
+                                                {
+                                                    iout = iin;
+                                                    iin = iout + (readyhlength - activelen);
+                                                    Array.Copy(data, iout, predata, activelen, iin - iout);
+                                                    Array.Copy(predata, 0, typedata, 0, lengthofcommand);
+                                                    Array.Copy(predata, lengthofcommand, lengthdata, 0, lengthofnumlength);
+                                                    
+                                                    len = Convert.ToInt32(Encoding.ASCII.GetString(lengthdata));
+                                                    activelen = 0;
+                                                    activecommand = Convert.ToInt32(Encoding.ASCII.GetString(typedata));
+                                                    readyh = false;
+                                                }
+                                                else //not enough received yet for a full header
+                                                {
+                                                    iout = iin;
+                                                    iin = recvbytes;
+                                                    Array.Copy(data, iout, predata, activelen, iin - iout);
+                                                    activelen += (iin - iout);
+                                                }
+                                            }
+                                            else if ((len <= (recvbytes + prevlen - iin)))
+                                            {
+                                                iout = iin;
+                                                iin = iin + len - prevlen;
+                                                i1 = iin - iout;
+                                                readyh = true;
+                                                flag = true;
+                                                prevlen = 0;
+                                                fs.Write(data, iout, i1);
+                                                fs.Flush();
+                                                downloaded += i1;
+                                                rates.ratetemp += i1;
+                                                rates.totalread += i1;
+                                                if (activecommand == 21)
+                                                {
+                                                    stop = true;
+                                                }
+                                            }
+                                            else
+                                            {
+                                                iout = iin;
+                                                if (flag)
+                                                {
+                                                    flag = false;
+                                                }
+                                                iin = recvbytes;
+                                                i2 = iin - iout;
+                                                fs.Write(data, iout, i2);
+                                                fs.Flush();
+                                                downloaded += i2;
+                                                prevlen += i2;
+                                                rates.ratetemp += i2;
+                                                rates.totalread += i2;
+                                            }
+                                        }
+                                    }
+                                    fs.Close();
+                                }
+                                if (!stop)
+                                {
+                                    popfrontqueue();
+                                }
+                                sreader.ReadLine();
+
+                            }
+                        }
+                        reloadLocalList();
+                    }
+                    (parentwnd.Resources["fcseltransstatus"] as BoxBool).Bool1 = false;
+                    isstopstats.ab = true;
+                    athread2.Join();
+                    lock (isxfer)
+                    {
+                        isxfer.Bool1 = false;
+                        Monitor.Pulse(isxfer);
+                    }
+                    fb3.insertToRemoteCombobox(curpath.ToString());
+                }
+            }
+            lock (locker) { Monitor.Pulse(locker); }
+            isconnected.Bool1 = false;
+        }
+
+
+
+
+
+
+        private static bool isunderfolder(string basedir, string target)
+        {
+            string fullbase = Path.GetFullPath(basedir + "\\");
+            string fulltarget = Path.GetFullPath(target);
+            return fulltarget.StartsWith(fullbase, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public void addmsg(string inmsg)
+        {
+            lock (msgs[clientnum])
+            {
+                msgs[clientnum].Add(inmsg);
+                Monitor.Pulse(msgs[clientnum]);
+                Monitor.Wait(msgs[clientnum]);
+            }
+        }
+
+        public void addmsg2(string inmsg)
+        {
+            swriter.WriteLine(inmsg);
+            swriter.Flush();
+            sreader.ReadLine();
+        }
+
+
+
+
+        delegate void findandremovegridsfileDelegate(ClientFileConn ccd2);
+        private void findandremovefilegrids(ClientFileConn ccd2)
+        {
+            if (!parentwnd.Dispatcher.CheckAccess())
+            {
+                parentwnd.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new findandremovegridsfileDelegate(findandremovefilegrids), ccd2);
+                return;
+            }
+            parentwnd.Dispatcher.BeginInvoke(new Action(() => { parentwnd.findandremovegridsfile(ref ccd2); }));
+        }
+
+
+
+
+
+
+        public void speedMonitor()
+        {
+            while (!isstopstats.ab)
+            {
+                Thread.Sleep(1000);
+                rates.ratefinal = rates.ratetemp;
+                statusbar_OnSecond();
+                rates.ratetemp = 0;
+            }
+        }
+        public void statusbar_OnSecond()
+        {
+            long divby = 0, totalperc = 0;
+            int perc1 = 0;
+            if (rates.filelength >= 100)
+            {
+                divby = rates.filelength / 100;
+                totalperc = rates.totalread / divby;
+            }
+            else if (rates.filelength > 0)
+            {
+                divby = 100 / rates.filelength;
+                totalperc = rates.totalread * divby;
+            }
+            if (totalperc <= 100)
+            {
+                perc1 = (int)totalperc;
+            }
+            double finalbytes;
+            string rateunit;
+            if (rates.ratefinal > 1000000)
+            {
+                rateunit = " MB/s";
+                finalbytes = rates.ratefinal / 1000000.0;
+            }
+            else if (rates.ratefinal > 1000)
+            {
+                rateunit = " KB/s";
+                finalbytes = rates.ratefinal / 1000.0;
+            }
+            else
+            {
+                rateunit = " Bytes/s";
+                finalbytes = rates.ratefinal;
+            }
+            string fb = string.Format("{0:0.00} {1}", finalbytes, rateunit);
+            if (rates.ratefinal > 0)
+            {
+                long daystotal, hourstotal, minutestotal, secondstotal, timedivby;
+                timedivby = (long)(rates.filelength - rates.totalread) / rates.ratefinal;
+                daystotal = 0;
+                hourstotal = 0;
+                minutestotal = 0;
+                secondstotal = 0;
+                if (timedivby > 86400)
+                {
+                    daystotal = timedivby / 24 / 60 / 60;
+                    hourstotal = timedivby / 60 / 60 - (daystotal * 24);
+                    minutestotal = timedivby / 60 - (hourstotal * 60) - (daystotal * 24 * 60);
+                    secondstotal = timedivby - (minutestotal * 60) - (hourstotal * 60 * 60) - (daystotal * 24 * 60 * 60);
+                }
+                else if (timedivby > 3600)
+                {
+                    hourstotal = timedivby / 60 / 60;
+                    minutestotal = timedivby / 60 - (hourstotal * 60);
+                    secondstotal = timedivby - (minutestotal * 60) - (hourstotal * 60 * 60);
+                }
+                else if (timedivby > 60)
+                {
+                    minutestotal = timedivby / 60;
+                    secondstotal = timedivby - (minutestotal * 60);
+                }
+                else
+                {
+                    secondstotal = timedivby;
+                }
+
+                string fe = string.Format("{0:00}:{1:00}:{2:00}:{3:00}", daystotal, hourstotal, minutestotal, secondstotal);
+                DateTime datetemp = DateTime.Now;
+                TimeSpan tspantemp = datetemp - rates.dtstart;
+                string fg = string.Format("{0:00}:{1:00}:{2:00}:{3:00}", (tspantemp.Days), (tspantemp.Hours), (tspantemp.Minutes), (tspantemp.Seconds));
+                setprogress(perc1, fb, fe, fg);
+
+            
+            }
+        }
+
+        public void Beta3()
+        {
+            while (!isstop2.ab)
+            {
+                lock (locker)
+                {
+                    Monitor.Wait(locker);
+                    if (!isstop2.ab)
+                    {
+                        athread.Join();
+                        swriter.Close();
+                        sreader.Close();
+                        netstream.Close();
+                        client.Close();
+                    }
+                }
+            }
+        }
+
+        private void addremotefile(fileinfo infile)
+        {
+            if (!fb3.Dispatcher.CheckAccess())
+            {
+                fb3.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new addremotefileDelegate(addremotefile), infile);
+                return;
+            }
+            else
+            {
+                fb3.filelist.Add(infile);
+            }
+        }
+        private delegate void addlocalfileDelegate(fileinfo infile);
+        private delegate void addremotefileDelegate(fileinfo infile);
+        private void addlocalfile(fileinfo infile)
+        {
+            if (!fb3.Dispatcher.CheckAccess())
+            {
+                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new addremotefileDelegate(addlocalfile), infile);
+                return;
+            }
+            else
+            {
+                fb3.Dispatcher.Invoke(new Action(() =>{ fb3.locallist.Add(infile);}));
+            }
+        }
+        private delegate void clearremotefileDelegate();
+        private void clearremotefile()
+        {
+            if (!fb3.Dispatcher.CheckAccess())
+            {
+                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new clearremotefileDelegate(clearremotefile));
+                return;
+            }
+            else
+            {
+                fb3.Dispatcher.Invoke(new Action(() => { fb3.filelist.Clear(); }));
+            }
+        }
+        
+        private delegate void clearlocalfileDelegate();
+        private void clearlocalfile()
+        {
+            if (!fb3.Dispatcher.CheckAccess())
+            {
+                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new clearremotefileDelegate(clearlocalfile));
+                return;
+            }
+            else
+            {
+                fb3.Dispatcher.Invoke(new Action(() => { fb3.locallist.Clear(); }));
+            }
+        }
+
+        public delegate void popfrontqueueDelegate();
+        public void popfrontqueue()
+        {
+            if (!fb3.Dispatcher.CheckAccess())
+            {
+                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new popfrontqueueDelegate(popfrontqueue));
+                return;
+            }
+            else
+            {
+                fb3.Dispatcher.Invoke(new Action(() => { fb3.queuelist.RemoveAt(0); }));
+            }
+        }
+
+        public delegate void inserttoqueueDelegate(int idx, queueitem item);
+        public void inserttoqueue(int idx, queueitem item)
+        {
+            if (!fb3.Dispatcher.CheckAccess())
+            {
+                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new inserttoqueueDelegate(inserttoqueue), idx, item);
+                return;
+            }
+
+            else
+            {
+                fb3.Dispatcher.Invoke(new Action(() => { fb3.queuelist.Insert(idx, item); }));
+            }
+
+        }
+
+        private delegate void setprogressDelegate(int completed, string rateout, string remainingtime, string elapsedtime);
+        private void setprogress(int completed, string rateout, string remainingtime, string elapsedtime)
+        {
+            if (!fb3.Dispatcher.CheckAccess())
+            {
+                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new setprogressDelegate(setprogress), completed, rateout, remainingtime, elapsedtime);
+                return;
+            }
+            fb3.Dispatcher.Invoke(new Action(() => { fb3.rates.settimes(completed, rateout, remainingtime, elapsedtime); }));
+        }
+        private delegate void addsearchresultsDelegate(fileinfo finfo1);
+        private void addsearchresults(fileinfo finfo1)
+        {
+            if (!fsw3.Dispatcher.CheckAccess())
+            {
+                fsw3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new addsearchresultsDelegate(addsearchresults), finfo1);
+                return;
+            }
+            fsw3.Dispatcher.Invoke(new Action(() => { fsw3.searchresults.Add(new fileinfo(finfo1)); }));
+        }
+        private delegate void clearsearchresultsDelegate();
+        private void clearsearchresults()
+        {
+            if (!fsw3.Dispatcher.CheckAccess())
+            {
+                fsw3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new clearsearchresultsDelegate(clearsearchresults));
+                return;
+            }
+            fsw3.Dispatcher.Invoke(new Action(() => { fsw3.searchresults.Clear(); }));
+        }
+
+        private void reloadLocalList()
+        {
+            if (!fb3.Dispatcher.CheckAccess())
+            {
+                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new reloadLocalListDelegate(reloadLocalList));
+                return;
+            }
+            fb3.Dispatcher.Invoke(new Action(() => { fb3.reloadListViews3(); }));
+        }
+        private delegate void reloadLocalListDelegate();
+
+        private delegate void SetXferButtonsCallback(bool first, bool second);
+
+        public void messageParser2(string msg1, bool toqueue)
+        {
+            int len1 = msg1.IndexOf('/', 0);
+            int firstnum = Int32.Parse(msg1.Substring(0, len1));
+            string rem = "";
+            if (len1 >= 1)
+            {
+                rem = msg1.Substring(len1 + 1);
+            }
+            string usesubdir = "";
+            string destdir = "";
+            if (toqueue)
+            {
+                if (fb3.queuelist[0].file.subdir.Length > 0)
+                {
+                    usesubdir = fb3.queuelist[0].file.subdir;
+                }
+                destdir = fb3.queuelist[0].dest;
+                curpath.Remove(0, curpath.Length);
+                curpath.Append(fb3.queuelist[0].file.path);
+                remotepath = curpath.ToString() + "/" + usesubdir + fb3.queuelist[0].file.name;
+                usesubdir = usesubdir + fb3.queuelist[0].file.name + '/';
+                popfrontqueue();
+            }
+            int i = 0;
+            int j = 0;
+            string name, size, type;
+            switch (firstnum)
+            {
+                case (int)FileCommands.showdir:
+                    i = 0;
+                    j = 0;
+                    addremotefile(new fileinfo("", "", 0, 0, ""));
+                    int k = 0;
+                    for (i = 0; i < rem.Length; )
+                    {
+                        string desig = rem.Substring(i + 1, 1);
+                        j = rem.IndexOf('/', i + 1);
+                        if (desig == "1" || desig == "2")
+                        {
+                            string tempname = "";
+                            j = rem.IndexOf('/', i + 1);
+                            if (j != -1)
+                            {
+                                tempname = rem.Substring(i + 2, j - i - 2);
+                                if (toqueue)
+                                {
+                                    addremotefile(new fileinfo(tempname, curpath.ToString(), 0, (int)FileType.Directory, usesubdir));
+                                    inserttoqueue(k, new queueitem(new fileinfo(tempname, curpath.ToString(), 0, (int)FileType.Directory, usesubdir), destdir, false));
+                                    k++;
+                                }
+                                else
+                                {
+                                    addremotefile(new fileinfo(tempname, curpath.ToString(), 0, (int)FileType.Directory, ""));
+                                }
+                                i = j;
+                            }
+                            else
+                            {
+                                tempname = rem.Substring(i + 2, rem.Length - i - 2);
+                                if (toqueue)
+                                {
+                                    addremotefile(new fileinfo(tempname, curpath.ToString(), 0, (int)FileType.Directory, usesubdir));
+                                    inserttoqueue(k, new queueitem(new fileinfo(tempname, curpath.ToString(), 0, (int)FileType.Directory, usesubdir), destdir, false));
+                                    k++;
+                                }
+                                else
+                                {
+                                    addremotefile(new fileinfo(tempname, curpath.ToString(), 0, (int)FileType.Directory, ""));
+                                }
+                                break;
+                            }
+
+                        }
+                        else
+                        {
+                            j = rem.IndexOf('/', i + 1);
+                            name = rem.Substring(i + 2, j - i - 2);
+                            i = j;
+                            j = rem.IndexOf('/', i + 1);
+                            string tempsize = "";
+                            if (j != -1)
+                            {
+                                tempsize = rem.Substring(i + 1, j - i - 1);
+                                if (toqueue)
+                                {
+                                    addremotefile(new fileinfo(name, curpath.ToString(), Convert.ToInt64(tempsize), (int)FileType.File, usesubdir));
+                                    inserttoqueue(k, new queueitem(new fileinfo(name, curpath.ToString(), Convert.ToInt64(tempsize), (int)FileType.File, usesubdir), destdir, false));
+                                    k++;
+                                }
+                                else
+                                {
+                                    addremotefile(new fileinfo(name, curpath.ToString(), Convert.ToInt64(tempsize), (int)FileType.File, ""));
+                                }
+                                i = j;
+                            }
+                            else
+                            {
+                                tempsize = rem.Substring(i + 1, rem.Length - i - 1);
+                                if (toqueue)
+                                {
+                                    addremotefile(new fileinfo(name, curpath.ToString(), Convert.ToInt64(tempsize), (int)FileType.File, usesubdir));
+                                    inserttoqueue(k, new queueitem(new fileinfo(name, curpath.ToString(), Convert.ToInt64(tempsize), (int)FileType.File, usesubdir), destdir, false));
+                                    k++;
+                                }
+                                else
+                                {
+                                    addremotefile(new fileinfo(name, curpath.ToString(), Convert.ToInt64(tempsize), (int)FileType.File, ""));
+                                }
+                                break;
+                            }
+                        }
+                    }
+                    break;
+                case (int)FileCommands.searchdir:
+                    clearsearchresults();
+                    for (i = 0; i < rem.Length; )
+                    {
+                        j = rem.IndexOf('\\', i + 1);
+                        if (j < 0)
+                        {
+                            j = rem.Length;
+                        }
+                        int slash3 = rem.LastIndexOf('/', j - 1);
+                        int slash4 = rem.LastIndexOf('/', slash3 - 1);
+                        size = rem.Substring(slash3 + 1, j - slash3 - 1);
+                        name = rem.Substring(slash4 + 1, slash3 - slash4 - 1);
+                        string path = rem.Substring(i + 2, slash4 - i - 2);
+                        type = rem.Substring(i + 1, 1);
+                        addsearchresults(new fileinfo(name, path, long.Parse(size), int.Parse(type), ""));
+                        i = j;
+                    }
+                    break;
+
+                case (int)FileCommands.confirmupdate:
+                    addremotefile(new fileinfo("", "", 0, 0, ""));
+                    break;
+                case (int)FileCommands.createdir:
+                    break;
+            }
+            swriterRecv.WriteLine("Informative1");
+            swriterRecv.Flush();
+        }
+
+    }
+}

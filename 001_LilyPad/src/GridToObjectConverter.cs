@@ -1,0 +1,18 @@
+using System;
+using System.Windows.Data;
+
+namespace LilyPad
+{
+    public class GridToObjectConverter : System.Windows.Data.IValueConverter
+    {
+
+        public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        {
+            return value;
+        }
+        public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,681 @@
+using System;
+using System.Text;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Effects;
+using System.Collections.Generic;
+using System.Xml;
+using System.Xml.Serialization;
+using System.IO;
+namespace LilyPad
+{
+public partial class ServerRelayWindow : Grid
+{
+private conninfo conninfo1;
+public TcpClient client1;
+public NetworkStream netstream1;
+public StreamReader streamReader1;
+public StreamWriter streamWriter1;
+public TcpClient client;
+public NetworkStream netstream;
+public StreamReader streamReader;
+public StreamWriter streamWriter;
+
+private IPAddress[] ipaddy;
+private IPEndPoint ipep;
+private bool srvrstarted = false;
+private ringsite selrsite1;
+public SrvrChatConn chatdomain1;
+private roomcollection rooms2;
+private List<SrvrGroupStats> groupStats2;
+public Dictionary<int,Dictionary<int,List<string>>> msgs;
+public Dictionary<int,Dictionary<int,commObjects>> msgs2;
+private string selfipaddy1;
+private object locker9;
+public ServerRelayWindow()
+{
+}
+
+public ServerRelayWindow(ref Canvas canvas1,ref conninfo inconninfo1,SrvrChatConn chatdomain1,ref Dictionary<int,Dictionary<int,List<string>>> msgs,ref Dictionary<int,Dictionary<int,commObjects>> msgs2,ref object locker9)
+{
+this.locker9 = locker9; 	
+this.msgs = msgs;
+this.msgs2 = msgs2;
+this.chatdomain1 = chatdomain1;
+inconninfo1.ringsites1.dispatcherUIThread = this.Dispatcher;
+this.Resources["ringsites"] = inconninfo1.ringsites1;
+this.Resources["canvas1"] = canvas1;
+conninfo1 = inconninfo1;
+InitializeComponent();
+if(this.relaylistview.SelectedItem != null &&  userpasstextbox != null)
+{
+    this.userpasstextbox.Password = ((ringsite)this.relaylistview.SelectedItem).pass;
+}
+}
+
+
+private void addbutton_Click(object sender, RoutedEventArgs e)
+{
+    ringsite aringsite = new ringsite(this.nametextbox.Text,this.iptextbox.Text,this.porttextbox.Text,this.usernametextbox.Text,this.userpasstextbox.Password,new BoxBool(false));
+    ((ringsites)this.Resources["ringsites"]).Add(aringsite);
+}
+
+private void removebutton_Click(object sender, RoutedEventArgs e)
+{
+    if(this.relaylistview.SelectedItem != null)
+    {
+        ((ringsites)this.Resources["ringsites"]).Remove((ringsite)this.relaylistview.SelectedItem);
+    }
+}
+
+private void applybutton_Click(object sender, RoutedEventArgs e)
+{
+    if(this.relaylistview.SelectedItem != null)
+    {
+        this.nametextbox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+        this.iptextbox.GetBindingExpression(TextBox.TextProperty).UpdateSource();   
+        this.porttextbox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+        this.usernametextbox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+        ((ringsite)this.relaylistview.SelectedItem).pass = this.userpasstextbox.Password;
+    }
+}
+public string readData1(ref StreamReader streamReader1)
+{
+StringBuilder stringBuilder1 = new StringBuilder();
+string line = streamReader1.ReadLine();
+stringBuilder1.Append(line);
+while(streamReader1.Peek() > -1)
+{
+    line = streamReader1.ReadLine();
+    stringBuilder1.AppendLine(line);
+}
+return stringBuilder1.ToString();
+}
+
+public List<relayconninfo> parseAllConns(string stripports2)
+{
+List<relayconninfo> relconnlist = new List<relayconninfo>();    
+string[] slashSep = stripports2.Split('/');
+if(slashSep.Length > 0)
+{
+foreach(string relconnstr in slashSep)
+{
+    string[] colSep = relconnstr.Split(':');
+    if(colSep.Length == 3)
+    {
+    relconnlist.Add(new relayconninfo(Convert.ToInt32(colSep[0]),colSep[1],Convert.ToInt32(colSep[2])));
+    }
+}
+}
+return relconnlist;
+}
+
+private void connectbutton_Click(object sender, RoutedEventArgs e)
+{
+selfipaddy1 = networktools.getLocalIP();
+if(!chatdomain1.relaystarted)
+{
+    if(this.relaylistview.SelectedItem != null)
+    {
+        this.selrsite1 = (ringsite)this.relaylistview.SelectedItem;
+        
+        if(this.selrsite1.ip != selfipaddy1 || this.selrsite1.port != conninfo1.initport.ToString())
+        {
+            int port1;
+            if(this.selrsite1.port != null && this.selrsite1.port != "" && int.TryParse(this.selrsite1.port, out port1) && port1 <= 65535 && port1 >= 0)
+            {
+                Thread t = new Thread(connectThread);
+                t.Start();
+            }
+            else
+            {
+                MessageBox.Show("Error: Connection requires a valid port.");
+            }
+        }
+        else
+        {
+            MessageBox.Show("Error: Already connected to this relay");
+        }
+     }
+    else
+    {
+        MessageBox.Show("Error: Connecting to self");
+    }
+}
+else{
+     Thread t = new Thread(disconnectThread);
+     t.Start();
+}
+}
+
+public void disconnectThread()
+{
+for(int x=0;x<chatdomain1.aServer.srvrObjects.Count;)
+{
+SrvrObj srvrobj1 = chatdomain1.aServer.srvrObjects[x];
+if(srvrobj1.aUser.serverMode == smode.relay)
+{
+    lock (chatdomain1.aServer.srvrObjects)
+    {
+        chatdomain1.aServer.srvrObjects[x].aUser.isstop3.Bool1 = true;
+        Monitor.Wait(chatdomain1.aServer.srvrObjects);
+    }
+}
+else
+{
+    x = x+1;
+}
+}
+}
+
+public void connectThread()
+{
+if(selrsite1.enabled.bool1 == false)
+{
+if(chatdomain1.isconnected.bool1 == true)
+{
+    try
+    {
+        IPAddress[] ipaddy3=Dns.GetHostAddresses(selrsite1.ip);
+        client1 = new TcpClient();
+        ipep=new IPEndPoint(ipaddy3[0],Convert.ToInt32(selrsite1.port));
+        client1.Connect(ipep);
+        if(client1.Connected == true)
+        {
+            netstream1 = client1.GetStream();
+            streamWriter1 = new StreamWriter(netstream1);
+            streamReader1 = new StreamReader(netstream1);
+            string local_ip = networktools.getLocalIP();
+            String idData66 ="/{0}/{1}/{2}/{3}/{4}/{5}";
+            String nidData66;
+            nidData66 = String.Format(idData66,selrsite1.uname,selrsite1.pass,local_ip,conninfo1.initport,"1","1");
+            streamWriter1.WriteLine(nidData66);
+            streamWriter1.Flush();	
+            string relaychk = streamReader1.ReadLine();
+            int isRelaySuccess = Convert.ToInt32(relaychk);
+            if(isRelaySuccess != 0)
+            {
+                XmlReaderSettings safesettings1 = new XmlReaderSettings();
+                safesettings1.DtdProcessing = DtdProcessing.Prohibit;
+                safesettings1.XmlResolver = null;
+                StringReader srrooms1 = new StringReader(readData1(ref streamReader1));
+                XmlSerializer serrooms1 = new XmlSerializer(typeof(roomcollection));
+                rooms2 = (roomcollection)serrooms1.Deserialize(XmlReader.Create(srrooms1, safesettings1));
+                srrooms1.Close();
+                streamWriter1.WriteLine("pulse");
+                streamWriter1.Flush();
+                StringReader ssrgstats1 = new StringReader(readData1(ref streamReader1));
+                XmlSerializer sersrgstats1 = new XmlSerializer(typeof(List<SrvrUserStats>));
+                List<SrvrUserStats> svrgroupstats1 = new List<SrvrUserStats>();
+                svrgroupstats1 = (List<SrvrUserStats>)sersrgstats1.Deserialize(XmlReader.Create(ssrgstats1, safesettings1));
+                ssrgstats1.Close();
+                streamWriter1.WriteLine("pulse");
+                streamWriter1.Flush();
+                List<relayconninfo> relconnlist = parseAllConns(streamReader1.ReadLine());
+                foreach(relayconninfo rel4 in relconnlist)
+                {
+                    ((ringsites)this.Resources["ringsites"]).AddUnique2(new ringsite("newsite",rel4.ip,rel4.begport.ToString(),selrsite1.uname,selrsite1.pass,new BoxBool(true)));
+                }
+                string NSvrNum1 = streamReader1.ReadLine();
+                string[] splitSlash1 = NSvrNum1.Split('/');  
+                int curActRelay22 = Convert.ToInt32(splitSlash1[0]);
+                int oldlocalnum1 = chatdomain1.localnum.num;
+                chatdomain1.localnum.num = Convert.ToInt32(splitSlash1[1]);
+                foreach(relayconninfo relc1 in chatdomain1.relayconns)
+                {
+                    msgs2[relc1.num][0].streamWriter.WriteLine("0" + 6 + "/" + chatdomain1.localnum.num);
+                    msgs2[relc1.num][0].streamWriter.Flush();
+                    msgs2[relc1.num][0].streamReader.ReadLine();
+                }
+                foreach(SrvrUserStats aser in chatdomain1.sus14)
+                {
+                    aser.servernum = chatdomain1.localnum.num;
+                }
+                    int[] msgs2keys = msgs2.Keys.ToArray();
+                    for(int msgs2loop1 = 0; msgs2loop1 < msgs2keys.Length; msgs2loop1++)
+                    {
+                        if(!msgs2.Keys.Contains(chatdomain1.localnum.num))
+                        {
+                            Dictionary<int,commObjects> idc = new Dictionary<int,commObjects>();
+                            idc.Add(0,new commObjects());
+                            msgs2.Add(chatdomain1.localnum.num,idc);
+                            Dictionary<int,List<string>> lists2 = new Dictionary<int,List<string>>();
+                            lists2.Add(0,new List<string>());
+                            msgs.Add(chatdomain1.localnum.num,lists2);
+                        }
+                        int[] msgs2ints = msgs2[msgs2keys[msgs2loop1]].Keys.ToArray();
+                        for(int msgs2loop2=0;msgs2loop2 < msgs2ints.Length;msgs2loop2++)
+                        {
+                            if(msgs2ints[msgs2loop2] != 0)
+                            {
+                                foreach(SrvrObj so4 in chatdomain1.aServer.srvrObjects)
+                                {
+                                    if(so4.aUser.useNum == msgs2ints[msgs2loop2])
+                                    {
+                                        if(!msgs2[chatdomain1.localnum.num].Keys.Contains(msgs2ints[msgs2loop2]))
+                                        {
+                                            msgs2[chatdomain1.localnum.num].Add(msgs2ints[msgs2loop2],msgs2[oldlocalnum1][msgs2ints[msgs2loop2]]);
+                                        }
+                                        so4.aUser.selfnum = chatdomain1.localnum.num;
+                                        so4.aUser.relaynum = chatdomain1.localnum.num;
+                                    }
+                                }
+                            }
+                        }     
+                        if(msgs2keys[msgs2loop1] != chatdomain1.localnum.num)
+                        {
+                        msgs2.Remove(msgs2keys[msgs2loop1]);
+                        }
+                    }
+                
+                if(!msgs2.Keys.Contains(chatdomain1.localnum.num))
+                {
+                msgs2.Add(chatdomain1.localnum.num,new Dictionary<int,commObjects>());
+                msgs2[chatdomain1.localnum.num].Add(0,new commObjects(null,null,null,null,null));
+                }
+                if(!msgs.Keys.Contains(chatdomain1.localnum.num))
+                {
+                msgs.Add(chatdomain1.localnum.num,new Dictionary<int,List<string>>());
+                msgs[chatdomain1.localnum.num].Add(0,new List<string>());
+                }
+                if(!chatdomain1.actRelays.Contains(curActRelay22))
+                {
+                chatdomain1.actRelays.Add(curActRelay22);
+                }
+                if(!chatdomain1.actRelays.Contains(chatdomain1.localnum.num))
+                {
+                chatdomain1.actRelays.Add(chatdomain1.localnum.num);
+                }
+                relconnlist.Add(new relayconninfo(curActRelay22,selrsite1.ip,Convert.ToInt32(selrsite1.port)));
+                foreach(relayconninfo relc2 in chatdomain1.relayconns)
+                {
+                    if(!msgs2.ContainsKey(relc2.num))
+                    {
+                    msgs2.Add(relc2.num,new Dictionary<int,commObjects>());
+                    msgs2[relc2.num].Add(0,new commObjects());
+                    chatdomain1.actRelays.Add(relc2.num);
+                    }
+                }
+                foreach(SrvrUserStats sus4 in svrgroupstats1)
+                {
+                if(!msgs2.Keys.Contains(sus4.servernum))
+                {
+                    msgs2.Add(sus4.servernum,new Dictionary<int,commObjects>());
+                    msgs2[sus4.servernum].Add(0,new commObjects());
+                }
+                if(!msgs2[sus4.servernum].ContainsKey(sus4.threadnum))
+                {
+                msgs2[sus4.servernum].Add(sus4.threadnum,new commObjects());
+                }
+                }
+                foreach(relayconninfo relc3 in chatdomain1.relayconns)
+                {
+                    if(!msgs.ContainsKey(relc3.num))
+                    {
+                    msgs.Add(relc3.num,new Dictionary<int,List<string>>());
+                    msgs[relc3.num].Add(0,new List<string>());
+                    }
+                }
+                foreach(relayconninfo relc4 in relconnlist)
+                {
+                    if(!msgs.Keys.Contains(relc4.num))
+                    {
+                    msgs.Add(relc4.num,new Dictionary<int,List<string>>());
+                    msgs[relc4.num].Add(0,new List<string>());
+                    }
+                }
+                foreach(SrvrUserStats sus5 in svrgroupstats1)
+                {
+                if(!msgs.Keys.Contains(sus5.servernum))
+                {
+                    msgs.Add(sus5.servernum,new Dictionary<int,List<string>>());
+                    msgs[sus5.servernum].Add(0,new List<string>());
+                }
+                if(!msgs[sus5.servernum].ContainsKey(sus5.threadnum))
+                {
+                msgs[sus5.servernum].Add(sus5.threadnum,new List<string>());
+                }
+                }
+                foreach(relayconninfo relc5 in chatdomain1.relayconns)
+                {
+                    foreach(SrvrUserStats sus6 in svrgroupstats1)
+                    {
+                        msgs2[relc5.num][0].streamWriter.WriteLine("0" + 3 + "/" + sus6.servernum + "/" + sus6.threadnum + "/" + sus6.dispuname + "/" + sus6.uname + "/" + sus6.domain + "/" + sus6.extip + "/" + sus6.intip + "/" + sus6.netid + "/" + sus6.initport);
+                        msgs2[relc5.num][0].streamWriter.Flush();
+                        msgs2[relc5.num][0].streamReader.ReadLine();
+                    }
+                }
+                foreach(relayconninfo relc6 in relconnlist)
+                {
+                    foreach(SrvrUserStats sus7 in chatdomain1.sus14)
+                    {
+                        msgs[relc6.num][0].Add(3 + "/" + sus7.servernum + "/" + sus7.threadnum + "/" + sus7.dispuname + "/" + sus7.uname + "/" + sus7.domain + "/" + sus7.extip + "/" + sus7.intip + "/" + sus7.netid + "/" + sus7.initport);
+                    }
+                }
+                foreach(relayconninfo relc7 in relconnlist)
+                {
+                    foreach(SrvrUserStats sus8 in chatdomain1.sus14)
+                    {
+                        StringBuilder sb5 = new StringBuilder(16 + "/1/" + sus8.dispuname);
+                        bool isLogin23 = false;
+                        foreach(UnamePass up1 in sus8.userpass)
+                        {
+                            isLogin23 = true;
+                            sb5.Append("/" + up1.uname + ":" + up1.pass + ":" + up1.port);
+                        }
+                        if(isLogin23)
+                        {
+                        msgs[relc7.num][0].Add(sb5.ToString());
+                        }
+                        else
+                        {
+                        msgs[relc7.num][0].Add(16 + "/0/" + sus8.dispuname);
+                        }
+                    }
+                }
+                foreach(SrvrUserStats sus9 in svrgroupstats1)
+                {
+                    chatdomain1.addsusitem(sus9);
+                }
+                List<roomInfo> newrooms3 = new List<roomInfo>();
+                for(int i3 = 0;i3 < chatdomain1.rooms.Count;i3++)
+                {
+                   bool isNewRoom2 = false;
+                   roomInfo ri4 = chatdomain1.rooms[i3];
+                   for(int j3 = 0;j3 < rooms2.Count;j3++)
+                   {
+                       roomInfo ri5= rooms2[j3];
+                        if(ri4.roomname == ri5.roomname)
+                        { 
+                            ri4.mergesettings(ri5.banlist,ri5.classes);
+                            for(int j4 = 0;j4 < ri4.groups.Count;j4++)
+                            {
+                                SrvrGroupStats sgs20 = ri4.groups[j4];
+                                for(int k3 = 0;k3 < ri5.groups.Count;k3++)
+                                {
+                                    SrvrGroupStats sgs21 = ri5.groups[k3];
+                                    if(sgs20.classname == sgs21.classname)
+                                    {
+                                        for(int k4 = 0;k4 < sgs21.users.Count;k4++)
+                                        {
+                                            sgs20.users.Add(sgs21.users[k4]);
+                                        }
+                                        break;
+                                    }
+                                }
+                            }
+                            foreach(relayconninfo relc8 in relconnlist)
+                            {
+                                foreach(SrvrGroupStats sgs19 in ri4.groups)
+                                {
+                                    loginpw loginpw777 = ri5.getlogin(sgs19.classname);
+                                    foreach(SrvrUserStats sus11 in sgs19.users)
+                                    {
+                                        if(sus11.servernum == chatdomain1.localnum.num)
+                                        {
+                                        msgs[relc8.num][0].Add(1 + "/" + sus11.threadnum + "/" + sus11.servernum + "/" + ri4.roomname + "/" + loginpw777.uname + "/" + loginpw777.pass);
+                                        }
+                                    }
+                                }
+                            }
+                            foreach(SrvrGroupStats sgs18 in ri4.groups)
+                            {
+                                foreach(SrvrUserStats sus10 in sgs18.users)
+                                {
+                                    if(sus10.servernum == chatdomain1.localnum.num)
+                                    {
+                                        foreach(SrvrGroupStats sgs23 in ri4.groups)
+                                        {
+                                            foreach(SrvrUserStats sus16 in sgs23.users)
+                                            {
+                                                if(sus16.servernum != chatdomain1.localnum.num)
+                                                {
+                                                msgs2[sus10.servernum][sus10.threadnum].streamWriter.WriteLine(1 + "/" + ri4.roomname + "/" + sus16.dispuname + "/" + sus16.isserver);
+                                                msgs2[sus10.servernum][sus10.threadnum].streamWriter.Flush();
+                                                msgs2[sus10.servernum][sus10.threadnum].streamReader.ReadLine();
+                                                msgs[sus16.servernum][sus16.threadnum].Add(1 + "/" + ri4.roomname + "/" + sus10.dispuname + "/" + sus10.isserver);
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                            isNewRoom2 = true;
+                        }
+                  }      
+                   if(!isNewRoom2)
+                   {
+                       foreach(relayconninfo relc9 in relconnlist)
+                       {
+                    msgs[relc9.num][0].Add(12 + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
+                       }
+                   }
+                    foreach(relayconninfo relc10 in relconnlist)
+                    {
+                    msgs[relc10.num][0].Add(12 + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
+                    }
+                }
+                for(int k4 = 0;k4 < rooms2.Count; k4++)
+                {
+                    bool isNewRoom3 = false;
+                    roomInfo ri11 = rooms2[k4];
+                    for(int l3 = 0;l3 < chatdomain1.rooms.Count;l3++)
+                    {
+                        roomInfo ri10 = chatdomain1.rooms[l3];
+                        if(ri11.roomname == ri10.roomname)
+                        {
+                            isNewRoom3 = true;
+                            bool isNewUser1 = false;
+                        for(int k5 = 0;k5 < ri11.groups.Count;k5++)
+                        {
+                            SrvrGroupStats sgs15 = ri11.groups[k5];
+                            for(int l4=0;l4 < ri10.groups.Count;l4++)
+                            {
+                                SrvrGroupStats sgs16 = ri10.groups[l4];
+                                if(sgs15.classname == sgs16.classname)
+                                {
+                                   isNewUser1 = true;											
+                                }
+                            }
+                            if(isNewUser1 == false)
+                            {
+                                    for(int l5 = 0;l5 < ri10.groups.Count;l5++)
+                                    {
+                                        SrvrGroupStats sgs24 = ri10.groups[l5];
+                                        foreach(SrvrUserStats sus17 in sgs24.users)
+                                        {
+                                            if(sus17.servernum == chatdomain1.localnum.num)
+                                            {
+                                                foreach(SrvrUserStats sus18 in sgs15.users)
+                                                {
+                                                    if(sus18.servernum != chatdomain1.localnum.num)
+                                                    {
+                                            msgs2[sus17.servernum][sus17.threadnum].streamWriter.WriteLine(1 + "/" + ri10.roomname + "/" + sus18.dispuname + "/" + sus18.isserver);
+                                            msgs2[sus17.servernum][sus17.threadnum].streamWriter.Flush();
+                                            msgs2[sus17.servernum][sus17.threadnum].streamReader.ReadLine();
+                                                        msgs[sus18.servernum][sus18.threadnum].Add(1 + "/" + ri10.roomname + "/" + sus17.dispuname + "/" + sus17.isserver);
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                            chatdomain1.rooms[l3].groups.Add(sgs15);
+                            }
+                        }
+                        }
+                    }
+                    if(!isNewRoom3)
+                    {
+                    chatdomain1.rooms.Add(ri11);
+                    }
+                }
+                for(int i12 = 0;i12 < chatdomain1.rooms.Count;i12++)
+                {
+                    for(int j12 = 0;j12 < chatdomain1.rooms[i12].groups.Count;j12++)
+                    {
+                        for(int k12 = 0;k12 < chatdomain1.rooms[i12].groups[j12].users.Count;k12++)
+                        {
+                            for(int l12 = 0; l12 < chatdomain1.sus14.Count;l12++)
+                            {
+                                if(chatdomain1.rooms[i12].groups[j12].users[k12].servernum == chatdomain1.sus14[l12].servernum && chatdomain1.rooms[i12].groups[j12].users[k12].threadnum == chatdomain1.sus14[l12].threadnum)
+                                {
+                                    chatdomain1.rooms[i12].groups[j12].users[k12] = chatdomain1.sus14[l12];
+                                }
+                            }
+                        }
+                    }
+                }
+                foreach(relayconninfo rel6 in relconnlist)
+                {
+                    chatdomain1.relayconns.Add(rel6);            
+                }
+                streamReader1.Close();
+                streamWriter1.Close();
+                netstream1.Close();
+                client1.Close();
+                for(int j123 = 0;j123 < chatdomain1.relayconns.Count;j123++)
+                {
+                    relayconninfo relc111 = chatdomain1.relayconns[j123];
+                    client = new TcpClient();
+                    ipaddy = Dns.GetHostAddresses(relc111.ip);
+                    ipep=new IPEndPoint(ipaddy[0],Convert.ToInt32(relc111.begport));
+                    client.Connect(ipep);
+                    if(client.Connected == true)
+                    {
+                        netstream = client.GetStream();
+                        streamWriter = new StreamWriter(netstream);
+                        streamReader = new StreamReader(netstream);
+                        string idData7aa = String.Empty;
+                        String idData77 ="/{0}/{1}/{2}/{3}/{4}/{5}";
+                        idData7aa = String.Format(idData77,selrsite1.uname,selrsite1.pass,selfipaddy1,conninfo1.initport,"2","1");
+                        streamWriter.WriteLine(idData7aa);
+                        streamWriter.Flush();
+                        String readresp = streamReader.ReadLine();
+                        if(readresp == "0")
+                        {
+                            foreach(SrvrObj so4 in chatdomain1.aServer.srvrObjects)
+                            {
+                                if(so4.aUser.serverMode == smode.relay)
+                                {
+                                so4.aUser.isstop3.Bool1 = true;
+                                }
+                            }
+                            chatdomain1.relayconns.Clear();
+                        break;
+                        }
+                        else
+                        {
+                            relc111.num = Convert.ToInt32(readresp);
+                            streamWriter.WriteLine(selfipaddy1 + "/" + conninfo1.initport + "/" + chatdomain1.localnum.num + "/warez1/warez2");
+                            streamWriter.Flush();	
+                            streamWriter.Close();
+                            streamReader.Close();
+                            netstream.Close();
+                            client.Close();
+                        }
+                    }
+                }
+                changeConnStatus(true);
+                selrsite1.Enabled.Bool1 = true;
+            }
+            else
+            {
+                MessageBox.Show("Error: Invalid login.");
+            }
+        }
+    }
+    catch(SocketException sex)
+    {
+        MessageBox.Show("Error: " + sex.Message.ToString());
+    }
+    catch(FormatException sex)
+    {
+        MessageBox.Show("Error: " + sex.Message.ToString());
+    }
+    catch(ArgumentNullException sex)
+    {
+        MessageBox.Show("Error: " + sex.Message.ToString());
+    }
+}
+else
+{
+    MessageBox.Show("Error: Chat server not started");
+    return;
+}
+}
+
+else
+{
+
+foreach(SrvrObj srvrio in chatdomain1.aServer.srvrObjects)
+{
+if(srvrio.aUser.serverMode == smode.relay)
+{
+srvrio.aUser.isstop3.Bool1 = true;
+srvrio.aThread.Join();
+}
+}
+chatdomain1.relayconns.Clear();
+changeConnStatus(false);
+}
+}
+
+private delegate void changeConnStatusCallback(bool on);
+public void changeConnStatus(bool on)
+{
+if(!this.Dispatcher.CheckAccess())
+{
+this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+new changeConnStatusCallback(changeConnStatus),on);
+return;
+}
+if(on == true)
+{
+    this.relaylistview.IsEnabled = false;
+    this.connectbutton.Content = "Disconnect";
+    chatdomain1.relaystarted = true;
+}
+else if(on == false)
+{
+    this.relaylistview.IsEnabled = true;
+    this.connectbutton.Content = "Connect";
+    chatdomain1.relaystarted = false;
+}
+}
+private delegate void disableringsiteCallback(string ip,int port);
+public void disableringsite(string ip, int port)
+{
+if(!this.Dispatcher.CheckAccess())
+{
+this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send,
+new disableringsiteCallback(disableringsite),ip,port);
+return;
+}
+foreach(ringsite aringsite23 in ((ringsites)this.Resources["ringsites"]))
+{
+    if(ip == aringsite23.ip && port.ToString() == aringsite23.port)
+    {
+         if(aringsite23.Enabled.Bool1 == true)
+         {
+         aringsite23.Enabled.Bool1 = false;
+         }
+    }
+}
+}
+
+private void relaylistview_SelectionChanged(object sender, SelectionChangedEventArgs e)
+{
+if(this.relaylistview.SelectedItem != null &&  userpasstextbox != null)
+{
+    this.userpasstextbox.Password = ((ringsite)this.relaylistview.SelectedItem).pass;
+}
+}
+}
+}

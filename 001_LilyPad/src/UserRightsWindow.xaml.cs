@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Security.Cryptography;
+
+namespace LilyPad
+{
+    /// <summary>
+    /// Interaction logic for UserRightsWindow.xaml
+    /// </summary>
+    public partial class UserRightsWindow : Grid
+    {
+        public UserRightsWindow(ref conninfo conninfo1, ref Canvas canvas1)
+        {
+            this.Resources["conninfo1"] = conninfo1;
+            this.Resources["canvas1"] = canvas1;
+            InitializeComponent();
+        }
+
+        private void editmenuitem1_Click(object sender, RoutedEventArgs e)
+        {
+            if (userListView.SelectedItem != null)
+            {
+                userRights ur = (userRights)userListView.SelectedItem;
+                UserSettings us = new UserSettings(ref ur);
+                us.ShowDialog();
+            }
+        }
+
+        private void removemenuitem1_Click(object sender, RoutedEventArgs e)
+        {
+            if (userListView.SelectedItem != null)
+            {
+                ((conninfo)Resources["conninfo1"]).fur.Remove((userRights)userListView.SelectedItem);
+            }
+        }
+
+        private void addmenuitem1_Click(object sender, RoutedEventArgs e)
+        {
+            userRights us2 = new userRights();
+            ((conninfo)Resources["conninfo1"]).fur.Add(us2);
+            UserSettings us = new UserSettings(ref us2);
+            us.ShowDialog();
+        }
+
+        private void userListView_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            ContextMenu cm = new ContextMenu();
+            MenuItem mi1 = new MenuItem();
+            MenuItem mi2 = new MenuItem();
+            MenuItem mi3 = new MenuItem();
+            mi1.Header = "Add";
+            mi1.Click += new RoutedEventHandler(addmenuitem1_Click);
+            cm.Items.Add(mi1);
+
+            mi2.Header = "Edit";
+            mi2.Click += new RoutedEventHandler(editmenuitem1_Click);
+            cm.Items.Add(mi2);
+
+            mi3.Header = "Remove";
+            mi3.Click += new RoutedEventHandler(removemenuitem1_Click);
+            cm.Items.Add(mi3);
+            userListView.ContextMenu = cm;
+        }
+    }
+}

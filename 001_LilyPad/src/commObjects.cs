@@ -1,0 +1,32 @@
+using System.Net.Sockets;
+using System.IO;
+
+namespace LilyPad
+{
+    public class commObjects
+    {
+        public TcpListener server;
+        public Socket sockl;
+        public NetworkStream netStream;
+        public StreamWriter streamWriter;
+        public StreamReader streamReader;
+
+        public commObjects()
+        {
+            server = null;
+            sockl = null;
+            netStream = null;
+            streamWriter = null;
+            streamReader = null;
+        }
+
+        public commObjects(TcpListener server, Socket sock1, NetworkStream netStream, StreamWriter streamWriter, StreamReader streamReader)
+        {
+            this.server = server;
+            this.sockl = sock1;
+            this.netStream = netStream;
+            this.streamWriter = streamWriter;
+            this.streamReader = streamReader;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.ObjectModel;
+
+namespace LilyPad
+{
+	public class favroomslist : ObservableCollection<roomconninfo>
+	{
+
+	}
+}

@@ -1,0 +1,7 @@
+namespace LilyPad {
+    using System.Collections.ObjectModel;
+    
+    
+    public class fileinfos1 : ObservableCollection<fileinfo> {
+    }
+}

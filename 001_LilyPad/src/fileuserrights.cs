@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+using System;
+using System.Xml.Serialization;
+
+namespace LilyPad {
+	[Serializable]
+	public class fileuserrights : ObservableCollection<userRights>
+	{
+
+	}
+}

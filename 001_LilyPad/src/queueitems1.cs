@@ -1,0 +1,7 @@
+namespace LilyPad {
+    using System.Collections.ObjectModel;
+    
+    
+    public class queueitems1 : ObservableCollection<queueitem> {
+    }
+}

@@ -1,0 +1,7 @@
+using System.Collections.ObjectModel;
+
+namespace LilyPad {
+	public class roominfos : ObservableCollection<roominfo>
+	{
+	}
+}

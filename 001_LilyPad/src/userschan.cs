@@ -1,0 +1,8 @@
+using System.Collections.ObjectModel;
+
+namespace LilyPad {
+	public class userschan : ObservableCollection<userinchan>
+	{
+
+	}
+}
