@@ -164,7 +164,7 @@ if(srvrobj1.aUser.serverMode == smode.relay)
 {
     lock (chatdomain1.aServer.srvrObjects)
     {
-        chatdomain1.aServer.srvrObjects[x].aUser.isstop3.Bool1 = true;
+        chatdomain1.aServer.srvrObjects[x].aUser.isstop3.ab = true;
         Monitor.Wait(chatdomain1.aServer.srvrObjects);
     }
 }
@@ -564,7 +564,7 @@ if(chatdomain1.isconnected.bool1 == true)
                             {
                                 if(so4.aUser.serverMode == smode.relay)
                                 {
-                                so4.aUser.isstop3.Bool1 = true;
+                                so4.aUser.isstop3.ab = true;
                                 }
                             }
                             chatdomain1.relayconns.Clear();
@@ -618,7 +618,7 @@ foreach(SrvrObj srvrio in chatdomain1.aServer.srvrObjects)
 {
 if(srvrio.aUser.serverMode == smode.relay)
 {
-srvrio.aUser.isstop3.Bool1 = true;
+srvrio.aUser.isstop3.ab = true;
 srvrio.aThread.Join();
 }
 }

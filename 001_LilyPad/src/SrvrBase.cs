@@ -149,7 +149,7 @@ namespace LilyPad
                                                                 for (int d = 0; d < ri.groups.Count; d++)
                                                                 {
                                                                     
-                                                                    groupInfo gInfo = ri.groups[d];
+                                                                    SrvrGroupStats gInfo = ri.groups[d];
                                                                     for (int e = 0; e < ri.groups[d].users.Count; e++)
                                                                     {
                                                                         SrvrUserStats SUS2 = ri.groups[d].users[e];

@@ -1,0 +1,6 @@
+namespace LilyPad {
+    using System.Collections.ObjectModel;
+
+    public class liststring : ObservableCollection<string> {
+    }
+}

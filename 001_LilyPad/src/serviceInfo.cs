@@ -1,0 +1,4 @@
+namespace LilyPad {
+    public class serviceInfo {
+    }
+}
