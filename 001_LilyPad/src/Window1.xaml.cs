@@ -1396,7 +1396,7 @@ namespace LilyPad
                 }
             }
         }
-        private void joinroom2()
+        public void joinroom2()
         {
             folders folders1 = (folders)Resources["folders1"];
             foreach (folder ccf in folders1)
@@ -1519,7 +1519,7 @@ namespace LilyPad
 
         private void OpenLocalDir_Click(object sender, RoutedEventArgs e)
         {
-            if (selfcsubfolder != null)
+            if (selccsubfolder != null)
                 if (selccsubfolder.citem1.clientdlpath != null)
                     if (selccsubfolder.citem1.clientdlpath != "")
                         System.Diagnostics.Process.Start(selccsubfolder.citem1.clientdlpath);

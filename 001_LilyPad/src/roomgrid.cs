@@ -198,7 +198,7 @@ namespace LilyPad
             }
 
         }
-        private void addmsgtoprivRoom(string suname,string inmsg,string fonttype,string fontcolor)
+        public void addmsgtoprivRoom(string suname,string inmsg,string fonttype,string fontcolor)
         {
            
 

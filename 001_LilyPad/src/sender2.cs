@@ -15,6 +15,8 @@ namespace LilyPad
         {
             lock (selconn.msgs[selconn.clientnum])
             {
+                if (selconn.isstop.ab)
+                    return;
                 selconn.msgs[selconn.clientnum].Add(msg);
                 Monitor.Pulse(selconn.msgs[selconn.clientnum]);
                 Monitor.Wait(selconn.msgs[selconn.clientnum]);
