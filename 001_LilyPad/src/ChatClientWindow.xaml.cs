@@ -91,11 +91,11 @@ namespace LilyPad
 								if(tmp2.conndomain.isconnected.bool1)
 								{
 									var tmp=((ClientChatConn)tmp2.conndomain).swriter;
-									lock(((ClientChatConn)parentwnd.selccsubfolder.conndomain).msgbox)
+									lock(((ClientChatConn)tmp2.conndomain).msgbox)
 									{
-										((ClientChatConn)parentwnd.selccsubfolder.conndomain).msgbox.Add(((int)MsgMode.chat.changeusername).ToString()+"/"+displaynametextbox.Text);
-										System.Threading.Monitor.Pulse(((ClientChatConn)parentwnd.selccsubfolder.conndomain).msgbox);
-										System.Threading.Monitor.Wait(((ClientChatConn)parentwnd.selccsubfolder.conndomain).msgbox);
+										((ClientChatConn)tmp2.conndomain).msgbox.Add(((int)MsgMode.chat.changeusername).ToString()+"/"+displaynametextbox.Text);
+										System.Threading.Monitor.Pulse(((ClientChatConn)tmp2.conndomain).msgbox);
+										System.Threading.Monitor.Wait(((ClientChatConn)tmp2.conndomain).msgbox);
 									}
 								}
 								break;
