@@ -1,6 +1,7 @@
 namespace LilyPad {
     using System;
     using System.Text;
+    using System.Collections.Generic;
     using System.Collections.ObjectModel;
 
     [Serializable]
@@ -18,6 +19,15 @@ namespace LilyPad {
                 sb1.Append(ipn.name + ":" + ipn.domain + ":" + ipn.ip + ":" + ipn.reason);
             }
             return sb1.ToString();
+        }
+
+        // A ban names an account or an address: true when an entry's name is uname or its ip is one of ips.
+        public bool isbanned(string uname, params string[] ips) {
+            foreach (IPName ipn in new List<IPName>(Items)) {
+                if ((ipn.name != "" && ipn.name == uname) || (ipn.ip != "" && Array.IndexOf(ips, ipn.ip) >= 0))
+                    return true;
+            }
+            return false;
         }
 
         public static IPNames GetIPNames(string str2) {

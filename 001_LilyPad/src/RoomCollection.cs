@@ -84,9 +84,7 @@ using System;
                                 foreach (SrvrUserStats sus in sgs1.users) {
                                     if ((sus.threadnum != asus.threadnum) || (sus.servernum != asus.servernum)) {
                                         if (sus.servernum == servernum) {
-                                            msgs2[sus.servernum][sus.threadnum].streamWriter.WriteLine(((int)comm.yourkickedout).ToString() + "/" + roomname + "/" + uname);
-                                            msgs2[sus.servernum][sus.threadnum].streamWriter.Flush();
-                                            msgs2[sus.servernum][sus.threadnum].streamReader.ReadLine();
+                                            SrvrUser.send(msgs2[sus.servernum][sus.threadnum], ((int)comm.yourkickedout).ToString() + "/" + roomname + "/" + uname);
                                         }
                                     }
                                 }
@@ -104,13 +102,9 @@ using System;
                                     amyroom.banlist.Add(new IPName(asus.uname.str, asus.domain, asus.extip, ""));
                             }
                             if (asus.servernum == servernum) {
-                                msgs2[asus.servernum][asus.threadnum].streamWriter.WriteLine(((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + asus.dispuname.str);
-                                msgs2[asus.servernum][asus.threadnum].streamWriter.Flush();
-                                msgs2[asus.servernum][asus.threadnum].streamReader.ReadLine();
+                                SrvrUser.send(msgs2[asus.servernum][asus.threadnum], ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + asus.dispuname.str);
                             } else {
-                                msgs2[asus.servernum][asus.threadnum].streamWriter.WriteLine("1" + asus.threadnum + "/" + ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + asus.dispuname.str);
-                                msgs2[asus.servernum][asus.threadnum].streamWriter.Flush();
-                                msgs2[asus.servernum][asus.threadnum].streamReader.ReadLine();
+                                SrvrUser.send(msgs2[asus.servernum][asus.threadnum], "1" + asus.threadnum + "/" + ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + asus.dispuname.str);
                             }
 
                             int totalcnt1 = 0;

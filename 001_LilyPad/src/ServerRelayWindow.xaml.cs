@@ -522,11 +522,11 @@ if(chatdomain1.isconnected.bool1 == true)
                     {
                         for(int k12 = 0;k12 < chatdomain1.rooms[i12].groups[j12].users.Count;k12++)
                         {
-                            for(int l12 = 0; l12 < chatdomain1.sus14.Count;l12++)
+                            for(int l12 = 0; l12 < svrgroupstats1.Count;l12++)
                             {
-                                if(chatdomain1.rooms[i12].groups[j12].users[k12].servernum == chatdomain1.sus14[l12].servernum && chatdomain1.rooms[i12].groups[j12].users[k12].threadnum == chatdomain1.sus14[l12].threadnum)
+                                if(chatdomain1.rooms[i12].groups[j12].users[k12].servernum == svrgroupstats1[l12].servernum && chatdomain1.rooms[i12].groups[j12].users[k12].threadnum == svrgroupstats1[l12].threadnum)
                                 {
-                                    chatdomain1.rooms[i12].groups[j12].users[k12] = chatdomain1.sus14[l12];
+                                    chatdomain1.rooms[i12].groups[j12].users[k12] = svrgroupstats1[l12];
                                 }
                             }
                         }

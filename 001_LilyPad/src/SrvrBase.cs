@@ -157,15 +157,11 @@ namespace LilyPad
                                                                         {
                                                                             if (SUS2.servernum == localnum.num)
                                                                             {
-                                                                                msgs2[SUS2.servernum][SUS2.threadnum].streamWriter.WriteLine((7).ToString() + "/" + ri.roomname + "/" + SUS.dispuname.str);
-                                                                                msgs2[SUS2.servernum][SUS2.threadnum].streamWriter.Flush();
-                                                                                msgs2[SUS2.servernum][SUS2.threadnum].streamReader.ReadLine();
+                                                                                SrvrUser.send(msgs2[SUS2.servernum][SUS2.threadnum], (7).ToString() + "/" + ri.roomname + "/" + SUS.dispuname.str);
                                                                             }
                                                                             else
                                                                             {
-                                                                                msgs2[SUS2.servernum][SUS2.threadnum].streamWriter.WriteLine((7).ToString() + "/" + ri.roomname + "/" + SUS.dispuname.str);
-                                                                                msgs2[SUS2.servernum][SUS2.threadnum].streamWriter.Flush();
-                                                                                msgs2[SUS2.servernum][SUS2.threadnum].streamReader.ReadLine();
+                                                                                SrvrUser.send(msgs2[SUS2.servernum][SUS2.threadnum], "1" + SUS2.threadnum + "/" + (7).ToString() + "/" + ri.roomname + "/" + SUS.dispuname.str);
                                                                             }
                                                                         }
                                                                     }
@@ -281,9 +277,7 @@ namespace LilyPad
                                                                     {
                                                                         if (rooms[d].groups[e].users[f].threadnum != userStats[b].threadnum || userStats[b].servernum != rooms[d].groups[e].users[f].servernum)
                                                                         {
-                                                                            msgs2[rooms[d].groups[e].users[f].servernum][rooms[d].groups[e].users[f].threadnum].streamWriter.WriteLine((7).ToString() + "/" + userline + "/" + userStats[b].dispuname.str);
-                                                                            msgs2[rooms[d].groups[e].users[f].servernum][rooms[d].groups[e].users[f].threadnum].streamWriter.Flush();
-                                                                            msgs2[rooms[d].groups[e].users[f].servernum][rooms[d].groups[e].users[f].threadnum].streamReader.ReadLine();
+                                                                            SrvrUser.send(msgs2[rooms[d].groups[e].users[f].servernum][rooms[d].groups[e].users[f].threadnum], (7).ToString() + "/" + userline + "/" + userStats[b].dispuname.str);
                                                                         }
                                                                     }
                                                                 }

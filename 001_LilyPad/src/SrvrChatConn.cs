@@ -123,7 +123,7 @@ namespace LilyPad
                 sus14.dispatcherUIThread = parentwnd.Dispatcher;
                 sactwnd1.Resources["SrvrUserStats12"] = sus14;
                 fileuserrights furs = conninfo1.Fur;
-                aServer = new SrvrBase(conninfo1.name, conninfo1.welcomemsg, ref sus14, ref rooms, ref conninfo1.banslist, conninfo1.initport, conninfo1.begport, conninfo1.endport, conninfo1.maxusers, smode.chat, ref isstop3, ref stopList, ref furs, ref msgs, ref actRelays, ref relayconns, ref localnum, ref csrelaywnd1, (ringsites)csrelaywnd1.Resources["ringsites1"], ref msgs2, ref locker9, parentwnd, ref gm1, ref gm2);
+                aServer = new SrvrBase(conninfo1.name, conninfo1.welcomemsg, ref sus14, ref rooms, ref conninfo1.banslist, conninfo1.initport, conninfo1.begport, conninfo1.endport, conninfo1.maxusers, smode.chat, ref isstop3, ref stopList, ref furs, ref msgs, ref actRelays, ref relayconns, ref localnum, ref csrelaywnd1, (ringsites)csrelaywnd1.Resources["ringsites"], ref msgs2, ref locker9, parentwnd, ref gm1, ref gm2);
                 ThreadStart tstart = new ThreadStart(aServer.Beta);
 
                 aThread = new Thread(tstart);
