@@ -455,6 +455,17 @@ if(chatdomain1.isconnected.bool1 == true)
                        foreach(relayconninfo relc9 in relconnlist)
                        {
                     msgs[relc9.num][0].Add(12 + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
+                    foreach(SrvrGroupStats sgs24 in ri4.groups)
+                    {
+                        loginpw loginpw778 = ri4.getlogin(sgs24.classname) ?? new loginpw();
+                        foreach(SrvrUserStats sus17 in sgs24.users)
+                        {
+                            if(sus17.servernum == chatdomain1.localnum.num)
+                            {
+                            msgs[relc9.num][0].Add(1 + "/" + sus17.threadnum + "/" + sus17.servernum + "/" + ri4.roomname + "/" + loginpw778.uname + "/" + loginpw778.pass);
+                            }
+                        }
+                    }
                        }
                    }
                     foreach(relayconninfo relc10 in relconnlist)
