@@ -60,7 +60,7 @@ namespace LilyPad
 		{
 			if (navchatserverlistbox.SelectedItem == null)
 				return;
-			string prevusername=((citem)navchatserverlistbox.SelectedItem).login.uname;
+			string prevusername=((citem)navchatserverlistbox.SelectedItem).displayname.str;
 			logintextbox.GetBindingExpression(System.Windows.Controls.TextBox.TextProperty).UpdateSource();
 			if (navchatserverlistbox.SelectedItem != null && passtextbox!=null)
 				((citem)navchatserverlistbox.SelectedItem).login.pass = passtextbox.Password;
@@ -78,7 +78,7 @@ namespace LilyPad
 			((System.Windows.Data.CollectionViewSource)this.Resources ["GroupedChatItems"]).View.Refresh();
 			parentwnd.Resources["selcitem1"]=(citem)navchatserverlistbox.SelectedItem;
 			folders folders1=(folders)parentwnd.Resources ["folders1"];
-			if(prevusername!=logintextbox.Text)
+			if(prevusername!=displaynametextbox.Text)
 			{
 				foreach(folder tmp1 in folders1)
 				{

@@ -230,9 +230,7 @@ if(chatdomain1.isconnected.bool1 == true)
                 chatdomain1.localnum.num = Convert.ToInt32(splitSlash1[1]);
                 foreach(relayconninfo relc1 in chatdomain1.relayconns)
                 {
-                    msgs2[relc1.num][0].streamWriter.WriteLine("0" + 6 + "/" + chatdomain1.localnum.num);
-                    msgs2[relc1.num][0].streamWriter.Flush();
-                    msgs2[relc1.num][0].streamReader.ReadLine();
+                    SrvrUser.send(msgs2[relc1.num][0], "0" + 6 + "/" + chatdomain1.localnum.num);
                 }
                 foreach(SrvrUserStats aser in chatdomain1.sus14)
                 {
@@ -347,9 +345,7 @@ if(chatdomain1.isconnected.bool1 == true)
                 {
                     foreach(SrvrUserStats sus6 in svrgroupstats1)
                     {
-                        msgs2[relc5.num][0].streamWriter.WriteLine("0" + 3 + "/" + sus6.servernum + "/" + sus6.threadnum + "/" + sus6.dispuname + "/" + sus6.uname + "/" + sus6.domain + "/" + sus6.extip + "/" + sus6.intip + "/" + sus6.netid + "/" + sus6.initport);
-                        msgs2[relc5.num][0].streamWriter.Flush();
-                        msgs2[relc5.num][0].streamReader.ReadLine();
+                        SrvrUser.send(msgs2[relc5.num][0], "0" + 3 + "/" + sus6.servernum + "/" + sus6.threadnum + "/" + sus6.dispuname + "/" + sus6.uname + "/" + sus6.domain + "/" + sus6.extip + "/" + sus6.intip + "/" + sus6.netid + "/" + sus6.initport);
                     }
                 }
                 foreach(relayconninfo relc6 in relconnlist)
@@ -415,7 +411,7 @@ if(chatdomain1.isconnected.bool1 == true)
                             {
                                 foreach(SrvrGroupStats sgs19 in ri4.groups)
                                 {
-                                    loginpw loginpw777 = ri5.getlogin(sgs19.classname);
+                                    loginpw loginpw777 = ri5.getlogin(sgs19.classname) ?? new loginpw();
                                     foreach(SrvrUserStats sus11 in sgs19.users)
                                     {
                                         if(sus11.servernum == chatdomain1.localnum.num)
@@ -437,9 +433,7 @@ if(chatdomain1.isconnected.bool1 == true)
                                             {
                                                 if(sus16.servernum != chatdomain1.localnum.num)
                                                 {
-                                                msgs2[sus10.servernum][sus10.threadnum].streamWriter.WriteLine(1 + "/" + ri4.roomname + "/" + sus16.dispuname + "/" + sus16.isserver);
-                                                msgs2[sus10.servernum][sus10.threadnum].streamWriter.Flush();
-                                                msgs2[sus10.servernum][sus10.threadnum].streamReader.ReadLine();
+                                                SrvrUser.send(msgs2[sus10.servernum][sus10.threadnum], 1 + "/" + ri4.roomname + "/" + sus16.dispuname + "/" + sus16.isserver);
                                                 msgs[sus16.servernum][sus16.threadnum].Add(1 + "/" + ri4.roomname + "/" + sus10.dispuname + "/" + sus10.isserver);
                                                 }
                                             }
@@ -508,9 +502,7 @@ if(chatdomain1.isconnected.bool1 == true)
                                                 {
                                                     if(sus18.servernum != chatdomain1.localnum.num)
                                                     {
-                                            msgs2[sus17.servernum][sus17.threadnum].streamWriter.WriteLine(1 + "/" + ri10.roomname + "/" + sus18.dispuname + "/" + sus18.isserver);
-                                            msgs2[sus17.servernum][sus17.threadnum].streamWriter.Flush();
-                                            msgs2[sus17.servernum][sus17.threadnum].streamReader.ReadLine();
+                                            SrvrUser.send(msgs2[sus17.servernum][sus17.threadnum], 1 + "/" + ri10.roomname + "/" + sus18.dispuname + "/" + sus18.isserver);
                                                         msgs[sus18.servernum][sus18.threadnum].Add(1 + "/" + ri10.roomname + "/" + sus17.dispuname + "/" + sus17.isserver);
                                                     }
                                                 }

@@ -69,7 +69,8 @@ namespace LilyPad {
         // Accepts the peer's push connection on usePort and writes the greeting, which the peer reads without answering.
         bool acceptpush() {
             while (!pushchan.server.Pending()) {
-                if (isstop3.ab)
+                // the peer gave up (its login socket closed) or the server stops
+                if (isstop3.ab || (cmdchan.sockl.Poll(0, SelectMode.SelectRead) && cmdchan.sockl.Available == 0))
                     return false;
                 Thread.Sleep(50);
             }
