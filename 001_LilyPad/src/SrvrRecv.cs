@@ -6,7 +6,6 @@ namespace LilyPad {
     using System.Net;
     using System.Net.Sockets;
     using System.Threading;
-    using System.Windows.Threading;
 
     // A server's listener: accepts logins on initPort and starts one SrvrUser per session.
     // Shared server state is read and changed under lock(stopList), the lock SrvrBase holds for its clean-up.
@@ -197,7 +196,7 @@ namespace LilyPad {
                 if (mode != smode.relay) {
                     u.stats = new SrvrUserStats((int)mode, u.selfnum, u.useNum, new StringObject(dispname), new StringObject(acc.uname),
                         "", remoteip, loginip, "", 0, initPort.ToString());
-                    userStats.dispatcherUIThread.Invoke(DispatcherPriority.Normal, new AddStatCallback(userStats.Add), u.stats);
+                    addstat(u.stats);
                 }
                 if (mode == smode.chat) {
                     networks net = chatnetworks.Find(n => n.ipaddress == remoteip);
