@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using Microsoft.Win32;
@@ -11,6 +12,12 @@ namespace LilyPad.Tests
         [Fact]
         public void InstallRecordsTheTrialStartOnceAndKeepsIt()
         {
+            // A real install's trial date and registration are kept and put back when the test ends.
+            RegistryKey saved = Registry.CurrentUser.OpenSubKey("Software\\LilypadChat");
+            Dictionary<string, KeyValuePair<object, RegistryValueKind>> kept = new Dictionary<string, KeyValuePair<object, RegistryValueKind>>();
+            if (saved != null)
+                foreach (string name in saved.GetValueNames())
+                    kept[name] = new KeyValuePair<object, RegistryValueKind>(saved.GetValue(name), saved.GetValueKind(name));
             Registry.CurrentUser.CreateSubKey("Software").DeleteSubKeyTree("LilypadChat", false);
             try
             {
@@ -30,6 +37,12 @@ namespace LilyPad.Tests
             finally
             {
                 Registry.CurrentUser.OpenSubKey("Software", true).DeleteSubKeyTree("LilypadChat", false);
+                if (saved != null)
+                {
+                    RegistryKey back = Registry.CurrentUser.CreateSubKey("Software\\LilypadChat");
+                    foreach (KeyValuePair<string, KeyValuePair<object, RegistryValueKind>> v in kept)
+                        back.SetValue(v.Key, v.Value.Key, v.Value.Value);
+                }
             }
         }
     }

@@ -21,15 +21,19 @@ namespace LilyPad.Tests
         }
 
         [Fact]
-        public void BanMatchesAccountOrAddressButNotEmptyFields()
+        public void BanMatchesEveryFilledFieldButNotEmptyFields()
         {
             IPNames bans = new IPNames();
             bans.Add(new IPName("bob", "", "", ""));
             bans.Add(new IPName("", "", "10.0.0.5", ""));
+            bans.Add(new IPName("everyone", "", "10.0.0.7", ""));
             Assert.True(bans.isbanned("bob", "1.2.3.4"));
             Assert.True(bans.isbanned("ann", "1.2.3.4", "10.0.0.5"));
             Assert.False(bans.isbanned("ann", "1.2.3.4", ""));
             Assert.False(bans.isbanned("", "1.2.3.4"));
+            Assert.True(bans.isbanned("everyone", "1.2.3.4", "10.0.0.7"));
+            Assert.False(bans.isbanned("everyone", "1.2.3.4", "10.0.0.8"));
+            Assert.False(bans.isbanned("ann", "10.0.0.7"));
         }
 
         [Fact]

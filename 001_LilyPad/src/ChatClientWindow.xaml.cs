@@ -30,7 +30,7 @@ namespace LilyPad
 					parentwnd.Resources["selcitem1"]=(citem)navchatserverlistbox.SelectedItem;
 					citem citem1=(citem)navchatserverlistbox.SelectedItem;
 					parentwnd.chatclientaddfolder(ref citem1,true);
-					((citems)parentwnd.Resources["citems1"]).Add(new citem(new StringObject(cservernametextbox.Text),new StringObject(displaynametextbox.Text),cserveraddresstextbox.Text,cserverporttextbox.Text,cserverfoldertextbox.Text,new loginpw(logintextbox.Text,passtextbox.Password),dlpathtextbox.Text,fonttypecombobox.SelectedValue.ToString(),fontcolorcombobox.SelectedValue.ToString(),soundpathtextbox.Text));
+					((citems)parentwnd.Resources["citems1"]).Add(citem1);
 					var tmp =(citems)this.Resources["citems1"];
 				}
 				else

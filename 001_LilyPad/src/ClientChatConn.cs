@@ -11,7 +11,7 @@ using WMPLib;
 
 namespace LilyPad
 {
-    // The chat client's connection to a chat server (PROTOCOL.md sections 1 and 3).
+    // The chat client's connection to a chat server.
     public class ClientChatConn : BaseUserConn
     {
         public Window1 parentwnd;
@@ -118,7 +118,7 @@ namespace LilyPad
                 return;
             (parentwnd.Resources["ccselconnstatus"] as BoxBool).Bool1 = true;
             parentwnd.chatselstreamwriter = swriter;
-            parentwnd.joinroom2();
+            parentwnd.joinroom2(this);
             parentwnd.changeStats2();
         }
 

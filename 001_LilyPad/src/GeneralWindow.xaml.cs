@@ -28,6 +28,7 @@ namespace LilyPad
             maxuserstextbox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
             welcometextbox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
             autoconncheckbox.GetBindingExpression(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty).UpdateSource();
+            ((conninfo)Resources["conninfo1"]).Notify(string.Empty); // every property, for MainServerWindow
         }
     }
 }

@@ -21,10 +21,10 @@ namespace LilyPad {
             return sb1.ToString();
         }
 
-        // A ban names an account or an address: true when an entry's name is uname or its ip is one of ips.
+        // An entry bans when every field of name and ip that it fills is equal: an account, an address, or that account from that address.
         public bool isbanned(string uname, params string[] ips) {
             foreach (IPName ipn in new List<IPName>(Items)) {
-                if ((ipn.name != "" && ipn.name == uname) || (ipn.ip != "" && Array.IndexOf(ips, ipn.ip) >= 0))
+                if ((ipn.name != "" || ipn.ip != "") && (ipn.name == "" || ipn.name == uname) && (ipn.ip == "" || Array.IndexOf(ips, ipn.ip) >= 0))
                     return true;
             }
             return false;

@@ -26,6 +26,7 @@ namespace LilyPad {
             endporttextbox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
             maxuserstextbox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
             autoconncheckbox.GetBindingExpression(CheckBox.IsCheckedProperty).UpdateSource();
+            ((conninfo)Resources["conninfo1"]).Notify(string.Empty); // every property, for MainServerWindow
        
         }
 

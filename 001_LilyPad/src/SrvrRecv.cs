@@ -165,7 +165,7 @@ namespace LilyPad {
             }
         }
 
-        // Registers one session as PROTOCOL.md section 2 says; the caller replies to the peer, then starts aThread.
+        // Registers one session; the caller replies to the peer, then starts aThread.
         public SrvrObj addsession(commObjects cmd, userRights acc, smode mode, TcpListener listener, string remoteip, string loginip, string dispname) {
             lock (stopList) {
                 SrvrUser u = new SrvrUser();

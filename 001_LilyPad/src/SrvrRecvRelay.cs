@@ -8,7 +8,7 @@ namespace LilyPad {
     using System.Xml;
     using System.Xml.Serialization;
 
-    // The accepting side of server-to-server links (PROTOCOL.md section 5): relay logins of kinds 1-3.
+    // The accepting side of server-to-server links: relay logins of kinds 1-3.
     public partial class SrvrRecv {
 
         // Takes a relay login over: kind 1 sync (inline), kind 2 link (a relay session that dials back), kind 3 connect-back.

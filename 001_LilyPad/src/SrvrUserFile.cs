@@ -5,7 +5,7 @@ namespace LilyPad {
     using System.Net.Sockets;
     using System.Text;
 
-    // File-server mode of SrvrUser: answers ClientFileConn (PROTOCOL.md section 4).
+    // File-server mode of SrvrUser: answers ClientFileConn.
     // Both channels are read byte by byte from the socket, never through a StreamReader, so Poll sees every
     // waiting line and upload frames follow their command line exactly.
     public partial class SrvrUser {

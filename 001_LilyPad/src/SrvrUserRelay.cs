@@ -7,7 +7,7 @@ namespace LilyPad {
     using System.Text;
     using System.Threading;
 
-    // Relay mode: one link to another chat server (PROTOCOL.md section 5). The channel written here is msgs2[relaynum][0]
+    // Relay mode: one link to another chat server. The channel written here is msgs2[relaynum][0]
     // (the peer answers each line); the other channel is read here, each line answered at once and carried out after.
     public partial class SrvrUser {
         // kind 2: the login to dial back with; null for kind 3

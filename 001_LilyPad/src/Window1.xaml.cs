@@ -261,7 +261,7 @@ namespace LilyPad
                 {
                     so1.favrooms = (favroomslist)FindResource("favrooms");
                 }
-                System.IO.StreamWriter sw1 = new System.IO.StreamWriter(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\Lilypad Chat\\" + savepath, false);
+                System.IO.StreamWriter sw1 = new System.IO.StreamWriter(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\Lilypad Chat", savepath), false);
                 XmlSerializer serializer = new XmlSerializer(typeof(saveobject));
                 serializer.Serialize(sw1, so1);
                 sw1.Close();
@@ -316,6 +316,7 @@ namespace LilyPad
                 citems tempcitems = (citems)Resources["citemsall1"];
                 tempcitems.Add(curitem);
             }
+            int firstimported = ((citems)Resources["citems1"]).Count;
             foreach (citem curitem1 in so1.citems1)
             {
                 foreach (citem curitem2 in so1.citemsall1)
@@ -354,7 +355,7 @@ namespace LilyPad
                 addmainfolders(0);
                 addmainfolders(1);
             }
-            for (int i = 0; i < ((citems)Resources["citems1"]).Count; i++)
+            for (int i = firstimported; i < ((citems)Resources["citems1"]).Count; i++)
             {
                 citem curitem = ((citems)Resources["citems1"])[i];
                 chatclientaddfolder(ref curitem,ismain);
@@ -396,9 +397,9 @@ namespace LilyPad
             FavRooms favroomswnd = new FavRooms((favroomslist)Resources["favrooms"],this);
             favroomswnd.Show();
         }
-        public void addroom(string rname, string uname, string pass)
+        public void addroom(string rname, string uname, string pass, ClientChatConn ccd1 = null)
         {
-            ClientChatConn ccd1 = (ClientChatConn)selccsubfolder.conndomain;
+            ccd1 = ccd1 ?? (ClientChatConn)selccsubfolder.conndomain;
             addroomobj addroom1 = new addroomobj( ccd1,rname, uname, pass );
             Thread addroomthread = new Thread(new ThreadStart(addroom1.runaddroom));
             addroomthread.Start();
@@ -1396,7 +1397,7 @@ namespace LilyPad
                 }
             }
         }
-        public void joinroom2()
+        public void joinroom2(ClientChatConn conn)
         {
             folders folders1 = (folders)Resources["folders1"];
             foreach (folder ccf in folders1)
@@ -1404,7 +1405,7 @@ namespace LilyPad
                 if ( ccf.conntype1 == 0 )
                 {
                     foreach(subfolder curcsf in ccf.subfolds)
-                    if (curcsf.conndomain.isconnected.bool1)
+                    if (curcsf.conndomain == conn)
                     {
                         chatselstreamwriter = ((ClientChatConn)(curcsf.conndomain)).swriter;
                         favroomslist cure = (favroomslist)Resources["favrooms"];
@@ -1412,7 +1413,7 @@ namespace LilyPad
                         {
                             if (curexp.autoJoin == true)
                             {
-                                addroom(curexp.roomname, curexp.loginuname, curexp.loginpass);
+                                addroom(curexp.roomname, curexp.loginuname, curexp.loginpass, conn);
                             }
                         }
                     }

@@ -233,6 +233,9 @@ namespace LilyPad
                 // Set the values of the radiobuttons
                 chatuserradio.IsChecked = ((userRights)userrightslistbox.SelectedItem).usertype == 0? true: false;
                 relayuserradio.IsChecked = ((userRights)userrightslistbox.SelectedItem).usertype == 1 ? true: false;
+                makeroomsid.IsChecked = (((userRights)userrightslistbox.SelectedItem).sid & 0x01) != 0;
+                changefontsid.IsChecked = (((userRights)userrightslistbox.SelectedItem).sid & 0x02) != 0;
+                makesoundsid.IsChecked = (((userRights)userrightslistbox.SelectedItem).sid & 0x04) != 0;
 
 
             }
