@@ -297,6 +297,7 @@ namespace LilyPad
                                 swriterRecv.WriteLine("end2");
                                 swriterRecv.Flush();
                                 isstop.ab = true;
+                                lock (msgs[clientnum]) { Monitor.PulseAll(msgs[clientnum]); }
                             }
                             else if (msg == "end2")
                             {
@@ -703,6 +704,8 @@ namespace LilyPad
         {
             lock (msgs[clientnum])
             {
+                if (isstop.ab)
+                    return;
                 msgs[clientnum].Add(inmsg);
                 Monitor.Pulse(msgs[clientnum]);
                 Monitor.Wait(msgs[clientnum]);

@@ -315,6 +315,8 @@ namespace LilyPad
             if (isxfer.bool1 == false)
             {
                 this.filelist.Clear();
+                curpath.Remove(0, curpath.Length);
+                curpath.Append((string)remotecombobox.SelectedItem);
 
                 ClientFileConn conn;
 
