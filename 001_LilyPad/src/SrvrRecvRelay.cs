@@ -49,8 +49,12 @@ namespace LilyPad {
             } else if (kind == 3) {
                 int port;
                 int.TryParse(login[4], out port);
+                List<relayconninfo> ported;
+                lock (stopList)
+                    ported = relayconns.FindAll(r => r.begport == port);
+                // Resolved outside the lock: a ring site may be typed as a number or as a host name.
+                relayconninfo rc = ported.Find(r => resolvesto(r.ip, login[3], remoteip));
                 lock (stopList) {
-                    relayconninfo rc = relayconns.Find(r => r.begport == port && (r.ip == login[3] || r.ip == remoteip));
                     TcpListener l = rc == null ? null : openport();
                     if (l != null) {
                         SrvrObj so = addsession(cmd, account, smode.relay, l, remoteip, login[3], "");
@@ -67,6 +71,15 @@ namespace LilyPad {
                 cmd.streamWriter.Flush();
             }
             cmd.sockl.Close();
+        }
+
+        // True when host, resolved, is one of ips (an address typed as a number resolves to itself).
+        static bool resolvesto(string host, params string[] ips) {
+            try {
+                return System.Net.Dns.GetHostAddresses(host).Any(a => ips.Contains(a.ToString()));
+            } catch (SocketException) {
+                return false;
+            }
         }
 
         // Kind 1: "1", rooms XML, pulse, users XML, pulse, relay list, "{localnum}/{new number}".
