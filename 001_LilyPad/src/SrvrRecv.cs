@@ -109,8 +109,7 @@ namespace LilyPad {
                     return;
                 }
             }
-            NetworkStream ns = new NetworkStream(sock, true);
-            commObjects cmd = new commObjects(null, sock, ns, new StreamWriter(ns), new StreamReader(ns));
+            commObjects cmd = SrvrUser.channel(sock);
             string[] f = (cmd.streamReader.ReadLine() ?? "").Split(new char[] { '/' }, 8);
             int kind = -1;
             if (f.Length > 6)

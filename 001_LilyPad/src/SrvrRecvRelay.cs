@@ -118,7 +118,7 @@ namespace LilyPad {
             return sw.ToString();
         }
 
-        // Adds a relayed user's stats on the UI thread and returns when it is in userStats.
+        // Adds a user's stats (local or relayed) on the UI thread and returns when it is in userStats.
         internal void addstat(SrvrUserStats sus) {
             userStats.dispatcherUIThread.Invoke(DispatcherPriority.Normal, new AddStatCallback(userStats.Add), sus);
         }

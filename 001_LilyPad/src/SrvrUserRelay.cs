@@ -78,7 +78,8 @@ namespace LilyPad {
             return pollline(pushchan, isstop3) != null;
         }
 
-        static commObjects channel(Socket sock) {
+        // A socket's stream with its writer and reader: the login socket of an accepted or a dialled session.
+        internal static commObjects channel(Socket sock) {
             NetworkStream ns = new NetworkStream(sock, true);
             return new commObjects(null, sock, ns, new StreamWriter(ns), new StreamReader(ns));
         }
