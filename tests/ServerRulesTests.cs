@@ -93,5 +93,19 @@ namespace LilyPad.Tests
             Assert.False(IPChecker.islocalchecker("192.169.1.1"));
             Assert.False(IPChecker.islocalchecker("8.8.8.8"));
         }
+
+        [Fact]
+        public void PortWithAConnectionIsUsed()
+        {
+            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            using (System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient("127.0.0.1", port))
+            using (System.Net.Sockets.TcpClient accepted = listener.AcceptTcpClient())
+            {
+                Assert.True(IPChecker.isusedport(port));
+            }
+            listener.Stop();
+        }
     }
 }

@@ -26,10 +26,10 @@ using System;
             {
                 if (tci.LocalEndPoint.Port == port)
                 {
-                    return false;
+                    return true;
                 }
             }
-            return true;
+            return false;
         }
     }
 }

@@ -76,54 +76,52 @@ using System;
         /// <param name="isban"></param>
         /// <param name="servernum"></param>
         public void kickuser(Dictionary<int, Dictionary<int, commObjects>> msgs2, string roomname, string uname, bool isban, int servernum) {
-            using (roomInfo amyroom = getRoom(roomname)) {
-                if (amyroom != null) {
-                    using (SrvrUserStats asus = finduserinroom(amyroom, uname)) {
-                        if (asus != null) {
-                            foreach (SrvrGroupStats sgs1 in amyroom.groups) {
-                                foreach (SrvrUserStats sus in sgs1.users) {
-                                    if ((sus.threadnum != asus.threadnum) || (sus.servernum != asus.servernum)) {
-                                        if (sus.servernum == servernum) {
-                                            SrvrUser.send(msgs2[sus.servernum][sus.threadnum], ((int)comm.yourkickedout).ToString() + "/" + roomname + "/" + uname);
-                                        }
-                                    }
+            roomInfo amyroom = getRoom(roomname);
+            if (amyroom != null) {
+                SrvrUserStats asus = finduserinroom(amyroom, uname);
+                if (asus != null) {
+                    foreach (SrvrGroupStats sgs1 in amyroom.groups) {
+                        foreach (SrvrUserStats sus in sgs1.users) {
+                            if ((sus.threadnum != asus.threadnum) || (sus.servernum != asus.servernum)) {
+                                if (sus.servernum == servernum) {
+                                    SrvrUser.send(msgs2[sus.servernum][sus.threadnum], ((int)comm.yourkickedout).ToString() + "/" + roomname + "/" + uname);
                                 }
                             }
+                        }
+                    }
 
 
-                            foreach (SrvrGroupStats sgs in amyroom.groups) {
-                                if (sgs.users.Contains(asus))
-                                    sgs.Users.Remove(asus);
-                            }
-                            if (isban) {
-                                if (IPChecker.islocalchecker(asus.extip))
-                                    amyroom.banlist.Add(new IPName(asus.uname.str, asus.domain, asus.intip, ""));
-                                else
-                                    amyroom.banlist.Add(new IPName(asus.uname.str, asus.domain, asus.extip, ""));
-                            }
-                            if (asus.servernum == servernum) {
-                                SrvrUser.send(msgs2[asus.servernum][asus.threadnum], ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + asus.dispuname.str);
-                            } else {
-                                SrvrUser.send(msgs2[asus.servernum][asus.threadnum], "1" + asus.threadnum + "/" + ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + asus.dispuname.str);
-                            }
+                    foreach (SrvrGroupStats sgs in amyroom.groups) {
+                        if (sgs.users.Contains(asus))
+                            sgs.Users.Remove(asus);
+                    }
+                    if (isban) {
+                        if (IPChecker.islocalchecker(asus.extip))
+                            amyroom.banlist.Add(new IPName(asus.uname.str, asus.domain, asus.intip, ""));
+                        else
+                            amyroom.banlist.Add(new IPName(asus.uname.str, asus.domain, asus.extip, ""));
+                    }
+                    if (asus.servernum == servernum) {
+                        SrvrUser.send(msgs2[asus.servernum][asus.threadnum], ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + asus.dispuname.str);
+                    } else {
+                        SrvrUser.send(msgs2[asus.servernum][asus.threadnum], "1" + asus.threadnum + "/" + ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + asus.dispuname.str);
+                    }
 
-                            int totalcnt1 = 0;
-                            foreach (SrvrGroupStats sgs in amyroom.groups) {
-                                totalcnt1 += sgs.users.Count;
-                            }
-                            if (totalcnt1 == 0) {
-                                Remove(amyroom);
-                            }
+                    int totalcnt1 = 0;
+                    foreach (SrvrGroupStats sgs in amyroom.groups) {
+                        totalcnt1 += sgs.users.Count;
+                    }
+                    if (totalcnt1 == 0) {
+                        Remove(amyroom);
+                    }
 
 
-                            for (int i1 = 0; i1 < asus.Usersrooms.Count; i1++) {
-                                StringObject aso1 = asus.Usersrooms[i1];
-                                if (aso1.str == roomname) {
-                                    asus.Usersrooms.RemoveAt(i1);
-                                    asus.Notify("Usersrooms");
-                                    break;
-                                }
-                            }
+                    for (int i1 = 0; i1 < asus.Usersrooms.Count; i1++) {
+                        StringObject aso1 = asus.Usersrooms[i1];
+                        if (aso1.str == roomname) {
+                            asus.Usersrooms.RemoveAt(i1);
+                            asus.Notify("Usersrooms");
+                            break;
                         }
                     }
                 }

@@ -54,7 +54,7 @@ using System;
             userclass adminclass1 = new userclass("admin", new loginpw("admin", adminpw));
             userclass unregclass1 = new userclass("everyone", new loginpw("", ""));
             adminclass1.sid = (int)(userstats.CanKick) + (int)(userstats.CanBan) + (int)(userstats.IsOp);
-            unregclass1.sid = (int)(userstats.CanKick) + (int)(userstats.CanBan) + (int)(userstats.IsOp);
+            unregclass1.sid = 0;
 
             classes = new userclasses();
             classes.Add(adminclass1);

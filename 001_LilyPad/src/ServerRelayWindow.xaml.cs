@@ -239,6 +239,8 @@ if(chatdomain1.isconnected.bool1 == true)
                     int[] msgs2keys = msgs2.Keys.ToArray();
                     for(int msgs2loop1 = 0; msgs2loop1 < msgs2keys.Length; msgs2loop1++)
                     {
+                        if(msgs2keys[msgs2loop1] != oldlocalnum1)
+                            continue;
                         if(!msgs2.Keys.Contains(chatdomain1.localnum.num))
                         {
                             Dictionary<int,commObjects> idc = new Dictionary<int,commObjects>();
@@ -462,6 +464,7 @@ if(chatdomain1.isconnected.bool1 == true)
                     }
                        }
                    }
+                   else
                     foreach(relayconninfo relc10 in relconnlist)
                     {
                     msgs[relc10.num][0].Add(12 + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
@@ -477,9 +480,9 @@ if(chatdomain1.isconnected.bool1 == true)
                         if(ri11.roomname == ri10.roomname)
                         {
                             isNewRoom3 = true;
-                            bool isNewUser1 = false;
                         for(int k5 = 0;k5 < ri11.groups.Count;k5++)
                         {
+                            bool isNewUser1 = false;
                             SrvrGroupStats sgs15 = ri11.groups[k5];
                             for(int l4=0;l4 < ri10.groups.Count;l4++)
                             {
@@ -605,6 +608,15 @@ if(chatdomain1.isconnected.bool1 == true)
     catch(ArgumentNullException sex)
     {
         MessageBox.Show("Error: " + sex.Message.ToString());
+    }
+    catch(IOException sex)
+    {
+        MessageBox.Show("Error: " + sex.Message.ToString());
+    }
+    finally
+    {
+        if(client1 != null) client1.Close();
+        if(client != null) client.Close();
     }
 }
 else

@@ -120,7 +120,7 @@ namespace LilyPad
                     Monitor.Wait(stopList);
                     if (!isstop.ab)
                     {
-                        WaitHandle.WaitAny(gm1.ToArray());
+                        Mutex held = gm1[WaitHandle.WaitAny(gm1.ToArray())];
                         if (0 < stopList.Count)
                         {
 
@@ -370,6 +370,7 @@ namespace LilyPad
 
                             stopList.RemoveAt(0);
                         }
+                        held.ReleaseMutex();
                     }
                 }
             }

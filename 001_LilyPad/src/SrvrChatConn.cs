@@ -91,10 +91,11 @@ namespace LilyPad
         {
             try
             {
-                TextReader tr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Lilypad Chat\\rooms" + conninfo1.name + ".xml");
-                XmlSerializer sr = new XmlSerializer(typeof(roomcollection));
-                rooms = (roomcollection)sr.Deserialize(tr);
-                tr.Close();
+                using (TextReader tr = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Lilypad Chat\\rooms" + conninfo1.name + ".xml"))
+                {
+                    XmlSerializer sr = new XmlSerializer(typeof(roomcollection));
+                    rooms = (roomcollection)sr.Deserialize(tr);
+                }
             }
             catch (Exception)
             {
