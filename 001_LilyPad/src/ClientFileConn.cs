@@ -108,8 +108,8 @@ namespace LilyPad
                     MessageBox.Show("Error: Connection requires a valid port.");
                     return;
                 }
-                int usport = Convert.ToInt32(connitem.port);
-                if (usport > 65535 || usport < 0)
+                int usport;
+                if (!Int32.TryParse(connitem.port, out usport) || usport > 65535 || usport < 0)
                 {
                     MessageBox.Show("Error: Connection requires a valid port.");
                     return;
@@ -150,15 +150,20 @@ namespace LilyPad
                     isstartsend = new bbox(false);
 
                     recvThread = new Thread(this.fileClientRecv);
-                    recvThread.Start();
                     lock (isstartrecv)
                     {
+                        recvThread.Start();
                         Monitor.Wait(isstartrecv);
                     }
+                    if (isstop.ab)
+                    {
+                        client.Close();
+                        return;
+                    }
                     sendThread = new Thread(this.fileClientSend);
-                    sendThread.Start();
                     lock (isstartsend)
                     {
+                        sendThread.Start();
                         Monitor.Wait(isstartsend);
                     }
                     curpath.Remove(0, curpath.Length);
@@ -172,6 +177,10 @@ namespace LilyPad
                 }
             }
             catch (SocketException e)
+            {
+                MessageBox.Show("Error: " + e.Message);
+            }
+            catch (IOException e)
             {
                 MessageBox.Show("Error: " + e.Message);
             }
@@ -224,7 +233,8 @@ namespace LilyPad
             {
                 lock (msgs[clientnum])
                 {
-                    Monitor.Wait(msgs[clientnum]);
+                    if (msgs[clientnum].Count == 0)
+                        Monitor.Wait(msgs[clientnum]);
                     if (!isxfer.bool1)
                     {
                         if (isstop.ab)
@@ -243,7 +253,8 @@ namespace LilyPad
                     {
                         lock (isxfer)
                         {
-                            Monitor.Wait(isxfer);
+                            if (isxfer.bool1)
+                                Monitor.Wait(isxfer);
                         }
                     }
                 }
@@ -254,10 +265,6 @@ namespace LilyPad
 
         public void fileClientRecv()
         {
-            lock (isstartrecv)
-            {
-                Monitor.Pulse(isstartrecv);
-            }
             try
             {
                 clientRecv = new TcpClient();
@@ -272,7 +279,17 @@ namespace LilyPad
             }
             catch (SocketException e)
             {
+                isstop.ab = true;
                 MessageBox.Show("Error: " + e.Message);
+            }
+            catch (IOException e)
+            {
+                isstop.ab = true;
+                MessageBox.Show("Error: " + e.Message);
+            }
+            lock (isstartrecv)
+            {
+                Monitor.Pulse(isstartrecv);
             }
 
 
@@ -286,10 +303,14 @@ namespace LilyPad
                         {
                             msg = sreaderRecv.ReadLine();
                         }
-                        catch (SocketException e)
+                        catch (IOException e)
                         {
                             MessageBox.Show("Error: " + e.Message);
+                            isstop.ab = true;
+                            break;
                         }
+                        if (msg == null)
+                            isstop.ab = true;
                         if (msg != null && msg.Length > 0)
                         {
                             if (msg == "end")
@@ -392,6 +413,7 @@ namespace LilyPad
                                 }
                                 catch (IOException)
                                 {
+                                    fs.Close();
                                     isstop.ab = true;
                                     break;
                                 }
@@ -599,6 +621,11 @@ namespace LilyPad
                                             sendstopdl = false;
                                         }
                                         recvbytes = netstreamRecv.Read(data, 0, bufferlength);
+                                        if (recvbytes == 0)
+                                        {
+                                            stop = true;
+                                            isstop.ab = true;
+                                        }
                                         int iin = 0, iout = 0;
                                         while (iin < recvbytes && longdowntotal > downloaded && !stop)
                                         {
@@ -661,6 +688,10 @@ namespace LilyPad
                                             }
                                         }
                                     }
+                                    fs.Close();
+                                }
+                                else if (dlstatus)
+                                {
                                     fs.Close();
                                 }
                                 if (!stop)

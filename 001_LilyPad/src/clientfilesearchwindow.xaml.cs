@@ -62,6 +62,8 @@ namespace LilyPad
 
         private void exploremenuitem1_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            if (this.searchfiles.SelectedItem == null)
+                return;
             parentwnd.curpath.Remove(0, parentwnd.curpath.Length);
             parentwnd.curpath.Append(((fileinfo)this.searchfiles.SelectedItem).path);
             filelist.Clear();
@@ -71,7 +73,8 @@ namespace LilyPad
 
         private void queuemenuitem1_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            queuelist.Add(new queueitem((fileinfo)this.searchfiles.SelectedItem, dlpath, false));
+            if (this.searchfiles.SelectedItem != null)
+                queuelist.Add(new queueitem((fileinfo)this.searchfiles.SelectedItem, dlpath, false));
         }
 
         private void closebutton_Click(object sender, System.Windows.RoutedEventArgs e)
