@@ -48,9 +48,10 @@ namespace LilyPad
         /// </summary>
         public void Notify(string propName) 
         {
-            if (propertyChangedHandler != null)
+            PropertyChangedEventHandler handler = propertyChangedHandler;
+            if (handler != null)
             {
-                propertyChangedHandler(this, new PropertyChangedEventArgs(propName));
+                handler(this, new PropertyChangedEventArgs(propName));
             }     
         }
 
@@ -305,9 +306,10 @@ namespace LilyPad
         }
         public void Notify(string propName) 
         {
-            if (propertyChangedHandler != null)
+            PropertyChangedEventHandler handler = propertyChangedHandler;
+            if (handler != null)
             {
-                propertyChangedHandler(this, new PropertyChangedEventArgs(propName));
+                handler(this, new PropertyChangedEventArgs(propName));
             }
         }
 
@@ -550,9 +552,10 @@ namespace LilyPad
         }
         public void Notify(string propName)
         {
-            if (propertyChangedHandler != null)
+            PropertyChangedEventHandler handler = propertyChangedHandler;
+            if (handler != null)
             {
-                propertyChangedHandler(this, new PropertyChangedEventArgs(propName));
+                handler(this, new PropertyChangedEventArgs(propName));
             }
         }
 
@@ -621,9 +624,10 @@ namespace LilyPad
         }
         public void Notify(string propName)
         {
-            if (propertyChangedHandler != null)
+            PropertyChangedEventHandler handler = propertyChangedHandler;
+            if (handler != null)
             {
-                propertyChangedHandler(this, new PropertyChangedEventArgs(propName));
+                handler(this, new PropertyChangedEventArgs(propName));
             }
         }
         /// <summary>
@@ -667,9 +671,10 @@ namespace LilyPad
         }
         public void Notify(string propName)
         {
-            if (propertyChangedHandler != null)
+            PropertyChangedEventHandler handler = propertyChangedHandler;
+            if (handler != null)
             {
-                propertyChangedHandler(this, new PropertyChangedEventArgs(propName));
+                handler(this, new PropertyChangedEventArgs(propName));
             }
         }
         /// <summary>

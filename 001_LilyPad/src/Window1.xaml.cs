@@ -261,10 +261,13 @@ namespace LilyPad
                 {
                     so1.favrooms = (favroomslist)FindResource("favrooms");
                 }
-                System.IO.StreamWriter sw1 = new System.IO.StreamWriter(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\Lilypad Chat", savepath), false);
-                XmlSerializer serializer = new XmlSerializer(typeof(saveobject));
-                serializer.Serialize(sw1, so1);
-                sw1.Close();
+                string savefile = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\Lilypad Chat", savepath);
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(savefile));
+                using (System.IO.StreamWriter sw1 = new System.IO.StreamWriter(savefile, false))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(saveobject));
+                    serializer.Serialize(sw1, so1);
+                }
             }
             catch (Exception e)
             {
@@ -274,9 +277,12 @@ namespace LilyPad
         }
         public void deserialize(string filename, bool ismain)
         {
-            System.IO.StreamReader sr1 = new System.IO.StreamReader(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\Lilypad Chat", filename));
+            string loadfile = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\Lilypad Chat", filename);
             XmlSerializer serializer = new XmlSerializer(typeof(saveobject));
-            saveobject so1 = (saveobject)serializer.Deserialize(sr1);
+            saveobject so1 = new saveobject();
+            if (System.IO.File.Exists(loadfile))
+                using (System.IO.StreamReader sr1 = new System.IO.StreamReader(loadfile))
+                    so1 = (saveobject)serializer.Deserialize(sr1);
             foreach (conninfo curconn in so1.fconninfos1)
             {
                 conninfos conninfos1 = (conninfos)Resources["fconninfos1"];
@@ -375,14 +381,15 @@ namespace LilyPad
                     }
                 }
             }
-            sr1.Close();
         }
         private void deserializefontlist()
         {
             fontlist = new List<string>();
-            System.IO.StreamReader sr1 = new System.IO.StreamReader("defaultfonts.xml");
-            XmlSerializer serializer = new XmlSerializer(typeof(List<string>));
-            fontlist = (List<string>)serializer.Deserialize(sr1);
+            using (System.IO.StreamReader sr1 = new System.IO.StreamReader("defaultfonts.xml"))
+            {
+                XmlSerializer serializer = new XmlSerializer(typeof(List<string>));
+                fontlist = (List<string>)serializer.Deserialize(sr1);
+            }
         }
         private void savebutton_Click(object sender, RoutedEventArgs e)
         {
@@ -1079,11 +1086,10 @@ namespace LilyPad
                         {
                             cursf.removegrids(ref Canvas1, ref mainNavTreeView);
                             arcsf = cursf;
-
+                            removeItem(arcsf, (int)MyEnums.subfoldertypes.chatclient);
+                            ((BoxBool)Resources["ccselconnstatus"]).Bool1 = false;
                             break;
                         }
-                        removeItem(arcsf, (int)MyEnums.subfoldertypes.chatclient);
-                        ((BoxBool)Resources["ccselconnstatus"]).Bool1 = false;
                     }
                 }
             }
@@ -1096,7 +1102,7 @@ namespace LilyPad
 
             foreach (folder curfolder in folders1) 
             {
-                if (curfolder.conntype1 == (int)MyEnums.subfoldertypes.chatclient) 
+                if (curfolder.conntype1 == (int)MyEnums.subfoldertypes.fileclient) 
                 {
                     foreach (subfolder cursf in curfolder.subfolds)
                     {
@@ -1105,10 +1111,10 @@ namespace LilyPad
                         {
                             cursf.removegrids(ref Canvas1, ref mainNavTreeView);
                             arcsf = cursf;
+                            removeItem(arcsf, (int)MyEnums.subfoldertypes.fileclient);
+                            ((BoxBool)Resources["ccselconnstatus"]).Bool1 = false;
                             break;
                         }
-                        removeItem(arcsf, (int)MyEnums.subfoldertypes.fileclient);
-                        ((BoxBool)Resources["ccselconnstatus"]).Bool1 = false;
                     }
                 }
             }

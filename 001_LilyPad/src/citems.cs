@@ -11,8 +11,8 @@ namespace LilyPad {
 				String[] splitstr = item.name.str.Split ('(');
 				if (splitstr != null && splitstr.Length == 2) {
 					int loc = splitstr[1].IndexOf(")");
-					if (loc > 0) {
-						int num = Int32.Parse(splitstr[1].Substring(0,loc));
+					int num;
+					if (loc > 0 && Int32.TryParse(splitstr[1].Substring(0,loc), out num)) {
 						if (num >= maxnum) {
 							maxnum = num + 1;
 						}

@@ -128,13 +128,15 @@ namespace LilyPad
             
             ClientChatConn selconn = (ClientChatConn)wnd1.selccsubfolder.conndomain;
             
-            addmsg(((int)chatMsgBeginnings.RoomMakeOp).ToString() + "/" + roomname1 + "/" + ((userinchan)userslisbox.SelectedItem).uname);
+            if (userslisbox.SelectedItem != null)
+                addmsg(((int)chatMsgBeginnings.RoomMakeOp).ToString() + "/" + roomname1 + "/" + ((userinchan)userslisbox.SelectedItem).uname);
           
         }
         public void menu4_Click(object sender, RoutedEventArgs e)
         {
            
-            addmsg(((int)chatMsgBeginnings.RoomMakeVoice).ToString() + "/" + roomname1 + "/" + ((userinchan)userslisbox.SelectedItem).uname);
+            if (userslisbox.SelectedItem != null)
+                addmsg(((int)chatMsgBeginnings.RoomMakeVoice).ToString() + "/" + roomname1 + "/" + ((userinchan)userslisbox.SelectedItem).uname);
 
         }
         public void button1_Click(object sender, RoutedEventArgs e)
@@ -142,7 +144,7 @@ namespace LilyPad
 
             for (int i = 0; i < selfilesiteinfo.loginname.Count && i < selfilesiteinfo.loginpass.Count; i++)
             {
-                if (selfilesiteinfo.loginname[i] == (string)((Button)sender).Tag)
+                if (selfilesiteinfo.loginname[i] == (string)((Button)sender).Tag && userslisbox.SelectedItem != null)
                 {
                     citem fitem1 = new citem(new StringObject(((userinchan)userslisbox.SelectedItem).uname), selfilesiteinfo.address, selfilesiteinfo.loginport[i], "new", new loginpw(selfilesiteinfo.loginname[i], selfilesiteinfo.loginpass[i]));
                     wnd1.fileclientaddfolder(fitem1);
@@ -161,7 +163,7 @@ namespace LilyPad
 
             for (int i = 0; i < selfilesiteinfo.loginname.Count && i < selfilesiteinfo.loginpass.Count; i++)
             {
-                if (selfilesiteinfo.loginname[i] == (string)((Button)sender).Tag)
+                if (selfilesiteinfo.loginname[i] == (string)((Button)sender).Tag && userslisbox.SelectedItem != null)
                 {
 
                     ((citems)wnd1.Resources["fitemsall1"]).Add(new citem(new StringObject(((userinchan)userslisbox.SelectedItem).uname), selfilesiteinfo.address, selfilesiteinfo.loginport[i], "new", new loginpw(selfilesiteinfo.loginname[i], selfilesiteinfo.loginpass[i])));

@@ -4,7 +4,7 @@
  * bound views see entries being added or cleared even though most property setters raise no
  * PropertyChanged. applynew copies another site into this one. It clears the three lists and
  * refills them through AddRange, keeping the same collection objects so bindings stay attached to
- * them. XmlIgnore on most properties means XmlSerializer writes those values through the public
+ * them. XmlIgnore on the properties means XmlSerializer writes those values through the public
  * fields instead.
  */
 using System;
@@ -104,12 +104,14 @@ namespace LilyPad
         /// Replacing the whole collection raises PropertyChanged so bindings move to the new one.
         /// Changes inside the collection are reported by the collection itself.
         /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         public ObservableCollection<string> Loginname
         {
             get { return loginname; }
             set { loginname = value; Notify("Loginname"); }
         }
 
+        [System.Xml.Serialization.XmlIgnore]
         public ObservableCollection<string> Loginpass
         {
             get { return loginpass; }

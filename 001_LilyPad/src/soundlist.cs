@@ -20,6 +20,8 @@ namespace LilyPad
 				}
 			} catch (IOException) {
 
+			} catch (System.UnauthorizedAccessException) {
+
 			}
 		}
 	}
