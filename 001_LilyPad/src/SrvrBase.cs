@@ -64,7 +64,6 @@ namespace LilyPad
             this.msgs2 = msgs2;
             this.sitename = sitename;
             this.welcomemsg = welcomemsg;
-            this.procnum = procnum;
             this.msgs = msgs;
             this.initPort = initPort;
             this.begPort = begPort;
@@ -77,7 +76,6 @@ namespace LilyPad
             this.userStats = userStats;
             relaynetworks = new List<networks>();
             chatnetworks = new List<networks>();
-            this.parentForm = parentForm;
             actPorts = new List<int>();
             userNums = new List<int>();
             itemnums = new List<ibox>();
@@ -89,7 +87,6 @@ namespace LilyPad
             this.localnum = localnum;
             this.srvrwnd = srvrwnd;
             this.relaywnd = relaywnd;
-            this.suslocker = suslocker;
             this.ringsites1 = ringsites1;
             this.locker9 = locker9;
         }
