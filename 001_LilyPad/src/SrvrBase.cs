@@ -154,11 +154,11 @@ namespace LilyPad
                                                                         {
                                                                             if (SUS2.servernum == localnum.num)
                                                                             {
-                                                                                SrvrUser.send(msgs2[SUS2.servernum][SUS2.threadnum], (7).ToString() + "/" + ri.roomname + "/" + SUS.dispuname.str);
+                                                                                SrvrUser.send(msgs2[SUS2.servernum][SUS2.threadnum], ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + SUS.dispuname.str);
                                                                             }
                                                                             else
                                                                             {
-                                                                                SrvrUser.send(msgs2[SUS2.servernum][SUS2.threadnum], "1" + SUS2.threadnum + "/" + (7).ToString() + "/" + ri.roomname + "/" + SUS.dispuname.str);
+                                                                                SrvrUser.send(msgs2[SUS2.servernum][SUS2.threadnum], "1" + SUS2.threadnum + "/" + ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + SUS.dispuname.str);
                                                                             }
                                                                         }
                                                                     }
@@ -226,7 +226,7 @@ namespace LilyPad
                                                 msgs2[srvrObjects[a].aUser.selfnum].Remove(srvrObjects[a].aUser.useNum);
                                                 foreach (relayconninfo rci in relayconns)
                                                 {
-                                                    msgs[rci.num][0].Add((7).ToString() + "/" + SUS.servernum + "/" + SUS.threadnum + "/");
+                                                    msgs[rci.num][0].Add(((int)MsgMode.relay.removeuser).ToString() + "/" + SUS.servernum + "/" + SUS.threadnum + "/");
                                                 }
                                                 
                                                 userStats.RemoveItemAt(b);
@@ -274,7 +274,7 @@ namespace LilyPad
                                                                     {
                                                                         if (rooms[d].groups[e].users[f].threadnum != userStats[b].threadnum || userStats[b].servernum != rooms[d].groups[e].users[f].servernum)
                                                                         {
-                                                                            SrvrUser.send(msgs2[rooms[d].groups[e].users[f].servernum][rooms[d].groups[e].users[f].threadnum], (7).ToString() + "/" + userline + "/" + userStats[b].dispuname.str);
+                                                                            SrvrUser.send(msgs2[rooms[d].groups[e].users[f].servernum][rooms[d].groups[e].users[f].threadnum], ((int)MsgMode.chat.removeuser).ToString() + "/" + userline + "/" + userStats[b].dispuname.str);
                                                                         }
                                                                     }
                                                                 }
