@@ -130,8 +130,8 @@ namespace LilyPad
                                     {
                                         for (int b = 0; b < userStats.Count; )
                                         {
-                                            SrvrUserStats SUS = userStats[b];
-                                            if (SUS.threadnum == srvrObjects[a].aUser.useNum && srvrObjects[a].aUser.selfnum == SUS.servernum)
+                                            SrvrUserStats sus = userStats[b];
+                                            if (sus.threadnum == srvrObjects[a].aUser.useNum && srvrObjects[a].aUser.selfnum == sus.servernum)
                                             {
                                                 
                                                 foreach (StringObject str in userStats[b].usersrooms)
@@ -149,16 +149,16 @@ namespace LilyPad
                                                                     SrvrGroupStats gInfo = ri.groups[d];
                                                                     for (int e = 0; e < ri.groups[d].users.Count; e++)
                                                                     {
-                                                                        SrvrUserStats SUS2 = ri.groups[d].users[e];
-                                                                        if (srvrObjects[a].aUser.selfnum != SUS2.servernum || SUS2.threadnum != srvrObjects[a].aUser.useNum)
+                                                                        SrvrUserStats member = ri.groups[d].users[e];
+                                                                        if (srvrObjects[a].aUser.selfnum != member.servernum || member.threadnum != srvrObjects[a].aUser.useNum)
                                                                         {
-                                                                            if (SUS2.servernum == localnum.num)
+                                                                            if (member.servernum == localnum.num)
                                                                             {
-                                                                                SrvrUser.send(msgs2[SUS2.servernum][SUS2.threadnum], ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + SUS.dispuname.str);
+                                                                                SrvrUser.send(msgs2[member.servernum][member.threadnum], ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + sus.dispuname.str);
                                                                             }
                                                                             else
                                                                             {
-                                                                                SrvrUser.send(msgs2[SUS2.servernum][SUS2.threadnum], "1" + SUS2.threadnum + "/" + ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + SUS.dispuname.str);
+                                                                                SrvrUser.send(msgs2[member.servernum][member.threadnum], "1" + member.threadnum + "/" + ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + sus.dispuname.str);
                                                                             }
                                                                         }
                                                                     }
@@ -166,9 +166,9 @@ namespace LilyPad
 
                                                                 for (int i2 = 0; i2 < ri.groups.Count; )
                                                                 {
-                                                                    if (ri.groups[i2].users.Contains(SUS))
+                                                                    if (ri.groups[i2].users.Contains(sus))
                                                                     {
-                                                                        ri.groups[i2].users.Remove(SUS);
+                                                                        ri.groups[i2].users.Remove(sus);
                                                                         if (ri.groups[i2].users.Count == 0)
                                                                         {
                                                                             ri.groups.RemoveAt(i2);
@@ -226,7 +226,7 @@ namespace LilyPad
                                                 msgs2[srvrObjects[a].aUser.selfnum].Remove(srvrObjects[a].aUser.useNum);
                                                 foreach (relayconninfo rci in relayconns)
                                                 {
-                                                    msgs[rci.num][0].Add(((int)MsgMode.relay.removeuser).ToString() + "/" + SUS.servernum + "/" + SUS.threadnum + "/");
+                                                    msgs[rci.num][0].Add(((int)MsgMode.relay.removeuser).ToString() + "/" + sus.servernum + "/" + sus.threadnum + "/");
                                                 }
                                                 
                                                 userStats.RemoveItemAt(b);
@@ -241,10 +241,10 @@ namespace LilyPad
                                     {
                                         for (int b = 0; b < userStats.Count; b++)
                                         {
-                                            SrvrUserStats SUS = userStats[b];
-                                            if (SUS.threadnum == srvrObjects[a].aUser.useNum && srvrObjects[a].aUser.selfnum == SUS.servernum)
+                                            SrvrUserStats sus = userStats[b];
+                                            if (sus.threadnum == srvrObjects[a].aUser.useNum && srvrObjects[a].aUser.selfnum == sus.servernum)
                                             {
-                                                userStats.RemoveItem2(SUS);
+                                                userStats.RemoveItem2(sus);
                                                 break;
                                             }
                                         }
