@@ -146,7 +146,6 @@ namespace LilyPad
                                                                 for (int d = 0; d < ri.groups.Count; d++)
                                                                 {
                                                                     
-                                                                    SrvrGroupStats gInfo = ri.groups[d];
                                                                     for (int e = 0; e < ri.groups[d].users.Count; e++)
                                                                     {
                                                                         SrvrUserStats member = ri.groups[d].users[e];
