@@ -134,14 +134,14 @@ namespace LilyPad
                                             if (sus.threadnum == srvrObjects[a].aUser.useNum && srvrObjects[a].aUser.selfnum == sus.servernum)
                                             {
                                                 
-                                                foreach (StringObject str in userStats[b].usersrooms)
+                                                foreach (StringObject roomname in userStats[b].usersrooms)
                                                 {
                                                     for (int c = 0; c < rooms.Count; c++)
                                                     {
                                                         if (rooms.Count > 0 && rooms.Count > c)
                                                         {
                                                             roomInfo ri = rooms[c];
-                                                            if (ri.roomname == str.str)
+                                                            if (ri.roomname == roomname.str)
                                                             {
                                                                 for (int d = 0; d < ri.groups.Count; d++)
                                                                 {
@@ -258,12 +258,12 @@ namespace LilyPad
                                             {
                                                 for (int c = 0; c < userStats[b].usersrooms.Count; c++)
                                                 {
-                                                    StringObject userline = userStats[b].usersrooms[c];
+                                                    StringObject roomname = userStats[b].usersrooms[c];
                                                     for (int d = 0; d < rooms.Count; d++)
                                                     {
                                                         roomInfo ri = rooms[d];
 
-                                                        if (userline.str == ri.roomname)
+                                                        if (roomname.str == ri.roomname)
                                                         {
                                                             for (int e = 0; e < rooms[d].groups.Count; e++)
                                                             {
@@ -273,7 +273,7 @@ namespace LilyPad
                                                                     {
                                                                         if (rooms[d].groups[e].users[f].threadnum != userStats[b].threadnum || userStats[b].servernum != rooms[d].groups[e].users[f].servernum)
                                                                         {
-                                                                            SrvrUser.send(msgs2[rooms[d].groups[e].users[f].servernum][rooms[d].groups[e].users[f].threadnum], ((int)MsgMode.chat.removeuser).ToString() + "/" + userline + "/" + userStats[b].dispuname.str);
+                                                                            SrvrUser.send(msgs2[rooms[d].groups[e].users[f].servernum][rooms[d].groups[e].users[f].threadnum], ((int)MsgMode.chat.removeuser).ToString() + "/" + roomname + "/" + userStats[b].dispuname.str);
                                                                         }
                                                                     }
                                                                 }
