@@ -120,13 +120,13 @@ namespace LilyPad {
                 return;
             string me = stats.dispuname.str;
             int S = stats.servernum, T = stats.threadnum;
-            if (code == 6) {
+            if (code == (int)MsgMode.chat.searchforroom) {
                 // room search: "12/{name}:{count}/..."
                 send(pushchan, "12/" + string.Join("/", recv.rooms.ToArray().Where(r => f[1] == "" || r.roomname.IndexOf(f[1], StringComparison.OrdinalIgnoreCase) >= 0)
                     .Select(r => r.roomname + ":" + r.usercount())));
                 return;
             }
-            if (code == 4) {
+            if (code == (int)MsgMode.chat.changeusername) {
                 // display name change: the members of my rooms see the old name go and the new one come
                 if (f[1] == "" || recv.finduser(f[1]) != null) {
                     send(pushchan, "10/The name " + f[1] + " is in use.");
@@ -140,14 +140,14 @@ namespace LilyPad {
                     tellroom(r, "1/" + r.roomname + "/" + f[1] + "/" + stats.isserver, true, null);
                 return;
             }
-            if (code == 8) {
+            if (code == (int)MsgMode.chat.fileuserstats) {
                 // my file servers' logins: "8/1/{u}:{p}:{port}/..." or "8/0"
                 string[] q = f[1].Split('/');
                 setlogins(stats, q[0] == "1", q.Skip(1));
                 tellrelays("16/" + (q[0] == "1" ? 1 : 0) + "/" + me + string.Concat(stats.userpass.Select(up => "/" + up.uname + ":" + up.pass + ":" + up.port)));
                 return;
             }
-            if (code == 21) {
+            if (code == (int)MsgMode.chat.privchat) {
                 // private text: "21/{user}/{font}/{size}/{color}/{flag}/{text}"
                 string[] p = line.Split(new char[] { '/' }, 7);
                 SrvrUserStats to = p.Length < 7 ? null : recv.finduser(p[1]);
@@ -160,13 +160,13 @@ namespace LilyPad {
                 }
                 return;
             }
-            string[] a = line.Split(new char[] { '/' }, code == 2 ? 7 : code == 19 ? 4 : 3);
+            string[] a = line.Split(new char[] { '/' }, code == (int)MsgMode.chat.chatmsg ? 7 : code == (int)MsgMode.chat.setroomstats ? 4 : 3);
             roomInfo ri = recv.rooms.getRoom(a[1]);
             bool member = ri != null && ri.getGroup(stats) != null;
             bool isop = member && recv.rooms.findifoperator(a[1], me);
             SrvrUserStats target = ri != null && a.Length > 2 ? recv.rooms.finduserinroom(ri, a[2]) : null;
             switch (code) {
-                case 5:
+                case (int)MsgMode.chat.joinusertoroom:
                     // join: "5/{room}/{classuser}/{classpass}"
                     string[] j = line.Split(new char[] { '/' }, 4);
                     if (member || a[1] == "")
@@ -191,39 +191,39 @@ namespace LilyPad {
                     loginpw lp = ri.getlogin(ri.getGroup(stats).classname) ?? new loginpw();
                     tellrelays("1/" + T + "/" + S + "/" + ri.roomname + "/" + lp.uname + "/" + lp.pass);
                     break;
-                case 2:
+                case (int)MsgMode.chat.chatmsg:
                     // room text: "2/{room}/{font}/{size}/{color}/{flag}/{text}"
                     if (member && a.Length == 7)
                         tellroom(ri, "2/" + a[1] + "/" + me + "/" + fontpart(a) + "/" + a[5] + "/" + a[6], false, null);
                     break;
-                case 14:
+                case (int)MsgMode.chat.playsoundroom:
                     // sound: "14/{room}/{relpath}"
                     if (member && a.Length == 3 && (account.sid & 0x04) != 0)
                         tellroom(ri, "14/" + a[1] + "/" + me + "/" + a[2], false, null);
                     break;
-                case 15:
-                case 16:
+                case (int)MsgMode.chat.kickroomuser:
+                case (int)MsgMode.chat.banroomuser:
                     // kick, ban: "15/{room}/{user}", "16/{room}/{user}"
-                    if (target != null && member && ri.checkUserRights(stats, code == 15 ? (int)userstats.CanKick : (int)userstats.CanBan)) {
-                        recv.rooms.kickuser(recv.msgs2, a[1], a[2], code == 16, recv.localnum.num);
+                    if (target != null && member && ri.checkUserRights(stats, code == (int)MsgMode.chat.kickroomuser ? (int)userstats.CanKick : (int)userstats.CanBan)) {
+                        recv.rooms.kickuser(recv.msgs2, a[1], a[2], code == (int)MsgMode.chat.banroomuser, recv.localnum.num);
                         target.fillchanstr();
-                        tellrelays("14/" + a[1] + "/" + a[2] + "/" + (code == 16 ? 1 : 0));
+                        tellrelays("14/" + a[1] + "/" + a[2] + "/" + (code == (int)MsgMode.chat.banroomuser ? 1 : 0));
                     }
                     break;
-                case 20:
-                case 26:
+                case (int)chatMsgBeginnings.RoomMakeOp:
+                case (int)chatMsgBeginnings.RoomMakeVoice:
                     // make op (into "admin"), make voice (back into "everyone")
                     if (target != null && isop)
-                        setgroup(ri, target, code == 20 ? "admin" : "everyone");
+                        setgroup(ri, target, code == (int)chatMsgBeginnings.RoomMakeOp ? "admin" : "everyone");
                     break;
-                case 18:
+                case (int)MsgMode.chat.getroomstats:
                     // room rights request
                     if (isop)
                         send(pushchan, "18/" + a[1] + "/" + ri.banlist.MakeString() + "/" + ri.classes.MakeString());
                     else
                         send(pushchan, "10/You are not an operator of " + a[1] + ".");
                     break;
-                case 19:
+                case (int)MsgMode.chat.setroomstats:
                     // room rights apply: "19/{room}/{bans}/{classes}"
                     if (isop && a.Length == 4) {
                         ri.banlist = IPNames.GetIPNames(a[2]);
@@ -231,14 +231,14 @@ namespace LilyPad {
                         tellrelays("12/" + a[1] + "/" + ri.banlist.MakeString() + "/" + ri.classes.MakeString());
                     }
                     break;
-                case 3:
+                case (int)MsgMode.chat.queryfilestatus:
                     // site info: "3/{user}/{address}/{isadmin}/{u}:{p}:{port}/..."
                     SrvrUserStats who = target ?? (a.Length > 2 ? recv.finduser(a[2]) : null);
                     if (who != null)
                         send(pushchan, "3/" + who.dispuname.str + "/" + who.extip + "/" + (isop ? 1 : 0)
                             + string.Concat(who.userpass.Select(up => "/" + up.uname + ":" + up.pass + ":" + up.port)));
                     break;
-                case 11:
+                case (int)MsgMode.chat.removeroom:
                     // leave room
                     if (member) {
                         leaveroom(ri, stats);
