@@ -90,7 +90,7 @@ namespace LilyPad {
         // Chat mode: answers each command line at once, then carries it out under the server lock.
         void runchat() {
             lock (recv.stopList) {
-                tellrelays("3/" + stats.servernum + "/" + stats.threadnum + "/" + stats.dispuname.str + "/" + stats.uname.str + "/" + stats.domain
+                tellrelays(((int)MsgMode.relay.adduser).ToString() + "/" + stats.servernum + "/" + stats.threadnum + "/" + stats.dispuname.str + "/" + stats.uname.str + "/" + stats.domain
                     + "/" + stats.extip + "/" + stats.intip + "/" + stats.netid + "/" + stats.initport);
             }
             while (!isstop3.ab) {
@@ -122,29 +122,29 @@ namespace LilyPad {
             int S = stats.servernum, T = stats.threadnum;
             if (code == (int)MsgMode.chat.searchforroom) {
                 // room search: "12/{name}:{count}/..."
-                send(pushchan, "12/" + string.Join("/", recv.rooms.ToArray().Where(r => f[1] == "" || r.roomname.IndexOf(f[1], StringComparison.OrdinalIgnoreCase) >= 0)
+                send(pushchan, ((int)MsgMode.chat.showallrooms).ToString() + "/" + string.Join("/", recv.rooms.ToArray().Where(r => f[1] == "" || r.roomname.IndexOf(f[1], StringComparison.OrdinalIgnoreCase) >= 0)
                     .Select(r => r.roomname + ":" + r.usercount())));
                 return;
             }
             if (code == (int)MsgMode.chat.changeusername) {
                 // display name change: the members of my rooms see the old name go and the new one come
                 if (f[1] == "" || recv.finduser(f[1]) != null) {
-                    send(pushchan, "10/The name " + f[1] + " is in use.");
+                    send(pushchan, ((int)MsgMode.chat.showerror).ToString() + "/The name " + f[1] + " is in use.");
                     return;
                 }
                 List<roomInfo> mine = myrooms(stats);
                 foreach (roomInfo r in mine)
-                    tellroom(r, "7/" + r.roomname + "/" + me, true, null);
+                    tellroom(r, ((int)MsgMode.chat.removeuser).ToString() + "/" + r.roomname + "/" + me, true, null);
                 stats.dispuname.Str = f[1];
                 foreach (roomInfo r in mine)
-                    tellroom(r, "1/" + r.roomname + "/" + f[1] + "/" + stats.isserver, true, null);
+                    tellroom(r, ((int)MsgMode.chat.listuserinroom).ToString() + "/" + r.roomname + "/" + f[1] + "/" + stats.isserver, true, null);
                 return;
             }
             if (code == (int)MsgMode.chat.fileuserstats) {
                 // my file servers' logins: "8/1/{u}:{p}:{port}/..." or "8/0"
                 string[] q = f[1].Split('/');
                 setlogins(stats, q[0] == "1", q.Skip(1));
-                tellrelays("16/" + (q[0] == "1" ? 1 : 0) + "/" + me + string.Concat(stats.userpass.Select(up => "/" + up.uname + ":" + up.pass + ":" + up.port)));
+                tellrelays(((int)MsgMode.relay.fileuserstats).ToString() + "/" + (q[0] == "1" ? 1 : 0) + "/" + me + string.Concat(stats.userpass.Select(up => "/" + up.uname + ":" + up.pass + ":" + up.port)));
                 return;
             }
             if (code == (int)MsgMode.chat.privchat) {
@@ -152,11 +152,11 @@ namespace LilyPad {
                 string[] p = line.Split(new char[] { '/' }, 7);
                 SrvrUserStats to = p.Length < 7 ? null : recv.finduser(p[1]);
                 if (to == null) {
-                    send(pushchan, "10/" + p[1] + " is not on this server.");
+                    send(pushchan, ((int)MsgMode.chat.showerror).ToString() + "/" + p[1] + " is not on this server.");
                 } else {
                     string rest = fontpart(p) + "/" + p[5] + "/" + p[6];
-                    push(to, "21/" + me + "/" + me + "/" + rest);
-                    send(pushchan, "21/" + p[1] + "/" + me + "/" + rest);
+                    push(to, ((int)MsgMode.chat.privchat).ToString() + "/" + me + "/" + me + "/" + rest);
+                    send(pushchan, ((int)MsgMode.chat.privchat).ToString() + "/" + p[1] + "/" + me + "/" + rest);
                 }
                 return;
             }
@@ -173,33 +173,33 @@ namespace LilyPad {
                         break;
                     if (ri == null) {
                         if ((account.sid & 0x01) == 0) {
-                            send(pushchan, "10/You may not make rooms on this server.");
+                            send(pushchan, ((int)MsgMode.chat.showerror).ToString() + "/You may not make rooms on this server.");
                             break;
                         }
                         recv.rooms.parentwnd.addroominfoitem(recv.rooms.srvchatconn, a[1], stats);
                         ri = recv.rooms.getRoom(a[1]);
-                        tellrelays("12/" + ri.roomname + "/" + ri.banlist.MakeString() + "/" + ri.classes.MakeString());
+                        tellrelays(((int)MsgMode.relay.setroomstats).ToString() + "/" + ri.roomname + "/" + ri.banlist.MakeString() + "/" + ri.classes.MakeString());
                     } else if (ri.banlist.isbanned(stats.uname.str, stats.extip, stats.intip)) {
-                        send(pushchan, "10/You are banned from " + a[1] + ".");
+                        send(pushchan, ((int)MsgMode.chat.showerror).ToString() + "/You are banned from " + a[1] + ".");
                         break;
                     }
                     enterroom(ri, stats, j.Length > 2 ? j[2] : "", j.Length > 3 ? j[3] : "");
-                    send(pushchan, "17/" + ri.roomname);
+                    send(pushchan, ((int)MsgMode.chat.addroomtoview).ToString() + "/" + ri.roomname);
                     foreach (SrvrUserStats m in members(ri))
                         if (m != stats)
-                            send(pushchan, "1/" + ri.roomname + "/" + m.dispuname.str + "/" + m.isserver);
+                            send(pushchan, ((int)MsgMode.chat.listuserinroom).ToString() + "/" + ri.roomname + "/" + m.dispuname.str + "/" + m.isserver);
                     loginpw lp = ri.getlogin(ri.getGroup(stats).classname) ?? new loginpw();
-                    tellrelays("1/" + T + "/" + S + "/" + ri.roomname + "/" + lp.uname + "/" + lp.pass);
+                    tellrelays(((int)MsgMode.relay.joinroom).ToString() + "/" + T + "/" + S + "/" + ri.roomname + "/" + lp.uname + "/" + lp.pass);
                     break;
                 case (int)MsgMode.chat.chatmsg:
                     // room text: "2/{room}/{font}/{size}/{color}/{flag}/{text}"
                     if (member && a.Length == 7)
-                        tellroom(ri, "2/" + a[1] + "/" + me + "/" + fontpart(a) + "/" + a[5] + "/" + a[6], false, null);
+                        tellroom(ri, ((int)MsgMode.chat.chatmsg).ToString() + "/" + a[1] + "/" + me + "/" + fontpart(a) + "/" + a[5] + "/" + a[6], false, null);
                     break;
                 case (int)MsgMode.chat.playsoundroom:
                     // sound: "14/{room}/{relpath}"
                     if (member && a.Length == 3 && (account.sid & 0x04) != 0)
-                        tellroom(ri, "14/" + a[1] + "/" + me + "/" + a[2], false, null);
+                        tellroom(ri, ((int)MsgMode.chat.playsoundroom).ToString() + "/" + a[1] + "/" + me + "/" + a[2], false, null);
                     break;
                 case (int)MsgMode.chat.kickroomuser:
                 case (int)MsgMode.chat.banroomuser:
@@ -207,7 +207,7 @@ namespace LilyPad {
                     if (target != null && member && ri.checkUserRights(stats, code == (int)MsgMode.chat.kickroomuser ? (int)userstats.CanKick : (int)userstats.CanBan)) {
                         recv.rooms.kickuser(recv.msgs2, a[1], a[2], code == (int)MsgMode.chat.banroomuser, recv.localnum.num);
                         target.fillchanstr();
-                        tellrelays("14/" + a[1] + "/" + a[2] + "/" + (code == (int)MsgMode.chat.banroomuser ? 1 : 0));
+                        tellrelays(((int)MsgMode.relay.kickroomuser).ToString() + "/" + a[1] + "/" + a[2] + "/" + (code == (int)MsgMode.chat.banroomuser ? 1 : 0));
                     }
                     break;
                 case (int)chatMsgBeginnings.RoomMakeOp:
@@ -219,30 +219,30 @@ namespace LilyPad {
                 case (int)MsgMode.chat.getroomstats:
                     // room rights request
                     if (isop)
-                        send(pushchan, "18/" + a[1] + "/" + ri.banlist.MakeString() + "/" + ri.classes.MakeString());
+                        send(pushchan, ((int)MsgMode.chat.getroomstats).ToString() + "/" + a[1] + "/" + ri.banlist.MakeString() + "/" + ri.classes.MakeString());
                     else
-                        send(pushchan, "10/You are not an operator of " + a[1] + ".");
+                        send(pushchan, ((int)MsgMode.chat.showerror).ToString() + "/You are not an operator of " + a[1] + ".");
                     break;
                 case (int)MsgMode.chat.setroomstats:
                     // room rights apply: "19/{room}/{bans}/{classes}"
                     if (isop && a.Length == 4) {
                         ri.banlist = IPNames.GetIPNames(a[2]);
                         ri.classes = userclasses.GetIPNames(a[3]);
-                        tellrelays("12/" + a[1] + "/" + ri.banlist.MakeString() + "/" + ri.classes.MakeString());
+                        tellrelays(((int)MsgMode.relay.setroomstats).ToString() + "/" + a[1] + "/" + ri.banlist.MakeString() + "/" + ri.classes.MakeString());
                     }
                     break;
                 case (int)MsgMode.chat.queryfilestatus:
                     // site info: "3/{user}/{address}/{isadmin}/{u}:{p}:{port}/..."
                     SrvrUserStats who = target ?? (a.Length > 2 ? recv.finduser(a[2]) : null);
                     if (who != null)
-                        send(pushchan, "3/" + who.dispuname.str + "/" + who.extip + "/" + (isop ? 1 : 0)
+                        send(pushchan, ((int)MsgMode.chat.queryfilestatus).ToString() + "/" + who.dispuname.str + "/" + who.extip + "/" + (isop ? 1 : 0)
                             + string.Concat(who.userpass.Select(up => "/" + up.uname + ":" + up.pass + ":" + up.port)));
                     break;
                 case (int)MsgMode.chat.removeroom:
                     // leave room
                     if (member) {
                         leaveroom(ri, stats);
-                        tellrelays("13/" + S + "/" + T + "/" + a[1]);
+                        tellrelays(((int)MsgMode.relay.removeuserfromroom).ToString() + "/" + S + "/" + T + "/" + a[1]);
                     }
                     break;
             }
@@ -325,7 +325,7 @@ namespace LilyPad {
             if (!sus.usersrooms.Any(so => so.str == ri.roomname))
                 sus.usersrooms.Add(new StringObject(ri.roomname));
             sus.fillchanstr();
-            tellroom(ri, "1/" + ri.roomname + "/" + sus.dispuname.str + "/" + sus.isserver, true, sus);
+            tellroom(ri, ((int)MsgMode.chat.listuserinroom).ToString() + "/" + ri.roomname + "/" + sus.dispuname.str + "/" + sus.isserver, true, sus);
         }
 
         // Takes sus out of the room (empty groups dropped, the room kept); tells the local members.
@@ -335,7 +335,7 @@ namespace LilyPad {
             if (so != null)
                 sus.usersrooms.Remove(so);
             sus.fillchanstr();
-            tellroom(ri, "7/" + ri.roomname + "/" + sus.dispuname.str, true, sus);
+            tellroom(ri, ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + sus.dispuname.str, true, sus);
         }
 
         // Moves sus out of its group into the group classname (created if missing); null only takes it out.
@@ -361,7 +361,7 @@ namespace LilyPad {
             sus.isserver = isserver ? 1 : 0;
             foreach (SrvrUserStats m in myrooms(sus).SelectMany(r => members(r)).Distinct().ToList()) {
                 if (m != sus && m.servernum == recv.localnum.num)
-                    push(m, "8/" + sus.dispuname.str + "/" + sus.isserver);
+                    push(m, ((int)MsgMode.chat.fileuserstats).ToString() + "/" + sus.dispuname.str + "/" + sus.isserver);
             }
         }
     }
