@@ -52,7 +52,7 @@ namespace LilyPad {
                             fileanswer("1");
                             filexfer = false;
                             if (!isstop3.ab) {
-                                filepush("3/");
+                                filepush(((int)FileCommands.beginxfer).ToString() + "/");
                                 filexfer = true;
                             }
                             break;
@@ -92,7 +92,7 @@ namespace LilyPad {
 
         // "1/" + "/1{virt}" per share at "/", else "/2{folder}" and "/3{file}/{size}" (list bit 4); "1/" if refused
         void filelisting(string vpath) {
-            StringBuilder sb = new StringBuilder("1/");
+            StringBuilder sb = new StringBuilder(((int)FileCommands.showdir).ToString() + "/");
             if (vpath.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Length == 0) {
                 foreach (DirMap dm in account.shares)
                     if ((dm.sid & 7) != 0 && dm.virt.Trim('/').Length > 0)
@@ -102,7 +102,7 @@ namespace LilyPad {
                 try {
                     if (real != null) {
                         DirectoryInfo di = new DirectoryInfo(real);
-                        StringBuilder sb2 = new StringBuilder("1/");
+                        StringBuilder sb2 = new StringBuilder(((int)FileCommands.showdir).ToString() + "/");
                         foreach (DirectoryInfo sub in di.GetDirectories())
                             sb2.Append("/2" + sub.Name);
                         foreach (FileInfo fi in di.GetFiles())
@@ -129,7 +129,7 @@ namespace LilyPad {
                 int.TryParse(fs.depth, out depth);
                 dirsearch2.dosearch(query, fs.foldname, depth, 0, listed, results);
             }
-            StringBuilder sb = new StringBuilder("4/");
+            StringBuilder sb = new StringBuilder(((int)FileCommands.searchdir).ToString() + "/");
             foreach (fileinfo fi in results)
                 if (fi.path.Length > 0)
                     sb.Append("\\" + fi.type + fi.path + "/" + fi.name + "/" + fi.size);
