@@ -2,14 +2,14 @@ namespace LilyPad {
     using System.Threading;
 
     public class SrvrSleepCheck {
-        private int secs;
+        private int msecs;
 
         public SrvrSleepCheck(int secs) {
-            this.secs = secs * 1000;
+            this.msecs = secs * 1000;
         }
 
         public void Beta() {
-            Thread.Sleep(secs);
+            Thread.Sleep(msecs);
         }
     }
 }
