@@ -14,7 +14,7 @@ namespace LilyPad
 {
     public class SrvrBase
     {
-        List<Mutex> gm1;
+        List<Mutex> usermutexes;
         Mutex gm2;
         StringObject sitename;
         StringObject welcomemsg;
@@ -57,9 +57,9 @@ namespace LilyPad
             ref IPNames ipbans, int initPort, int begPort, int endPort, int maxUsers, 
             smode serverMode, ref bbox isstop, ref List<ibox> stopList, ref fileuserrights uRights, 
             ref Dictionary<int, Dictionary<int, List<string>>> msgs, ref List<int> actRelays, ref List<relayconninfo> relayconns, ref ibox localnum,
-            ref ServerRelayWindow relaywnd, ringsites ringsites1, ref Dictionary<int, Dictionary<int, commObjects>> msgs2, ref object locker9, Window1 srvrwnd, ref List<Mutex> gm1, ref Mutex gm2)
+            ref ServerRelayWindow relaywnd, ringsites ringsites1, ref Dictionary<int, Dictionary<int, commObjects>> msgs2, ref object locker9, Window1 srvrwnd, ref List<Mutex> usermutexes, ref Mutex gm2)
         {
-            this.gm1 = gm1;
+            this.usermutexes = usermutexes;
             this.gm2 = gm2;
             this.msgs2 = msgs2;
             this.sitename = sitename;
@@ -104,7 +104,7 @@ namespace LilyPad
             srvrRecv = new SrvrRecv(sitename, welcomemsg, ref srvrObjects, ref userStats, ref relaynetworks, ref chatnetworks, ref uRights, ref ipbans, 
                 ref stopList, initPort, begPort, endPort, maxUsers, ref isstop2, serverMode,
                 ref parentForm, ref userNums, ref actPorts, ref msgs, ref rooms, ref actRelays,
-                ref relayconns, ref localnum, ref itemnums, ref relaywnd, ref ringsites1, ref msgs2, ref locker, ref gm1, ref gm2);
+                ref relayconns, ref localnum, ref itemnums, ref relaywnd, ref ringsites1, ref msgs2, ref locker, ref usermutexes, ref gm2);
             aRecv = new Thread(srvrRecv.Beta);
             aRecv.Start();
             while (!aRecv.IsAlive) ;
@@ -117,7 +117,7 @@ namespace LilyPad
                     Monitor.Wait(stopList);
                     if (!isstop.ab)
                     {
-                        Mutex held = gm1[WaitHandle.WaitAny(gm1.ToArray())];
+                        Mutex held = usermutexes[WaitHandle.WaitAny(usermutexes.ToArray())];
                         if (0 < stopList.Count)
                         {
 
@@ -350,7 +350,7 @@ namespace LilyPad
                                     itemnums.Remove(srvrObjects[a].aUser.itemnum);
                                     userNums.Remove(srvrObjects[a].aUser.useNum);
 
-                                    gm1.Remove(srvrObjects[a].aUser.gm3);
+                                    usermutexes.Remove(srvrObjects[a].aUser.usermutex);
 
                                     
 

@@ -33,7 +33,7 @@ namespace LilyPad {
         internal ringsites ringsites1;
         internal Dictionary<int, Dictionary<int, commObjects>> msgs2;
         internal object locker;
-        internal List<Mutex> gm1;
+        internal List<Mutex> usermutexes;
         internal Mutex gm2;
 
         private delegate void AddStatCallback(SrvrUserStats item);
@@ -44,7 +44,7 @@ namespace LilyPad {
             ref serverForm parentForm, ref List<int> userNums, ref List<int> actPorts, ref Dictionary<int, Dictionary<int, List<string>>> msgs,
             ref roomcollection rooms, ref List<int> actRelays, ref List<relayconninfo> relayconns, ref ibox localnum, ref List<ibox> itemnums,
             ref ServerRelayWindow relaywnd, ref ringsites ringsites1, ref Dictionary<int, Dictionary<int, commObjects>> msgs2,
-            ref object locker, ref List<Mutex> gm1, ref Mutex gm2) {
+            ref object locker, ref List<Mutex> usermutexes, ref Mutex gm2) {
             this.sitename = sitename;
             this.welcomemsg = welcomemsg;
             this.srvrObjects = srvrObjects;
@@ -73,7 +73,7 @@ namespace LilyPad {
             this.ringsites1 = ringsites1;
             this.msgs2 = msgs2;
             this.locker = locker;
-            this.gm1 = gm1;
+            this.usermutexes = usermutexes;
             this.gm2 = gm2;
         }
 
@@ -181,8 +181,8 @@ namespace LilyPad {
                 userNums.Add(u.useNum);
                 u.itemnum = new ibox(u.useNum);
                 itemnums.Add(u.itemnum);
-                u.gm3 = new Mutex(false);
-                gm1.Add(u.gm3);
+                u.usermutex = new Mutex(false);
+                usermutexes.Add(u.usermutex);
                 u.selfnum = localnum.num;
                 u.ipaddy1 = remoteip;
                 if (listener != null) {

@@ -16,7 +16,7 @@ namespace LilyPad {
         public int usePort;
         public int port1;
         public string ipaddy1;
-        public Mutex gm3;
+        public Mutex usermutex;
         public bbox isstop3;
         public bool sendstopul;
         public bool isstopdl;
