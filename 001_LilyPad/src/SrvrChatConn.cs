@@ -68,17 +68,17 @@ namespace LilyPad
             items its = new items();
             item genitem = new item(2, 6, new StringObject("General"), servergeneralwnd, new subitems(), true);
             its.Add(genitem);
-            item qitem = new item(2, 7, new StringObject("Activity"), sactwnd1, new subitems(), true);
-            its.Add(qitem);
+            item actitem = new item(2, 7, new StringObject("Activity"), sactwnd1, new subitems(), true);
+            its.Add(actitem);
             item ritem = new item(2, 9, new StringObject("Relays"), csrelaywnd1, new subitems(), true);
             its.Add(ritem);
-            item fitem = new item(2, 10, new StringObject("User Rights"), rur, new subitems(), true);
-            its.Add(fitem);
+            item rightsitem = new item(2, 10, new StringObject("User Rights"), rur, new subitems(), true);
+            its.Add(rightsitem);
 
             item banitem = new item(2, 8, new StringObject("Bans"), bans, new subitems(), true);
             its.Add(banitem);
             subfolder csub = new subfolder(2, 5, conninfo1.Name, null, its, false, this);
-            genitem.subf1 = csub; qitem.subf1 = csub; banitem.subf1 = csub; ritem.subf1 = csub; fitem.subf1 = csub;
+            genitem.subf1 = csub; actitem.subf1 = csub; banitem.subf1 = csub; ritem.subf1 = csub; rightsitem.subf1 = csub;
             parentwnd.AddItem(csub, 2);
             parentwnd.Canvas1.Children.Add(servergeneralwnd);
             parentwnd.Canvas1.Children.Add(sactwnd1);
