@@ -90,12 +90,12 @@ namespace LilyPad {
 
             // add UI
             items subitems1 = new items();
-            subitems1.Add(new item(3, 6, new StringObject("General"), (Grid)fileserver1, new subitems(), true));
-            subitems1.Add(new item(3, 16, new StringObject("Activity"), (Grid)sactwnd1, new subitems(), true));
-            subitems1.Add(new item(3, 17, new StringObject("User Rights"), (Grid)usrrights1, new subitems(), true));
-            subitems1.Add(new item(3, 18, new StringObject("Bans"), (Grid)serverbanswindow1, new subitems(), true));
+            subitems1.Add(new item(3, 6, new StringObject("General"), fileserver1, new subitems(), true));
+            subitems1.Add(new item(3, 16, new StringObject("Activity"), sactwnd1, new subitems(), true));
+            subitems1.Add(new item(3, 17, new StringObject("User Rights"), usrrights1, new subitems(), true));
+            subitems1.Add(new item(3, 18, new StringObject("Bans"), serverbanswindow1, new subitems(), true));
 
-            subfolder subf11 = new subfolder(3, 14, conninfo1.name, null, subitems1, false, (BaseUserConn)this);
+            subfolder subf11 = new subfolder(3, 14, conninfo1.name, null, subitems1, false, this);
             parentwnd.AddItem(subf11, 3);
      
             parentwnd.Canvas1.Children.Add(fileserver1);
