@@ -95,8 +95,8 @@ namespace LilyPad {
             subitems1.Add(new item(3, 17, new StringObject("User Rights"), usrrights1, new subitems(), true));
             subitems1.Add(new item(3, 18, new StringObject("Bans"), serverbanswindow1, new subitems(), true));
 
-            subfolder subf11 = new subfolder(3, 14, conninfo1.name, null, subitems1, false, this);
-            parentwnd.AddItem(subf11, 3);
+            subfolder fsub = new subfolder(3, 14, conninfo1.name, null, subitems1, false, this);
+            parentwnd.AddItem(fsub, 3);
      
             parentwnd.Canvas1.Children.Add(fileserver1);
             parentwnd.Canvas1.Children.Add(sactwnd1);
