@@ -76,13 +76,13 @@ using System;
         /// <param name="isban"></param>
         /// <param name="servernum"></param>
         public void kickuser(Dictionary<int, Dictionary<int, commObjects>> msgs2, string roomname, string uname, bool isban, int servernum) {
-            roomInfo amyroom = getRoom(roomname);
-            if (amyroom != null) {
-                SrvrUserStats asus = finduserinroom(amyroom, uname);
-                if (asus != null) {
-                    foreach (SrvrGroupStats sgs1 in amyroom.groups) {
+            roomInfo room = getRoom(roomname);
+            if (room != null) {
+                SrvrUserStats target = finduserinroom(room, uname);
+                if (target != null) {
+                    foreach (SrvrGroupStats sgs1 in room.groups) {
                         foreach (SrvrUserStats sus in sgs1.users) {
-                            if ((sus.threadnum != asus.threadnum) || (sus.servernum != asus.servernum)) {
+                            if ((sus.threadnum != target.threadnum) || (sus.servernum != target.servernum)) {
                                 if (sus.servernum == servernum) {
                                     SrvrUser.send(msgs2[sus.servernum][sus.threadnum], ((int)comm.yourkickedout).ToString() + "/" + roomname + "/" + uname);
                                 }
@@ -91,36 +91,36 @@ using System;
                     }
 
 
-                    foreach (SrvrGroupStats sgs in amyroom.groups) {
-                        if (sgs.users.Contains(asus))
-                            sgs.Users.Remove(asus);
+                    foreach (SrvrGroupStats sgs in room.groups) {
+                        if (sgs.users.Contains(target))
+                            sgs.Users.Remove(target);
                     }
                     if (isban) {
-                        if (IPChecker.islocalchecker(asus.extip))
-                            amyroom.banlist.Add(new IPName(asus.uname.str, asus.domain, asus.intip, ""));
+                        if (IPChecker.islocalchecker(target.extip))
+                            room.banlist.Add(new IPName(target.uname.str, target.domain, target.intip, ""));
                         else
-                            amyroom.banlist.Add(new IPName(asus.uname.str, asus.domain, asus.extip, ""));
+                            room.banlist.Add(new IPName(target.uname.str, target.domain, target.extip, ""));
                     }
-                    if (asus.servernum == servernum) {
-                        SrvrUser.send(msgs2[asus.servernum][asus.threadnum], ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + asus.dispuname.str);
+                    if (target.servernum == servernum) {
+                        SrvrUser.send(msgs2[target.servernum][target.threadnum], ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + target.dispuname.str);
                     } else {
-                        SrvrUser.send(msgs2[asus.servernum][asus.threadnum], "1" + asus.threadnum + "/" + ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + asus.dispuname.str);
+                        SrvrUser.send(msgs2[target.servernum][target.threadnum], "1" + target.threadnum + "/" + ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + target.dispuname.str);
                     }
 
-                    int totalcnt1 = 0;
-                    foreach (SrvrGroupStats sgs in amyroom.groups) {
-                        totalcnt1 += sgs.users.Count;
+                    int totalcnt = 0;
+                    foreach (SrvrGroupStats sgs in room.groups) {
+                        totalcnt += sgs.users.Count;
                     }
-                    if (totalcnt1 == 0) {
-                        Remove(amyroom);
+                    if (totalcnt == 0) {
+                        Remove(room);
                     }
 
 
-                    for (int i1 = 0; i1 < asus.Usersrooms.Count; i1++) {
-                        StringObject aso1 = asus.Usersrooms[i1];
+                    for (int i1 = 0; i1 < target.Usersrooms.Count; i1++) {
+                        StringObject aso1 = target.Usersrooms[i1];
                         if (aso1.str == roomname) {
-                            asus.Usersrooms.RemoveAt(i1);
-                            asus.Notify("Usersrooms");
+                            target.Usersrooms.RemoveAt(i1);
+                            target.Notify("Usersrooms");
                             break;
                         }
                     }
