@@ -35,8 +35,8 @@ using System;
         }
 
 
-        public SrvrUserStats finduserinroom(roomInfo room1, string uname) {
-            foreach (SrvrGroupStats sgs in room1.groups) {
+        public SrvrUserStats finduserinroom(roomInfo room, string uname) {
+            foreach (SrvrGroupStats sgs in room.groups) {
                 foreach (SrvrUserStats sus in sgs.users) {
                     if (sus.dispuname.str == uname)
                         return sus;
@@ -45,8 +45,8 @@ using System;
             return null;
         }
 
-        public bool findifoperator(string roomname1, string uname) {
-            roomInfo room = getRoom(roomname1);
+        public bool findifoperator(string roomname, string uname) {
+            roomInfo room = getRoom(roomname);
             if (room != null) {
                 foreach (SrvrGroupStats sgs in room.groups) {
                     foreach (SrvrUserStats sus in sgs.users) {
