@@ -69,27 +69,27 @@ using System;
 
         public void mergesettings(IPNames newbanlist, userclasses newclasses) {
             bool found;
-            foreach (IPName ipname1 in newbanlist) {
+            foreach (IPName newban in newbanlist) {
                 found = false;
-                foreach (IPName ipname2 in banlist) {
-                    if (ipname2.IsSame(ipname1)) {
+                foreach (IPName ban in banlist) {
+                    if (ban.IsSame(newban)) {
                         found = true;
                     }
                 }
                 if (!found)
-                    banlist.Add(ipname1);
+                    banlist.Add(newban);
             }
             bool ifound;
-            foreach (userclass UC in newclasses) {
+            foreach (userclass newclass in newclasses) {
                 ifound = false;
-                foreach (userclass UC1 in classes) {
-                    if (UC.classname == UC1.classname) {
+                foreach (userclass uc in classes) {
+                    if (newclass.classname == uc.classname) {
                         ifound = true;
-                        UC1.Sid = (byte)((int)(UC1.Sid) & (int)(UC.Sid));
+                        uc.Sid = (byte)((int)(uc.Sid) & (int)(newclass.Sid));
                     }
                 }
                 if (!ifound)
-                    classes.Add(UC);
+                    classes.Add(newclass);
             }
         }
 
