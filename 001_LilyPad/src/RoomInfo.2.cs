@@ -85,7 +85,7 @@ using System;
                 foreach (userclass uc in classes) {
                     if (newclass.classname == uc.classname) {
                         ifound = true;
-                        uc.Sid = (byte)((int)(uc.Sid) & (int)(newclass.Sid));
+                        uc.Sid = (byte)(uc.Sid & newclass.Sid);
                     }
                 }
                 if (!ifound)
