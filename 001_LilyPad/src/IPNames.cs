@@ -30,9 +30,9 @@ namespace LilyPad {
             return false;
         }
 
-        public static IPNames GetIPNames(string str2) {
+        public static IPNames GetIPNames(string str) {
             IPNames ipnames1 = new IPNames();
-            foreach (string li in str2.Split('|')) {
+            foreach (string li in str.Split('|')) {
                 string[] info = li.Split(new char[] { ':' }, 4);
                 if (info.Length > 3)
                     ipnames1.Add(new IPName(info[0], info[1], info[2], info[3]));
