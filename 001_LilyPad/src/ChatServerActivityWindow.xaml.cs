@@ -20,15 +20,15 @@ namespace LilyPad
         // Ends the selected user's session (only users of this server have one); SrvrBase cleans up.
         private SrvrUserStats stopselected()
         {
-            SrvrUserStats temp = chatsrvractivitylistview.SelectedItem as SrvrUserStats;
-            if (temp != null && chatdomain.aServer != null)
+            SrvrUserStats seluser = chatsrvractivitylistview.SelectedItem as SrvrUserStats;
+            if (seluser != null && chatdomain.aServer != null)
             {
                 foreach (SrvrObj srvrobj1 in chatdomain.aServer.srvrObjects.ToArray())
                 {
-                    if (srvrobj1.aUser.serverMode == smode.chat && srvrobj1.aUser.stats == temp)
+                    if (srvrobj1.aUser.serverMode == smode.chat && srvrobj1.aUser.stats == seluser)
                     {
                         srvrobj1.aUser.isstop3.ab = true;
-                        return temp;
+                        return seluser;
                     }
                 }
             }
@@ -42,10 +42,10 @@ namespace LilyPad
 
         private void banmenuitem_Click(object sender, RoutedEventArgs e)
         {
-            SrvrUserStats temp = stopselected();
-            if (temp != null)
+            SrvrUserStats seluser = stopselected();
+            if (seluser != null)
             {
-                ((conninfo)Resources["conninfo1"]).banslist.Add(new IPName(temp.uname.Str, temp.domain, temp.extip, "None"));
+                ((conninfo)Resources["conninfo1"]).banslist.Add(new IPName(seluser.uname.Str, seluser.domain, seluser.extip, "None"));
             }
         }
     }
