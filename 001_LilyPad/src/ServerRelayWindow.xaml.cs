@@ -230,7 +230,7 @@ if(chatdomain1.isconnected.bool1 == true)
                 chatdomain1.localnum.num = Convert.ToInt32(splitSlash1[1]);
                 foreach(relayconninfo relc1 in chatdomain1.relayconns)
                 {
-                    SrvrUser.send(msgs2[relc1.num][0], "0" + 6 + "/" + chatdomain1.localnum.num);
+                    SrvrUser.send(msgs2[relc1.num][0], "0" + (int)MsgMode.relay.stoprelay + "/" + chatdomain1.localnum.num);
                 }
                 foreach(SrvrUserStats aser in chatdomain1.sus14)
                 {
@@ -347,21 +347,21 @@ if(chatdomain1.isconnected.bool1 == true)
                 {
                     foreach(SrvrUserStats sus6 in svrgroupstats1)
                     {
-                        SrvrUser.send(msgs2[relc5.num][0], "0" + 3 + "/" + sus6.servernum + "/" + sus6.threadnum + "/" + sus6.dispuname + "/" + sus6.uname + "/" + sus6.domain + "/" + sus6.extip + "/" + sus6.intip + "/" + sus6.netid + "/" + sus6.initport);
+                        SrvrUser.send(msgs2[relc5.num][0], "0" + (int)MsgMode.relay.adduser + "/" + sus6.servernum + "/" + sus6.threadnum + "/" + sus6.dispuname + "/" + sus6.uname + "/" + sus6.domain + "/" + sus6.extip + "/" + sus6.intip + "/" + sus6.netid + "/" + sus6.initport);
                     }
                 }
                 foreach(relayconninfo relc6 in relconnlist)
                 {
                     foreach(SrvrUserStats sus7 in chatdomain1.sus14)
                     {
-                        msgs[relc6.num][0].Add(3 + "/" + sus7.servernum + "/" + sus7.threadnum + "/" + sus7.dispuname + "/" + sus7.uname + "/" + sus7.domain + "/" + sus7.extip + "/" + sus7.intip + "/" + sus7.netid + "/" + sus7.initport);
+                        msgs[relc6.num][0].Add((int)MsgMode.relay.adduser + "/" + sus7.servernum + "/" + sus7.threadnum + "/" + sus7.dispuname + "/" + sus7.uname + "/" + sus7.domain + "/" + sus7.extip + "/" + sus7.intip + "/" + sus7.netid + "/" + sus7.initport);
                     }
                 }
                 foreach(relayconninfo relc7 in relconnlist)
                 {
                     foreach(SrvrUserStats sus8 in chatdomain1.sus14)
                     {
-                        StringBuilder sb5 = new StringBuilder(16 + "/1/" + sus8.dispuname);
+                        StringBuilder sb5 = new StringBuilder((int)MsgMode.relay.fileuserstats + "/1/" + sus8.dispuname);
                         bool isLogin23 = false;
                         foreach(UnamePass up1 in sus8.userpass)
                         {
@@ -374,7 +374,7 @@ if(chatdomain1.isconnected.bool1 == true)
                         }
                         else
                         {
-                        msgs[relc7.num][0].Add(16 + "/0/" + sus8.dispuname);
+                        msgs[relc7.num][0].Add((int)MsgMode.relay.fileuserstats + "/0/" + sus8.dispuname);
                         }
                     }
                 }
@@ -418,7 +418,7 @@ if(chatdomain1.isconnected.bool1 == true)
                                     {
                                         if(sus11.servernum == chatdomain1.localnum.num)
                                         {
-                                        msgs[relc8.num][0].Add(1 + "/" + sus11.threadnum + "/" + sus11.servernum + "/" + ri4.roomname + "/" + loginpw777.uname + "/" + loginpw777.pass);
+                                        msgs[relc8.num][0].Add((int)MsgMode.relay.joinroom + "/" + sus11.threadnum + "/" + sus11.servernum + "/" + ri4.roomname + "/" + loginpw777.uname + "/" + loginpw777.pass);
                                         }
                                     }
                                 }
@@ -435,8 +435,8 @@ if(chatdomain1.isconnected.bool1 == true)
                                             {
                                                 if(sus16.servernum != chatdomain1.localnum.num)
                                                 {
-                                                SrvrUser.send(msgs2[sus10.servernum][sus10.threadnum], 1 + "/" + ri4.roomname + "/" + sus16.dispuname + "/" + sus16.isserver);
-                                                msgs[sus16.servernum][sus16.threadnum].Add(1 + "/" + ri4.roomname + "/" + sus10.dispuname + "/" + sus10.isserver);
+                                                SrvrUser.send(msgs2[sus10.servernum][sus10.threadnum], (int)MsgMode.chat.listuserinroom + "/" + ri4.roomname + "/" + sus16.dispuname + "/" + sus16.isserver);
+                                                msgs[sus16.servernum][sus16.threadnum].Add((int)MsgMode.chat.listuserinroom + "/" + ri4.roomname + "/" + sus10.dispuname + "/" + sus10.isserver);
                                                 }
                                             }
                                         }
@@ -450,7 +450,7 @@ if(chatdomain1.isconnected.bool1 == true)
                    {
                        foreach(relayconninfo relc9 in relconnlist)
                        {
-                    msgs[relc9.num][0].Add(12 + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
+                    msgs[relc9.num][0].Add((int)MsgMode.relay.setroomstats + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
                     foreach(SrvrGroupStats sgs24 in ri4.groups)
                     {
                         loginpw loginpw778 = ri4.getlogin(sgs24.classname) ?? new loginpw();
@@ -458,7 +458,7 @@ if(chatdomain1.isconnected.bool1 == true)
                         {
                             if(sus17.servernum == chatdomain1.localnum.num)
                             {
-                            msgs[relc9.num][0].Add(1 + "/" + sus17.threadnum + "/" + sus17.servernum + "/" + ri4.roomname + "/" + loginpw778.uname + "/" + loginpw778.pass);
+                            msgs[relc9.num][0].Add((int)MsgMode.relay.joinroom + "/" + sus17.threadnum + "/" + sus17.servernum + "/" + ri4.roomname + "/" + loginpw778.uname + "/" + loginpw778.pass);
                             }
                         }
                     }
@@ -467,7 +467,7 @@ if(chatdomain1.isconnected.bool1 == true)
                    else
                     foreach(relayconninfo relc10 in relconnlist)
                     {
-                    msgs[relc10.num][0].Add(12 + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
+                    msgs[relc10.num][0].Add((int)MsgMode.relay.setroomstats + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
                     }
                 }
                 for(int k4 = 0;k4 < rooms2.Count; k4++)
@@ -505,8 +505,8 @@ if(chatdomain1.isconnected.bool1 == true)
                                                 {
                                                     if(sus18.servernum != chatdomain1.localnum.num)
                                                     {
-                                            SrvrUser.send(msgs2[sus17.servernum][sus17.threadnum], 1 + "/" + ri10.roomname + "/" + sus18.dispuname + "/" + sus18.isserver);
-                                                        msgs[sus18.servernum][sus18.threadnum].Add(1 + "/" + ri10.roomname + "/" + sus17.dispuname + "/" + sus17.isserver);
+                                            SrvrUser.send(msgs2[sus17.servernum][sus17.threadnum], (int)MsgMode.chat.listuserinroom + "/" + ri10.roomname + "/" + sus18.dispuname + "/" + sus18.isserver);
+                                                        msgs[sus18.servernum][sus18.threadnum].Add((int)MsgMode.chat.listuserinroom + "/" + ri10.roomname + "/" + sus17.dispuname + "/" + sus17.isserver);
                                                     }
                                                 }
                                             }
