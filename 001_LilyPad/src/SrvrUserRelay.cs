@@ -161,7 +161,7 @@ namespace LilyPad {
             int code;
             if (!line.StartsWith("0") || i < 0 || !int.TryParse(line.Substring(1, i - 1), out code))
                 return;
-            string[] f = line.Substring(1).Split(new char[] { '/' }, code == 12 ? 4 : code == 1 ? 6 : code == 3 ? 10 : 1000);
+            string[] f = line.Substring(1).Split(new char[] { '/' }, code == (int)MsgMode.relay.setroomstats ? 4 : code == (int)MsgMode.relay.joinroom ? 6 : code == (int)MsgMode.relay.adduser ? 10 : 1000);
             SrvrUserStats sus;
             roomInfo ri;
             switch ((MsgMode.relay)code) {
