@@ -183,9 +183,9 @@ if(chatdomain1.isconnected.bool1 == true)
 {
     try
     {
-        IPAddress[] ipaddy3=Dns.GetHostAddresses(selrsite1.ip);
+        IPAddress[] siteips=Dns.GetHostAddresses(selrsite1.ip);
         client1 = new TcpClient();
-        ipep=new IPEndPoint(ipaddy3[0],Convert.ToInt32(selrsite1.port));
+        ipep=new IPEndPoint(siteips[0],Convert.ToInt32(selrsite1.port));
         client1.Connect(ipep);
         if(client1.Connected == true)
         {
@@ -193,10 +193,10 @@ if(chatdomain1.isconnected.bool1 == true)
             streamWriter1 = new StreamWriter(netstream1);
             streamReader1 = new StreamReader(netstream1);
             string local_ip = networktools.getLocalIP();
-            String idData66 ="/{0}/{1}/{2}/{3}/{4}/{5}";
-            String nidData66;
-            nidData66 = String.Format(idData66,selrsite1.uname,selrsite1.pass,local_ip,conninfo1.initport,"1","1");
-            streamWriter1.WriteLine(nidData66);
+            String loginfmt ="/{0}/{1}/{2}/{3}/{4}/{5}";
+            String loginline;
+            loginline = String.Format(loginfmt,selrsite1.uname,selrsite1.pass,local_ip,conninfo1.initport,"1","1");
+            streamWriter1.WriteLine(loginline);
             streamWriter1.Flush();	
             string relaychk = streamReader1.ReadLine();
             int isRelaySuccess = Convert.ToInt32(relaychk);
@@ -558,10 +558,10 @@ if(chatdomain1.isconnected.bool1 == true)
                         netstream = client.GetStream();
                         streamWriter = new StreamWriter(netstream);
                         streamReader = new StreamReader(netstream);
-                        string idData7aa = String.Empty;
-                        String idData77 ="/{0}/{1}/{2}/{3}/{4}/{5}";
-                        idData7aa = String.Format(idData77,selrsite1.uname,selrsite1.pass,selfipaddy1,conninfo1.initport,"2","1");
-                        streamWriter.WriteLine(idData7aa);
+                        string linkline = String.Empty;
+                        String linkfmt ="/{0}/{1}/{2}/{3}/{4}/{5}";
+                        linkline = String.Format(linkfmt,selrsite1.uname,selrsite1.pass,selfipaddy1,conninfo1.initport,"2","1");
+                        streamWriter.WriteLine(linkline);
                         streamWriter.Flush();
                         String readresp = streamReader.ReadLine();
                         if(readresp == "0")
