@@ -33,7 +33,7 @@ private IPEndPoint ipep;
 private bool srvrstarted = false;
 private ringsite selrsite1;
 public SrvrChatConn chatdomain1;
-private roomcollection rooms2;
+private roomcollection peerrooms;
 private List<SrvrGroupStats> groupStats2;
 public Dictionary<int,Dictionary<int,List<string>>> msgs;
 public Dictionary<int,Dictionary<int,commObjects>> msgs2;
@@ -207,15 +207,15 @@ if(chatdomain1.isconnected.bool1 == true)
                 safesettings1.XmlResolver = null;
                 StringReader srrooms1 = new StringReader(readData1(ref streamReader1));
                 XmlSerializer serrooms1 = new XmlSerializer(typeof(roomcollection));
-                rooms2 = (roomcollection)serrooms1.Deserialize(XmlReader.Create(srrooms1, safesettings1));
+                peerrooms = (roomcollection)serrooms1.Deserialize(XmlReader.Create(srrooms1, safesettings1));
                 srrooms1.Close();
                 streamWriter1.WriteLine("pulse");
                 streamWriter1.Flush();
-                StringReader ssrgstats1 = new StringReader(readData1(ref streamReader1));
-                XmlSerializer sersrgstats1 = new XmlSerializer(typeof(List<SrvrUserStats>));
-                List<SrvrUserStats> svrgroupstats1 = new List<SrvrUserStats>();
-                svrgroupstats1 = (List<SrvrUserStats>)sersrgstats1.Deserialize(XmlReader.Create(ssrgstats1, safesettings1));
-                ssrgstats1.Close();
+                StringReader srusers1 = new StringReader(readData1(ref streamReader1));
+                XmlSerializer serusers1 = new XmlSerializer(typeof(List<SrvrUserStats>));
+                List<SrvrUserStats> peerusers = new List<SrvrUserStats>();
+                peerusers = (List<SrvrUserStats>)serusers1.Deserialize(XmlReader.Create(srusers1, safesettings1));
+                srusers1.Close();
                 streamWriter1.WriteLine("pulse");
                 streamWriter1.Flush();
                 List<relayconninfo> relconnlist = parseAllConns(streamReader1.ReadLine());
@@ -223,9 +223,9 @@ if(chatdomain1.isconnected.bool1 == true)
                 {
                     ((ringsites)this.Resources["ringsites"]).AddUnique2(new ringsite("newsite",rel4.ip,rel4.begport.ToString(),selrsite1.uname,selrsite1.pass,new BoxBool(true)));
                 }
-                string NSvrNum1 = streamReader1.ReadLine();
-                string[] splitSlash1 = NSvrNum1.Split('/');  
-                int curActRelay22 = Convert.ToInt32(splitSlash1[0]);
+                string numsline = streamReader1.ReadLine();
+                string[] splitSlash1 = numsline.Split('/');  
+                int peernum = Convert.ToInt32(splitSlash1[0]);
                 int oldlocalnum1 = chatdomain1.localnum.num;
                 chatdomain1.localnum.num = Convert.ToInt32(splitSlash1[1]);
                 foreach(relayconninfo relc1 in chatdomain1.relayconns)
@@ -285,15 +285,15 @@ if(chatdomain1.isconnected.bool1 == true)
                 msgs.Add(chatdomain1.localnum.num,new Dictionary<int,List<string>>());
                 msgs[chatdomain1.localnum.num].Add(0,new List<string>());
                 }
-                if(!chatdomain1.actRelays.Contains(curActRelay22))
+                if(!chatdomain1.actRelays.Contains(peernum))
                 {
-                chatdomain1.actRelays.Add(curActRelay22);
+                chatdomain1.actRelays.Add(peernum);
                 }
                 if(!chatdomain1.actRelays.Contains(chatdomain1.localnum.num))
                 {
                 chatdomain1.actRelays.Add(chatdomain1.localnum.num);
                 }
-                relconnlist.Add(new relayconninfo(curActRelay22,selrsite1.ip,Convert.ToInt32(selrsite1.port)));
+                relconnlist.Add(new relayconninfo(peernum,selrsite1.ip,Convert.ToInt32(selrsite1.port)));
                 foreach(relayconninfo relc2 in chatdomain1.relayconns)
                 {
                     if(!msgs2.ContainsKey(relc2.num))
@@ -303,7 +303,7 @@ if(chatdomain1.isconnected.bool1 == true)
                     chatdomain1.actRelays.Add(relc2.num);
                     }
                 }
-                foreach(SrvrUserStats sus4 in svrgroupstats1)
+                foreach(SrvrUserStats sus4 in peerusers)
                 {
                 if(!msgs2.Keys.Contains(sus4.servernum))
                 {
@@ -331,7 +331,7 @@ if(chatdomain1.isconnected.bool1 == true)
                     msgs[relc4.num].Add(0,new List<string>());
                     }
                 }
-                foreach(SrvrUserStats sus5 in svrgroupstats1)
+                foreach(SrvrUserStats sus5 in peerusers)
                 {
                 if(!msgs.Keys.Contains(sus5.servernum))
                 {
@@ -345,7 +345,7 @@ if(chatdomain1.isconnected.bool1 == true)
                 }
                 foreach(relayconninfo relc5 in chatdomain1.relayconns)
                 {
-                    foreach(SrvrUserStats sus6 in svrgroupstats1)
+                    foreach(SrvrUserStats sus6 in peerusers)
                     {
                         SrvrUser.send(msgs2[relc5.num][0], "0" + (int)MsgMode.relay.adduser + "/" + sus6.servernum + "/" + sus6.threadnum + "/" + sus6.dispuname + "/" + sus6.uname + "/" + sus6.domain + "/" + sus6.extip + "/" + sus6.intip + "/" + sus6.netid + "/" + sus6.initport);
                     }
@@ -378,7 +378,7 @@ if(chatdomain1.isconnected.bool1 == true)
                         }
                     }
                 }
-                foreach(SrvrUserStats sus9 in svrgroupstats1)
+                foreach(SrvrUserStats sus9 in peerusers)
                 {
                     chatdomain1.addsusitem(sus9);
                 }
@@ -387,9 +387,9 @@ if(chatdomain1.isconnected.bool1 == true)
                 {
                    bool isNewRoom2 = false;
                    roomInfo ri4 = chatdomain1.rooms[i3];
-                   for(int j3 = 0;j3 < rooms2.Count;j3++)
+                   for(int j3 = 0;j3 < peerrooms.Count;j3++)
                    {
-                       roomInfo ri5= rooms2[j3];
+                       roomInfo ri5= peerrooms[j3];
                         if(ri4.roomname == ri5.roomname)
                         { 
                             ri4.mergesettings(ri5.banlist,ri5.classes);
@@ -470,10 +470,10 @@ if(chatdomain1.isconnected.bool1 == true)
                     msgs[relc10.num][0].Add((int)MsgMode.relay.setroomstats + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
                     }
                 }
-                for(int k4 = 0;k4 < rooms2.Count; k4++)
+                for(int k4 = 0;k4 < peerrooms.Count; k4++)
                 {
                     bool isNewRoom3 = false;
-                    roomInfo ri11 = rooms2[k4];
+                    roomInfo ri11 = peerrooms[k4];
                     for(int l3 = 0;l3 < chatdomain1.rooms.Count;l3++)
                     {
                         roomInfo ri10 = chatdomain1.rooms[l3];
@@ -528,11 +528,11 @@ if(chatdomain1.isconnected.bool1 == true)
                     {
                         for(int k12 = 0;k12 < chatdomain1.rooms[i12].groups[j12].users.Count;k12++)
                         {
-                            for(int l12 = 0; l12 < svrgroupstats1.Count;l12++)
+                            for(int l12 = 0; l12 < peerusers.Count;l12++)
                             {
-                                if(chatdomain1.rooms[i12].groups[j12].users[k12].servernum == svrgroupstats1[l12].servernum && chatdomain1.rooms[i12].groups[j12].users[k12].threadnum == svrgroupstats1[l12].threadnum)
+                                if(chatdomain1.rooms[i12].groups[j12].users[k12].servernum == peerusers[l12].servernum && chatdomain1.rooms[i12].groups[j12].users[k12].threadnum == peerusers[l12].threadnum)
                                 {
-                                    chatdomain1.rooms[i12].groups[j12].users[k12] = svrgroupstats1[l12];
+                                    chatdomain1.rooms[i12].groups[j12].users[k12] = peerusers[l12];
                                 }
                             }
                         }
