@@ -219,18 +219,18 @@ if(chatdomain1.isconnected.bool1 == true)
                 streamWriter1.WriteLine("pulse");
                 streamWriter1.Flush();
                 List<relayconninfo> relconnlist = parseAllConns(streamReader1.ReadLine());
-                foreach(relayconninfo rel4 in relconnlist)
+                foreach(relayconninfo newconn in relconnlist)
                 {
-                    ((ringsites)this.Resources["ringsites"]).AddUnique2(new ringsite("newsite",rel4.ip,rel4.begport.ToString(),selrsite1.uname,selrsite1.pass,new BoxBool(true)));
+                    ((ringsites)this.Resources["ringsites"]).AddUnique2(new ringsite("newsite",newconn.ip,newconn.begport.ToString(),selrsite1.uname,selrsite1.pass,new BoxBool(true)));
                 }
                 string numsline = streamReader1.ReadLine();
                 string[] splitSlash1 = numsline.Split('/');  
                 int peernum = Convert.ToInt32(splitSlash1[0]);
                 int oldlocalnum1 = chatdomain1.localnum.num;
                 chatdomain1.localnum.num = Convert.ToInt32(splitSlash1[1]);
-                foreach(relayconninfo relc1 in chatdomain1.relayconns)
+                foreach(relayconninfo relayconn in chatdomain1.relayconns)
                 {
-                    SrvrUser.send(msgs2[relc1.num][0], "0" + (int)MsgMode.relay.stoprelay + "/" + chatdomain1.localnum.num);
+                    SrvrUser.send(msgs2[relayconn.num][0], "0" + (int)MsgMode.relay.stoprelay + "/" + chatdomain1.localnum.num);
                 }
                 foreach(SrvrUserStats aser in chatdomain1.sus14)
                 {
@@ -294,13 +294,13 @@ if(chatdomain1.isconnected.bool1 == true)
                 chatdomain1.actRelays.Add(chatdomain1.localnum.num);
                 }
                 relconnlist.Add(new relayconninfo(peernum,selrsite1.ip,Convert.ToInt32(selrsite1.port)));
-                foreach(relayconninfo relc2 in chatdomain1.relayconns)
+                foreach(relayconninfo relayconn in chatdomain1.relayconns)
                 {
-                    if(!msgs2.ContainsKey(relc2.num))
+                    if(!msgs2.ContainsKey(relayconn.num))
                     {
-                    msgs2.Add(relc2.num,new Dictionary<int,commObjects>());
-                    msgs2[relc2.num].Add(0,new commObjects());
-                    chatdomain1.actRelays.Add(relc2.num);
+                    msgs2.Add(relayconn.num,new Dictionary<int,commObjects>());
+                    msgs2[relayconn.num].Add(0,new commObjects());
+                    chatdomain1.actRelays.Add(relayconn.num);
                     }
                 }
                 foreach(SrvrUserStats sus4 in peerusers)
@@ -315,20 +315,20 @@ if(chatdomain1.isconnected.bool1 == true)
                 msgs2[sus4.servernum].Add(sus4.threadnum,new commObjects());
                 }
                 }
-                foreach(relayconninfo relc3 in chatdomain1.relayconns)
+                foreach(relayconninfo relayconn in chatdomain1.relayconns)
                 {
-                    if(!msgs.ContainsKey(relc3.num))
+                    if(!msgs.ContainsKey(relayconn.num))
                     {
-                    msgs.Add(relc3.num,new Dictionary<int,List<string>>());
-                    msgs[relc3.num].Add(0,new List<string>());
+                    msgs.Add(relayconn.num,new Dictionary<int,List<string>>());
+                    msgs[relayconn.num].Add(0,new List<string>());
                     }
                 }
-                foreach(relayconninfo relc4 in relconnlist)
+                foreach(relayconninfo newconn in relconnlist)
                 {
-                    if(!msgs.Keys.Contains(relc4.num))
+                    if(!msgs.Keys.Contains(newconn.num))
                     {
-                    msgs.Add(relc4.num,new Dictionary<int,List<string>>());
-                    msgs[relc4.num].Add(0,new List<string>());
+                    msgs.Add(newconn.num,new Dictionary<int,List<string>>());
+                    msgs[newconn.num].Add(0,new List<string>());
                     }
                 }
                 foreach(SrvrUserStats sus5 in peerusers)
@@ -343,21 +343,21 @@ if(chatdomain1.isconnected.bool1 == true)
                 msgs[sus5.servernum].Add(sus5.threadnum,new List<string>());
                 }
                 }
-                foreach(relayconninfo relc5 in chatdomain1.relayconns)
+                foreach(relayconninfo relayconn in chatdomain1.relayconns)
                 {
                     foreach(SrvrUserStats sus6 in peerusers)
                     {
-                        SrvrUser.send(msgs2[relc5.num][0], "0" + (int)MsgMode.relay.adduser + "/" + sus6.servernum + "/" + sus6.threadnum + "/" + sus6.dispuname + "/" + sus6.uname + "/" + sus6.domain + "/" + sus6.extip + "/" + sus6.intip + "/" + sus6.netid + "/" + sus6.initport);
+                        SrvrUser.send(msgs2[relayconn.num][0], "0" + (int)MsgMode.relay.adduser + "/" + sus6.servernum + "/" + sus6.threadnum + "/" + sus6.dispuname + "/" + sus6.uname + "/" + sus6.domain + "/" + sus6.extip + "/" + sus6.intip + "/" + sus6.netid + "/" + sus6.initport);
                     }
                 }
-                foreach(relayconninfo relc6 in relconnlist)
+                foreach(relayconninfo newconn in relconnlist)
                 {
                     foreach(SrvrUserStats sus7 in chatdomain1.sus14)
                     {
-                        msgs[relc6.num][0].Add((int)MsgMode.relay.adduser + "/" + sus7.servernum + "/" + sus7.threadnum + "/" + sus7.dispuname + "/" + sus7.uname + "/" + sus7.domain + "/" + sus7.extip + "/" + sus7.intip + "/" + sus7.netid + "/" + sus7.initport);
+                        msgs[newconn.num][0].Add((int)MsgMode.relay.adduser + "/" + sus7.servernum + "/" + sus7.threadnum + "/" + sus7.dispuname + "/" + sus7.uname + "/" + sus7.domain + "/" + sus7.extip + "/" + sus7.intip + "/" + sus7.netid + "/" + sus7.initport);
                     }
                 }
-                foreach(relayconninfo relc7 in relconnlist)
+                foreach(relayconninfo newconn in relconnlist)
                 {
                     foreach(SrvrUserStats sus8 in chatdomain1.sus14)
                     {
@@ -370,11 +370,11 @@ if(chatdomain1.isconnected.bool1 == true)
                         }
                         if(isLogin23)
                         {
-                        msgs[relc7.num][0].Add(sb5.ToString());
+                        msgs[newconn.num][0].Add(sb5.ToString());
                         }
                         else
                         {
-                        msgs[relc7.num][0].Add((int)MsgMode.relay.fileuserstats + "/0/" + sus8.dispuname);
+                        msgs[newconn.num][0].Add((int)MsgMode.relay.fileuserstats + "/0/" + sus8.dispuname);
                         }
                     }
                 }
@@ -409,7 +409,7 @@ if(chatdomain1.isconnected.bool1 == true)
                                     }
                                 }
                             }
-                            foreach(relayconninfo relc8 in relconnlist)
+                            foreach(relayconninfo newconn in relconnlist)
                             {
                                 foreach(SrvrGroupStats sgs19 in ri4.groups)
                                 {
@@ -418,7 +418,7 @@ if(chatdomain1.isconnected.bool1 == true)
                                     {
                                         if(sus11.servernum == chatdomain1.localnum.num)
                                         {
-                                        msgs[relc8.num][0].Add((int)MsgMode.relay.joinroom + "/" + sus11.threadnum + "/" + sus11.servernum + "/" + ri4.roomname + "/" + loginpw777.uname + "/" + loginpw777.pass);
+                                        msgs[newconn.num][0].Add((int)MsgMode.relay.joinroom + "/" + sus11.threadnum + "/" + sus11.servernum + "/" + ri4.roomname + "/" + loginpw777.uname + "/" + loginpw777.pass);
                                         }
                                     }
                                 }
@@ -448,9 +448,9 @@ if(chatdomain1.isconnected.bool1 == true)
                   }      
                    if(!isNewRoom2)
                    {
-                       foreach(relayconninfo relc9 in relconnlist)
+                       foreach(relayconninfo newconn in relconnlist)
                        {
-                    msgs[relc9.num][0].Add((int)MsgMode.relay.setroomstats + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
+                    msgs[newconn.num][0].Add((int)MsgMode.relay.setroomstats + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
                     foreach(SrvrGroupStats sgs24 in ri4.groups)
                     {
                         loginpw loginpw778 = ri4.getlogin(sgs24.classname) ?? new loginpw();
@@ -458,16 +458,16 @@ if(chatdomain1.isconnected.bool1 == true)
                         {
                             if(sus17.servernum == chatdomain1.localnum.num)
                             {
-                            msgs[relc9.num][0].Add((int)MsgMode.relay.joinroom + "/" + sus17.threadnum + "/" + sus17.servernum + "/" + ri4.roomname + "/" + loginpw778.uname + "/" + loginpw778.pass);
+                            msgs[newconn.num][0].Add((int)MsgMode.relay.joinroom + "/" + sus17.threadnum + "/" + sus17.servernum + "/" + ri4.roomname + "/" + loginpw778.uname + "/" + loginpw778.pass);
                             }
                         }
                     }
                        }
                    }
                    else
-                    foreach(relayconninfo relc10 in relconnlist)
+                    foreach(relayconninfo newconn in relconnlist)
                     {
-                    msgs[relc10.num][0].Add((int)MsgMode.relay.setroomstats + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
+                    msgs[newconn.num][0].Add((int)MsgMode.relay.setroomstats + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
                     }
                 }
                 for(int k4 = 0;k4 < peerrooms.Count; k4++)
@@ -538,20 +538,20 @@ if(chatdomain1.isconnected.bool1 == true)
                         }
                     }
                 }
-                foreach(relayconninfo rel6 in relconnlist)
+                foreach(relayconninfo newconn in relconnlist)
                 {
-                    chatdomain1.relayconns.Add(rel6);            
+                    chatdomain1.relayconns.Add(newconn);            
                 }
                 streamReader1.Close();
                 streamWriter1.Close();
                 netstream1.Close();
                 client1.Close();
-                for(int j123 = 0;j123 < chatdomain1.relayconns.Count;j123++)
+                for(int connindex = 0;connindex < chatdomain1.relayconns.Count;connindex++)
                 {
-                    relayconninfo relc111 = chatdomain1.relayconns[j123];
+                    relayconninfo relayconn = chatdomain1.relayconns[connindex];
                     client = new TcpClient();
-                    ipaddy = Dns.GetHostAddresses(relc111.ip);
-                    ipep=new IPEndPoint(ipaddy[0],Convert.ToInt32(relc111.begport));
+                    ipaddy = Dns.GetHostAddresses(relayconn.ip);
+                    ipep=new IPEndPoint(ipaddy[0],Convert.ToInt32(relayconn.begport));
                     client.Connect(ipep);
                     if(client.Connected == true)
                     {
@@ -578,7 +578,7 @@ if(chatdomain1.isconnected.bool1 == true)
                         }
                         else
                         {
-                            relc111.num = Convert.ToInt32(readresp);
+                            relayconn.num = Convert.ToInt32(readresp);
                             streamWriter.WriteLine(selfipaddy1 + "/" + conninfo1.initport + "/" + chatdomain1.localnum.num + "/warez1/warez2");
                             streamWriter.Flush();	
                             streamWriter.Close();
