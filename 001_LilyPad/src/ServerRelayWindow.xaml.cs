@@ -232,9 +232,9 @@ if(chatdomain1.isconnected.bool1 == true)
                 {
                     SrvrUser.send(msgs2[relayconn.num][0], "0" + (int)MsgMode.relay.stoprelay + "/" + chatdomain1.localnum.num);
                 }
-                foreach(SrvrUserStats aser in chatdomain1.sus14)
+                foreach(SrvrUserStats user in chatdomain1.sus14)
                 {
-                    aser.servernum = chatdomain1.localnum.num;
+                    user.servernum = chatdomain1.localnum.num;
                 }
                     int[] msgs2keys = msgs2.Keys.ToArray();
                     for(int msgs2loop1 = 0; msgs2loop1 < msgs2keys.Length; msgs2loop1++)
@@ -250,21 +250,21 @@ if(chatdomain1.isconnected.bool1 == true)
                             lists2.Add(0,new List<string>());
                             msgs.Add(chatdomain1.localnum.num,lists2);
                         }
-                        int[] msgs2ints = msgs2[msgs2keys[msgs2loop1]].Keys.ToArray();
-                        for(int msgs2loop2=0;msgs2loop2 < msgs2ints.Length;msgs2loop2++)
+                        int[] threadnums = msgs2[msgs2keys[msgs2loop1]].Keys.ToArray();
+                        for(int msgs2loop2=0;msgs2loop2 < threadnums.Length;msgs2loop2++)
                         {
-                            if(msgs2ints[msgs2loop2] != 0)
+                            if(threadnums[msgs2loop2] != 0)
                             {
-                                foreach(SrvrObj so4 in chatdomain1.aServer.srvrObjects)
+                                foreach(SrvrObj srvrobj in chatdomain1.aServer.srvrObjects)
                                 {
-                                    if(so4.aUser.useNum == msgs2ints[msgs2loop2])
+                                    if(srvrobj.aUser.useNum == threadnums[msgs2loop2])
                                     {
-                                        if(!msgs2[chatdomain1.localnum.num].Keys.Contains(msgs2ints[msgs2loop2]))
+                                        if(!msgs2[chatdomain1.localnum.num].Keys.Contains(threadnums[msgs2loop2]))
                                         {
-                                            msgs2[chatdomain1.localnum.num].Add(msgs2ints[msgs2loop2],msgs2[oldlocalnum1][msgs2ints[msgs2loop2]]);
+                                            msgs2[chatdomain1.localnum.num].Add(threadnums[msgs2loop2],msgs2[oldlocalnum1][threadnums[msgs2loop2]]);
                                         }
-                                        so4.aUser.selfnum = chatdomain1.localnum.num;
-                                        so4.aUser.relaynum = chatdomain1.localnum.num;
+                                        srvrobj.aUser.selfnum = chatdomain1.localnum.num;
+                                        srvrobj.aUser.relaynum = chatdomain1.localnum.num;
                                     }
                                 }
                             }
@@ -303,16 +303,16 @@ if(chatdomain1.isconnected.bool1 == true)
                     chatdomain1.actRelays.Add(relayconn.num);
                     }
                 }
-                foreach(SrvrUserStats sus4 in peerusers)
+                foreach(SrvrUserStats peeruser in peerusers)
                 {
-                if(!msgs2.Keys.Contains(sus4.servernum))
+                if(!msgs2.Keys.Contains(peeruser.servernum))
                 {
-                    msgs2.Add(sus4.servernum,new Dictionary<int,commObjects>());
-                    msgs2[sus4.servernum].Add(0,new commObjects());
+                    msgs2.Add(peeruser.servernum,new Dictionary<int,commObjects>());
+                    msgs2[peeruser.servernum].Add(0,new commObjects());
                 }
-                if(!msgs2[sus4.servernum].ContainsKey(sus4.threadnum))
+                if(!msgs2[peeruser.servernum].ContainsKey(peeruser.threadnum))
                 {
-                msgs2[sus4.servernum].Add(sus4.threadnum,new commObjects());
+                msgs2[peeruser.servernum].Add(peeruser.threadnum,new commObjects());
                 }
                 }
                 foreach(relayconninfo relayconn in chatdomain1.relayconns)
@@ -331,56 +331,56 @@ if(chatdomain1.isconnected.bool1 == true)
                     msgs[newconn.num].Add(0,new List<string>());
                     }
                 }
-                foreach(SrvrUserStats sus5 in peerusers)
+                foreach(SrvrUserStats peeruser in peerusers)
                 {
-                if(!msgs.Keys.Contains(sus5.servernum))
+                if(!msgs.Keys.Contains(peeruser.servernum))
                 {
-                    msgs.Add(sus5.servernum,new Dictionary<int,List<string>>());
-                    msgs[sus5.servernum].Add(0,new List<string>());
+                    msgs.Add(peeruser.servernum,new Dictionary<int,List<string>>());
+                    msgs[peeruser.servernum].Add(0,new List<string>());
                 }
-                if(!msgs[sus5.servernum].ContainsKey(sus5.threadnum))
+                if(!msgs[peeruser.servernum].ContainsKey(peeruser.threadnum))
                 {
-                msgs[sus5.servernum].Add(sus5.threadnum,new List<string>());
+                msgs[peeruser.servernum].Add(peeruser.threadnum,new List<string>());
                 }
                 }
                 foreach(relayconninfo relayconn in chatdomain1.relayconns)
                 {
-                    foreach(SrvrUserStats sus6 in peerusers)
+                    foreach(SrvrUserStats peeruser in peerusers)
                     {
-                        SrvrUser.send(msgs2[relayconn.num][0], "0" + (int)MsgMode.relay.adduser + "/" + sus6.servernum + "/" + sus6.threadnum + "/" + sus6.dispuname + "/" + sus6.uname + "/" + sus6.domain + "/" + sus6.extip + "/" + sus6.intip + "/" + sus6.netid + "/" + sus6.initport);
+                        SrvrUser.send(msgs2[relayconn.num][0], "0" + (int)MsgMode.relay.adduser + "/" + peeruser.servernum + "/" + peeruser.threadnum + "/" + peeruser.dispuname + "/" + peeruser.uname + "/" + peeruser.domain + "/" + peeruser.extip + "/" + peeruser.intip + "/" + peeruser.netid + "/" + peeruser.initport);
                     }
                 }
                 foreach(relayconninfo newconn in relconnlist)
                 {
-                    foreach(SrvrUserStats sus7 in chatdomain1.sus14)
+                    foreach(SrvrUserStats user in chatdomain1.sus14)
                     {
-                        msgs[newconn.num][0].Add((int)MsgMode.relay.adduser + "/" + sus7.servernum + "/" + sus7.threadnum + "/" + sus7.dispuname + "/" + sus7.uname + "/" + sus7.domain + "/" + sus7.extip + "/" + sus7.intip + "/" + sus7.netid + "/" + sus7.initport);
+                        msgs[newconn.num][0].Add((int)MsgMode.relay.adduser + "/" + user.servernum + "/" + user.threadnum + "/" + user.dispuname + "/" + user.uname + "/" + user.domain + "/" + user.extip + "/" + user.intip + "/" + user.netid + "/" + user.initport);
                     }
                 }
                 foreach(relayconninfo newconn in relconnlist)
                 {
-                    foreach(SrvrUserStats sus8 in chatdomain1.sus14)
+                    foreach(SrvrUserStats user in chatdomain1.sus14)
                     {
-                        StringBuilder sb5 = new StringBuilder((int)MsgMode.relay.fileuserstats + "/1/" + sus8.dispuname);
-                        bool isLogin23 = false;
-                        foreach(UnamePass up1 in sus8.userpass)
+                        StringBuilder loginsline = new StringBuilder((int)MsgMode.relay.fileuserstats + "/1/" + user.dispuname);
+                        bool haslogins = false;
+                        foreach(UnamePass up1 in user.userpass)
                         {
-                            isLogin23 = true;
-                            sb5.Append("/" + up1.uname + ":" + up1.pass + ":" + up1.port);
+                            haslogins = true;
+                            loginsline.Append("/" + up1.uname + ":" + up1.pass + ":" + up1.port);
                         }
-                        if(isLogin23)
+                        if(haslogins)
                         {
-                        msgs[newconn.num][0].Add(sb5.ToString());
+                        msgs[newconn.num][0].Add(loginsline.ToString());
                         }
                         else
                         {
-                        msgs[newconn.num][0].Add((int)MsgMode.relay.fileuserstats + "/0/" + sus8.dispuname);
+                        msgs[newconn.num][0].Add((int)MsgMode.relay.fileuserstats + "/0/" + user.dispuname);
                         }
                     }
                 }
-                foreach(SrvrUserStats sus9 in peerusers)
+                foreach(SrvrUserStats peeruser in peerusers)
                 {
-                    chatdomain1.addsusitem(sus9);
+                    chatdomain1.addsusitem(peeruser);
                 }
                 List<roomInfo> newrooms3 = new List<roomInfo>();
                 for(int i3 = 0;i3 < chatdomain1.rooms.Count;i3++)
@@ -566,11 +566,11 @@ if(chatdomain1.isconnected.bool1 == true)
                         String readresp = streamReader.ReadLine();
                         if(readresp == "0")
                         {
-                            foreach(SrvrObj so4 in chatdomain1.aServer.srvrObjects)
+                            foreach(SrvrObj srvrobj in chatdomain1.aServer.srvrObjects)
                             {
-                                if(so4.aUser.serverMode == smode.relay)
+                                if(srvrobj.aUser.serverMode == smode.relay)
                                 {
-                                so4.aUser.isstop3.ab = true;
+                                srvrobj.aUser.isstop3.ab = true;
                                 }
                             }
                             chatdomain1.relayconns.Clear();
