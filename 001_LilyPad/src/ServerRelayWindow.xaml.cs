@@ -383,27 +383,27 @@ if(chatdomain1.isconnected.bool1 == true)
                     chatdomain1.addsusitem(peeruser);
                 }
                 List<roomInfo> newrooms3 = new List<roomInfo>();
-                for(int i3 = 0;i3 < chatdomain1.rooms.Count;i3++)
+                for(int roomindex = 0;roomindex < chatdomain1.rooms.Count;roomindex++)
                 {
-                   bool isNewRoom2 = false;
-                   roomInfo ri4 = chatdomain1.rooms[i3];
-                   for(int j3 = 0;j3 < peerrooms.Count;j3++)
+                   bool found = false;
+                   roomInfo localroom = chatdomain1.rooms[roomindex];
+                   for(int peerindex = 0;peerindex < peerrooms.Count;peerindex++)
                    {
-                       roomInfo ri5= peerrooms[j3];
-                        if(ri4.roomname == ri5.roomname)
+                       roomInfo peerroom= peerrooms[peerindex];
+                        if(localroom.roomname == peerroom.roomname)
                         { 
-                            ri4.mergesettings(ri5.banlist,ri5.classes);
-                            for(int j4 = 0;j4 < ri4.groups.Count;j4++)
+                            localroom.mergesettings(peerroom.banlist,peerroom.classes);
+                            for(int groupindex = 0;groupindex < localroom.groups.Count;groupindex++)
                             {
-                                SrvrGroupStats sgs20 = ri4.groups[j4];
-                                for(int k3 = 0;k3 < ri5.groups.Count;k3++)
+                                SrvrGroupStats localgroup = localroom.groups[groupindex];
+                                for(int peergroupindex = 0;peergroupindex < peerroom.groups.Count;peergroupindex++)
                                 {
-                                    SrvrGroupStats sgs21 = ri5.groups[k3];
-                                    if(sgs20.classname == sgs21.classname)
+                                    SrvrGroupStats peergroup = peerroom.groups[peergroupindex];
+                                    if(localgroup.classname == peergroup.classname)
                                     {
-                                        for(int k4 = 0;k4 < sgs21.users.Count;k4++)
+                                        for(int userindex = 0;userindex < peergroup.users.Count;userindex++)
                                         {
-                                            sgs20.users.Add(sgs21.users[k4]);
+                                            localgroup.users.Add(peergroup.users[userindex]);
                                         }
                                         break;
                                     }
@@ -411,54 +411,54 @@ if(chatdomain1.isconnected.bool1 == true)
                             }
                             foreach(relayconninfo newconn in relconnlist)
                             {
-                                foreach(SrvrGroupStats sgs19 in ri4.groups)
+                                foreach(SrvrGroupStats group in localroom.groups)
                                 {
-                                    loginpw loginpw777 = ri5.getlogin(sgs19.classname) ?? new loginpw();
-                                    foreach(SrvrUserStats sus11 in sgs19.users)
+                                    loginpw classlogin = peerroom.getlogin(group.classname) ?? new loginpw();
+                                    foreach(SrvrUserStats user in group.users)
                                     {
-                                        if(sus11.servernum == chatdomain1.localnum.num)
+                                        if(user.servernum == chatdomain1.localnum.num)
                                         {
-                                        msgs[newconn.num][0].Add((int)MsgMode.relay.joinroom + "/" + sus11.threadnum + "/" + sus11.servernum + "/" + ri4.roomname + "/" + loginpw777.uname + "/" + loginpw777.pass);
+                                        msgs[newconn.num][0].Add((int)MsgMode.relay.joinroom + "/" + user.threadnum + "/" + user.servernum + "/" + localroom.roomname + "/" + classlogin.uname + "/" + classlogin.pass);
                                         }
                                     }
                                 }
                             }
-                            foreach(SrvrGroupStats sgs18 in ri4.groups)
+                            foreach(SrvrGroupStats group in localroom.groups)
                             {
-                                foreach(SrvrUserStats sus10 in sgs18.users)
+                                foreach(SrvrUserStats user in group.users)
                                 {
-                                    if(sus10.servernum == chatdomain1.localnum.num)
+                                    if(user.servernum == chatdomain1.localnum.num)
                                     {
-                                        foreach(SrvrGroupStats sgs23 in ri4.groups)
+                                        foreach(SrvrGroupStats othergroup in localroom.groups)
                                         {
-                                            foreach(SrvrUserStats sus16 in sgs23.users)
+                                            foreach(SrvrUserStats otheruser in othergroup.users)
                                             {
-                                                if(sus16.servernum != chatdomain1.localnum.num)
+                                                if(otheruser.servernum != chatdomain1.localnum.num)
                                                 {
-                                                SrvrUser.send(msgs2[sus10.servernum][sus10.threadnum], (int)MsgMode.chat.listuserinroom + "/" + ri4.roomname + "/" + sus16.dispuname + "/" + sus16.isserver);
-                                                msgs[sus16.servernum][sus16.threadnum].Add((int)MsgMode.chat.listuserinroom + "/" + ri4.roomname + "/" + sus10.dispuname + "/" + sus10.isserver);
+                                                SrvrUser.send(msgs2[user.servernum][user.threadnum], (int)MsgMode.chat.listuserinroom + "/" + localroom.roomname + "/" + otheruser.dispuname + "/" + otheruser.isserver);
+                                                msgs[otheruser.servernum][otheruser.threadnum].Add((int)MsgMode.chat.listuserinroom + "/" + localroom.roomname + "/" + user.dispuname + "/" + user.isserver);
                                                 }
                                             }
                                         }
                                     }
                                 }
                             }
-                            isNewRoom2 = true;
+                            found = true;
                         }
                   }      
-                   if(!isNewRoom2)
+                   if(!found)
                    {
                        foreach(relayconninfo newconn in relconnlist)
                        {
-                    msgs[newconn.num][0].Add((int)MsgMode.relay.setroomstats + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
-                    foreach(SrvrGroupStats sgs24 in ri4.groups)
+                    msgs[newconn.num][0].Add((int)MsgMode.relay.setroomstats + "/" + localroom.roomname + "/" + localroom.banlist.MakeString() + "/" + localroom.classes.MakeString());
+                    foreach(SrvrGroupStats group in localroom.groups)
                     {
-                        loginpw loginpw778 = ri4.getlogin(sgs24.classname) ?? new loginpw();
-                        foreach(SrvrUserStats sus17 in sgs24.users)
+                        loginpw classlogin = localroom.getlogin(group.classname) ?? new loginpw();
+                        foreach(SrvrUserStats user in group.users)
                         {
-                            if(sus17.servernum == chatdomain1.localnum.num)
+                            if(user.servernum == chatdomain1.localnum.num)
                             {
-                            msgs[newconn.num][0].Add((int)MsgMode.relay.joinroom + "/" + sus17.threadnum + "/" + sus17.servernum + "/" + ri4.roomname + "/" + loginpw778.uname + "/" + loginpw778.pass);
+                            msgs[newconn.num][0].Add((int)MsgMode.relay.joinroom + "/" + user.threadnum + "/" + user.servernum + "/" + localroom.roomname + "/" + classlogin.uname + "/" + classlogin.pass);
                             }
                         }
                     }
@@ -467,72 +467,72 @@ if(chatdomain1.isconnected.bool1 == true)
                    else
                     foreach(relayconninfo newconn in relconnlist)
                     {
-                    msgs[newconn.num][0].Add((int)MsgMode.relay.setroomstats + "/" + ri4.roomname + "/" + ri4.banlist.MakeString() + "/" + ri4.classes.MakeString());
+                    msgs[newconn.num][0].Add((int)MsgMode.relay.setroomstats + "/" + localroom.roomname + "/" + localroom.banlist.MakeString() + "/" + localroom.classes.MakeString());
                     }
                 }
-                for(int k4 = 0;k4 < peerrooms.Count; k4++)
+                for(int peerindex = 0;peerindex < peerrooms.Count; peerindex++)
                 {
-                    bool isNewRoom3 = false;
-                    roomInfo ri11 = peerrooms[k4];
-                    for(int l3 = 0;l3 < chatdomain1.rooms.Count;l3++)
+                    bool found = false;
+                    roomInfo peerroom = peerrooms[peerindex];
+                    for(int roomindex = 0;roomindex < chatdomain1.rooms.Count;roomindex++)
                     {
-                        roomInfo ri10 = chatdomain1.rooms[l3];
-                        if(ri11.roomname == ri10.roomname)
+                        roomInfo localroom = chatdomain1.rooms[roomindex];
+                        if(peerroom.roomname == localroom.roomname)
                         {
-                            isNewRoom3 = true;
-                        for(int k5 = 0;k5 < ri11.groups.Count;k5++)
+                            found = true;
+                        for(int peergroupindex = 0;peergroupindex < peerroom.groups.Count;peergroupindex++)
                         {
-                            bool isNewUser1 = false;
-                            SrvrGroupStats sgs15 = ri11.groups[k5];
-                            for(int l4=0;l4 < ri10.groups.Count;l4++)
+                            bool groupfound = false;
+                            SrvrGroupStats peergroup = peerroom.groups[peergroupindex];
+                            for(int groupindex=0;groupindex < localroom.groups.Count;groupindex++)
                             {
-                                SrvrGroupStats sgs16 = ri10.groups[l4];
-                                if(sgs15.classname == sgs16.classname)
+                                SrvrGroupStats localgroup = localroom.groups[groupindex];
+                                if(peergroup.classname == localgroup.classname)
                                 {
-                                   isNewUser1 = true;											
+                                   groupfound = true;											
                                 }
                             }
-                            if(isNewUser1 == false)
+                            if(groupfound == false)
                             {
-                                    for(int l5 = 0;l5 < ri10.groups.Count;l5++)
+                                    for(int groupindex = 0;groupindex < localroom.groups.Count;groupindex++)
                                     {
-                                        SrvrGroupStats sgs24 = ri10.groups[l5];
-                                        foreach(SrvrUserStats sus17 in sgs24.users)
+                                        SrvrGroupStats group = localroom.groups[groupindex];
+                                        foreach(SrvrUserStats user in group.users)
                                         {
-                                            if(sus17.servernum == chatdomain1.localnum.num)
+                                            if(user.servernum == chatdomain1.localnum.num)
                                             {
-                                                foreach(SrvrUserStats sus18 in sgs15.users)
+                                                foreach(SrvrUserStats peeruser in peergroup.users)
                                                 {
-                                                    if(sus18.servernum != chatdomain1.localnum.num)
+                                                    if(peeruser.servernum != chatdomain1.localnum.num)
                                                     {
-                                            SrvrUser.send(msgs2[sus17.servernum][sus17.threadnum], (int)MsgMode.chat.listuserinroom + "/" + ri10.roomname + "/" + sus18.dispuname + "/" + sus18.isserver);
-                                                        msgs[sus18.servernum][sus18.threadnum].Add((int)MsgMode.chat.listuserinroom + "/" + ri10.roomname + "/" + sus17.dispuname + "/" + sus17.isserver);
+                                            SrvrUser.send(msgs2[user.servernum][user.threadnum], (int)MsgMode.chat.listuserinroom + "/" + localroom.roomname + "/" + peeruser.dispuname + "/" + peeruser.isserver);
+                                                        msgs[peeruser.servernum][peeruser.threadnum].Add((int)MsgMode.chat.listuserinroom + "/" + localroom.roomname + "/" + user.dispuname + "/" + user.isserver);
                                                     }
                                                 }
                                             }
                                         }
                                     }
-                            chatdomain1.rooms[l3].groups.Add(sgs15);
+                            chatdomain1.rooms[roomindex].groups.Add(peergroup);
                             }
                         }
                         }
                     }
-                    if(!isNewRoom3)
+                    if(!found)
                     {
-                    chatdomain1.rooms.Add(ri11);
+                    chatdomain1.rooms.Add(peerroom);
                     }
                 }
-                for(int i12 = 0;i12 < chatdomain1.rooms.Count;i12++)
+                for(int roomindex = 0;roomindex < chatdomain1.rooms.Count;roomindex++)
                 {
-                    for(int j12 = 0;j12 < chatdomain1.rooms[i12].groups.Count;j12++)
+                    for(int groupindex = 0;groupindex < chatdomain1.rooms[roomindex].groups.Count;groupindex++)
                     {
-                        for(int k12 = 0;k12 < chatdomain1.rooms[i12].groups[j12].users.Count;k12++)
+                        for(int userindex = 0;userindex < chatdomain1.rooms[roomindex].groups[groupindex].users.Count;userindex++)
                         {
-                            for(int l12 = 0; l12 < peerusers.Count;l12++)
+                            for(int peeruserindex = 0; peeruserindex < peerusers.Count;peeruserindex++)
                             {
-                                if(chatdomain1.rooms[i12].groups[j12].users[k12].servernum == peerusers[l12].servernum && chatdomain1.rooms[i12].groups[j12].users[k12].threadnum == peerusers[l12].threadnum)
+                                if(chatdomain1.rooms[roomindex].groups[groupindex].users[userindex].servernum == peerusers[peeruserindex].servernum && chatdomain1.rooms[roomindex].groups[groupindex].users[userindex].threadnum == peerusers[peeruserindex].threadnum)
                                 {
-                                    chatdomain1.rooms[i12].groups[j12].users[k12] = peerusers[l12];
+                                    chatdomain1.rooms[roomindex].groups[groupindex].users[userindex] = peerusers[peeruserindex];
                                 }
                             }
                         }
