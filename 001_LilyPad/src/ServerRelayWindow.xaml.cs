@@ -236,32 +236,32 @@ if(chatdomain1.isconnected.bool1 == true)
                 {
                     user.servernum = chatdomain1.localnum.num;
                 }
-                    int[] msgs2keys = msgs2.Keys.ToArray();
-                    for(int msgs2loop1 = 0; msgs2loop1 < msgs2keys.Length; msgs2loop1++)
+                    int[] servernums = msgs2.Keys.ToArray();
+                    for(int serverindex = 0; serverindex < servernums.Length; serverindex++)
                     {
-                        if(msgs2keys[msgs2loop1] != oldlocalnum1)
+                        if(servernums[serverindex] != oldlocalnum1)
                             continue;
                         if(!msgs2.Keys.Contains(chatdomain1.localnum.num))
                         {
-                            Dictionary<int,commObjects> idc = new Dictionary<int,commObjects>();
-                            idc.Add(0,new commObjects());
-                            msgs2.Add(chatdomain1.localnum.num,idc);
-                            Dictionary<int,List<string>> lists2 = new Dictionary<int,List<string>>();
-                            lists2.Add(0,new List<string>());
-                            msgs.Add(chatdomain1.localnum.num,lists2);
+                            Dictionary<int,commObjects> chans = new Dictionary<int,commObjects>();
+                            chans.Add(0,new commObjects());
+                            msgs2.Add(chatdomain1.localnum.num,chans);
+                            Dictionary<int,List<string>> queues = new Dictionary<int,List<string>>();
+                            queues.Add(0,new List<string>());
+                            msgs.Add(chatdomain1.localnum.num,queues);
                         }
-                        int[] threadnums = msgs2[msgs2keys[msgs2loop1]].Keys.ToArray();
-                        for(int msgs2loop2=0;msgs2loop2 < threadnums.Length;msgs2loop2++)
+                        int[] threadnums = msgs2[servernums[serverindex]].Keys.ToArray();
+                        for(int threadindex=0;threadindex < threadnums.Length;threadindex++)
                         {
-                            if(threadnums[msgs2loop2] != 0)
+                            if(threadnums[threadindex] != 0)
                             {
                                 foreach(SrvrObj srvrobj in chatdomain1.aServer.srvrObjects)
                                 {
-                                    if(srvrobj.aUser.useNum == threadnums[msgs2loop2])
+                                    if(srvrobj.aUser.useNum == threadnums[threadindex])
                                     {
-                                        if(!msgs2[chatdomain1.localnum.num].Keys.Contains(threadnums[msgs2loop2]))
+                                        if(!msgs2[chatdomain1.localnum.num].Keys.Contains(threadnums[threadindex]))
                                         {
-                                            msgs2[chatdomain1.localnum.num].Add(threadnums[msgs2loop2],msgs2[oldlocalnum1][threadnums[msgs2loop2]]);
+                                            msgs2[chatdomain1.localnum.num].Add(threadnums[threadindex],msgs2[oldlocalnum1][threadnums[threadindex]]);
                                         }
                                         srvrobj.aUser.selfnum = chatdomain1.localnum.num;
                                         srvrobj.aUser.relaynum = chatdomain1.localnum.num;
@@ -269,9 +269,9 @@ if(chatdomain1.isconnected.bool1 == true)
                                 }
                             }
                         }     
-                        if(msgs2keys[msgs2loop1] != chatdomain1.localnum.num)
+                        if(servernums[serverindex] != chatdomain1.localnum.num)
                         {
-                        msgs2.Remove(msgs2keys[msgs2loop1]);
+                        msgs2.Remove(servernums[serverindex]);
                         }
                     }
                 
