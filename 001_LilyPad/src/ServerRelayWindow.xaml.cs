@@ -551,7 +551,7 @@ if(chatdomain1.isconnected.bool1 == true)
                     relayconninfo relayconn = chatdomain1.relayconns[connindex];
                     client = new TcpClient();
                     ipaddy = Dns.GetHostAddresses(relayconn.ip);
-                    ipep=new IPEndPoint(ipaddy[0],Convert.ToInt32(relayconn.begport));
+                    ipep=new IPEndPoint(ipaddy[0],relayconn.begport);
                     client.Connect(ipep);
                     if(client.Connected == true)
                     {
@@ -599,19 +599,19 @@ if(chatdomain1.isconnected.bool1 == true)
     }
     catch(SocketException sex)
     {
-        MessageBox.Show("Error: " + sex.Message.ToString());
+        MessageBox.Show("Error: " + sex.Message);
     }
     catch(FormatException sex)
     {
-        MessageBox.Show("Error: " + sex.Message.ToString());
+        MessageBox.Show("Error: " + sex.Message);
     }
     catch(ArgumentNullException sex)
     {
-        MessageBox.Show("Error: " + sex.Message.ToString());
+        MessageBox.Show("Error: " + sex.Message);
     }
     catch(IOException sex)
     {
-        MessageBox.Show("Error: " + sex.Message.ToString());
+        MessageBox.Show("Error: " + sex.Message);
     }
     finally
     {
