@@ -382,7 +382,6 @@ if(chatdomain1.isconnected.bool1 == true)
                 {
                     chatdomain1.addsusitem(peeruser);
                 }
-                List<roomInfo> newrooms3 = new List<roomInfo>();
                 for(int roomindex = 0;roomindex < chatdomain1.rooms.Count;roomindex++)
                 {
                    bool found = false;
