@@ -596,21 +596,21 @@ if(chatdomain1.isconnected.bool1 == true)
             }
         }
     }
-    catch(SocketException sex)
+    catch(SocketException ex)
     {
-        MessageBox.Show("Error: " + sex.Message);
+        MessageBox.Show("Error: " + ex.Message);
     }
-    catch(FormatException sex)
+    catch(FormatException ex)
     {
-        MessageBox.Show("Error: " + sex.Message);
+        MessageBox.Show("Error: " + ex.Message);
     }
-    catch(ArgumentNullException sex)
+    catch(ArgumentNullException ex)
     {
-        MessageBox.Show("Error: " + sex.Message);
+        MessageBox.Show("Error: " + ex.Message);
     }
-    catch(IOException sex)
+    catch(IOException ex)
     {
-        MessageBox.Show("Error: " + sex.Message);
+        MessageBox.Show("Error: " + ex.Message);
     }
     finally
     {
@@ -628,12 +628,12 @@ else
 else
 {
 
-foreach(SrvrObj srvrio in chatdomain1.aServer.srvrObjects)
+foreach(SrvrObj srvrobj in chatdomain1.aServer.srvrObjects)
 {
-if(srvrio.aUser.serverMode == smode.relay)
+if(srvrobj.aUser.serverMode == smode.relay)
 {
-srvrio.aUser.isstop3.ab = true;
-srvrio.aThread.Join();
+srvrobj.aUser.isstop3.ab = true;
+srvrobj.aThread.Join();
 }
 }
 chatdomain1.relayconns.Clear();
