@@ -672,13 +672,13 @@ this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send,
 new disableringsiteCallback(disableringsite),ip,port);
 return;
 }
-foreach(ringsite aringsite23 in ((ringsites)this.Resources["ringsites"]))
+foreach(ringsite aringsite in ((ringsites)this.Resources["ringsites"]))
 {
-    if(ip == aringsite23.ip && port.ToString() == aringsite23.port)
+    if(ip == aringsite.ip && port.ToString() == aringsite.port)
     {
-         if(aringsite23.Enabled.Bool1 == true)
+         if(aringsite.Enabled.Bool1 == true)
          {
-         aringsite23.Enabled.Bool1 = false;
+         aringsite.Enabled.Bool1 = false;
          }
     }
 }
