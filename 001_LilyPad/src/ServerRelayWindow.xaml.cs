@@ -99,10 +99,10 @@ while(streamReader1.Peek() > -1)
 return stringBuilder1.ToString();
 }
 
-public List<relayconninfo> parseAllConns(string stripports2)
+public List<relayconninfo> parseAllConns(string relaylist)
 {
 List<relayconninfo> relconnlist = new List<relayconninfo>();    
-string[] slashSep = stripports2.Split('/');
+string[] slashSep = relaylist.Split('/');
 if(slashSep.Length > 0)
 {
 foreach(string relconnstr in slashSep)
