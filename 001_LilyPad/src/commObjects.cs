@@ -20,10 +20,10 @@ namespace LilyPad
             streamReader = null;
         }
 
-        public commObjects(TcpListener server, Socket sock1, NetworkStream netStream, StreamWriter streamWriter, StreamReader streamReader)
+        public commObjects(TcpListener server, Socket sock, NetworkStream netStream, StreamWriter streamWriter, StreamReader streamReader)
         {
             this.server = server;
-            this.sockl = sock1;
+            this.sockl = sock;
             this.netStream = netStream;
             this.streamWriter = streamWriter;
             this.streamReader = streamReader;
