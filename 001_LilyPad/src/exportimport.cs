@@ -12,13 +12,13 @@ namespace LilyPad
     {
         #region IValueConverter Members
 
-        public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             soundfile afile = (soundfile)value;
             return afile.name;
         }
 
-        public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotImplementedException();
         }
@@ -48,7 +48,7 @@ namespace LilyPad
     {
         #region IValueConverter Members
 
-        public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if((int)value>0)
             {
@@ -60,7 +60,7 @@ namespace LilyPad
             }
         }
 
-        public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotImplementedException();
         }
@@ -258,7 +258,7 @@ namespace LilyPad
 
         #region IValueConverter Members
 
-        public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if ((int)value == 0)
             {
@@ -270,7 +270,7 @@ namespace LilyPad
             }
         }
 
-        public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotImplementedException();
         }
@@ -282,7 +282,7 @@ namespace LilyPad
     {
         #region IValueConverter Members
 
-        public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             int usertype = (int)value;
             if (usertype == 1)
@@ -296,7 +296,7 @@ namespace LilyPad
 
         }
 
-        public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             return null;
         }
