@@ -89,15 +89,15 @@ namespace LilyPad
         {
             if (filesrvractivitylistview.SelectedItem != null)
             {
-                SrvrUserStats temp = (SrvrUserStats)filesrvractivitylistview.SelectedItem;
-                int i = Convert.ToInt32(temp.threadnum);
+                SrvrUserStats userstats = (SrvrUserStats)filesrvractivitylistview.SelectedItem;
+                int usenum = Convert.ToInt32(userstats.threadnum);
 
                 foreach (SrvrObj srvrobj1 in filedomain.aServer.srvrObjects)
                 {
-                    if (srvrobj1.aUser.serverMode == smode.file && srvrobj1.aUser.useNum == i)
+                    if (srvrobj1.aUser.serverMode == smode.file && srvrobj1.aUser.useNum == usenum)
                     {
                         srvrobj1.aUser.isstop3.ab = true;
-                        ((conninfo)Resources["conninfo1"]).banslist.Add(new IPName(temp.uname.Str, temp.domain, temp.extip, "None"));
+                        ((conninfo)Resources["conninfo1"]).banslist.Add(new IPName(userstats.uname.Str, userstats.domain, userstats.extip, "None"));
                         srvrobj1.aUser.isstop3.ab = true;
                         break;
                     }
@@ -108,14 +108,14 @@ namespace LilyPad
         {
             if (filesrvractivitylistview.SelectedItem != null)
             {
-                SrvrUserStats temp = (SrvrUserStats)filesrvractivitylistview.SelectedItem;
-                int i = Convert.ToInt32(temp.threadnum);
+                SrvrUserStats userstats = (SrvrUserStats)filesrvractivitylistview.SelectedItem;
+                int usenum = Convert.ToInt32(userstats.threadnum);
 
 
 
                 foreach (SrvrObj srvrobj1 in filedomain.aServer.srvrObjects)
                 {
-                    if (srvrobj1.aUser.serverMode == smode.file && srvrobj1.aUser.useNum == i)
+                    if (srvrobj1.aUser.serverMode == smode.file && srvrobj1.aUser.useNum == usenum)
                     {
                         srvrobj1.aUser.isstop3.ab = true;
                         break;
