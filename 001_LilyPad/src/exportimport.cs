@@ -90,7 +90,7 @@ namespace LilyPad
             if (filesrvractivitylistview.SelectedItem != null)
             {
                 SrvrUserStats userstats = (SrvrUserStats)filesrvractivitylistview.SelectedItem;
-                int usenum = Convert.ToInt32(userstats.threadnum);
+                int usenum = userstats.threadnum;
 
                 foreach (SrvrObj srvrobj1 in filedomain.aServer.srvrObjects)
                 {
@@ -109,7 +109,7 @@ namespace LilyPad
             if (filesrvractivitylistview.SelectedItem != null)
             {
                 SrvrUserStats userstats = (SrvrUserStats)filesrvractivitylistview.SelectedItem;
-                int usenum = Convert.ToInt32(userstats.threadnum);
+                int usenum = userstats.threadnum;
 
 
 
