@@ -184,24 +184,24 @@ namespace LilyPad
                 ((userRights)userrightslistbox.SelectedItem).Usertype = chatuserradio.IsChecked.Value ? 0 : 1;
 
 
-                byte tempbyte=0x00;
+                byte bitsid=0x00;
                 
                 if(makeroomsid.IsChecked.Value==true)
                 {
-                    tempbyte+=0x01;
+                    bitsid+=0x01;
                 }
                 if (changefontsid.IsChecked.Value == true)
                 {
-                    tempbyte += 0x02;
+                    bitsid += 0x02;
                 }
                 if (makesoundsid.IsChecked.Value == true)
                 {
-                    tempbyte += 0x04;
+                    bitsid += 0x04;
                 }
                 
                 enabledbox.GetBindingExpression(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty).UpdateSource();
               
-                ((userRights)userrightslistbox.SelectedItem).sid = tempbyte;
+                ((userRights)userrightslistbox.SelectedItem).sid = bitsid;
             }
         }
 
