@@ -38,9 +38,9 @@ namespace LilyPad
 
         private void addmenuitem1_Click(object sender, RoutedEventArgs e)
         {
-            userRights us2 = new userRights();
-            ((conninfo)Resources["conninfo1"]).fur.Add(us2);
-            UserSettings us = new UserSettings(ref us2);
+            userRights newrights = new userRights();
+            ((conninfo)Resources["conninfo1"]).fur.Add(newrights);
+            UserSettings us = new UserSettings(ref newrights);
             us.ShowDialog();
         }
 
