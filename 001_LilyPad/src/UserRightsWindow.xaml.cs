@@ -47,20 +47,20 @@ namespace LilyPad
         private void userListView_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
             ContextMenu cm = new ContextMenu();
-            MenuItem mi1 = new MenuItem();
-            MenuItem mi2 = new MenuItem();
-            MenuItem mi3 = new MenuItem();
-            mi1.Header = "Add";
-            mi1.Click += new RoutedEventHandler(addmenuitem1_Click);
-            cm.Items.Add(mi1);
+            MenuItem addmenuitem = new MenuItem();
+            MenuItem editmenuitem = new MenuItem();
+            MenuItem removemenuitem = new MenuItem();
+            addmenuitem.Header = "Add";
+            addmenuitem.Click += new RoutedEventHandler(addmenuitem1_Click);
+            cm.Items.Add(addmenuitem);
 
-            mi2.Header = "Edit";
-            mi2.Click += new RoutedEventHandler(editmenuitem1_Click);
-            cm.Items.Add(mi2);
+            editmenuitem.Header = "Edit";
+            editmenuitem.Click += new RoutedEventHandler(editmenuitem1_Click);
+            cm.Items.Add(editmenuitem);
 
-            mi3.Header = "Remove";
-            mi3.Click += new RoutedEventHandler(removemenuitem1_Click);
-            cm.Items.Add(mi3);
+            removemenuitem.Header = "Remove";
+            removemenuitem.Click += new RoutedEventHandler(removemenuitem1_Click);
+            cm.Items.Add(removemenuitem);
             userListView.ContextMenu = cm;
         }
     }
