@@ -29,34 +29,34 @@ using System;
             return sb1.ToString();
         }
 
-        public static userclasses GetIPNames(string str2) {
-            userclasses liofaownerclasses1 = new userclasses();
-            string[] lines = str2.Split('|');
+        public static userclasses GetIPNames(string str) {
+            userclasses classes = new userclasses();
+            string[] lines = str.Split('|');
             string[] items;
-            userclass ipc;
+            userclass uclass;
             bool toggle;
             string[] info;
             foreach (string li in lines) {
                 if (li.Length > 7) {
                     items = li.Split(',');
-                    ipc = new userclass();
+                    uclass = new userclass();
                     toggle = true;
                     foreach (string item in items) {
                         if (toggle) {
                             info = item.Split(':');
                             if (info.Length > 3) {
-                                ipc.classname = info[0];
-                                ipc.login.uname = info[1];
-                                ipc.login.pass = info[2];
-                                ipc.sid = (byte)int.Parse(info[3]);
+                                uclass.classname = info[0];
+                                uclass.login.uname = info[1];
+                                uclass.login.pass = info[2];
+                                uclass.sid = (byte)int.Parse(info[3]);
                             }
                             toggle = false;
                         }
                     }
-                    liofaownerclasses1.Add(ipc);
+                    classes.Add(uclass);
                 }
             }
-            return liofaownerclasses1;
+            return classes;
         }
     }
 }
