@@ -19,12 +19,12 @@ using System;
             StringBuilder sb1 = new StringBuilder();
             bool toggle = true;
 
-            foreach (userclass ipc in Items) {
+            foreach (userclass uclass in Items) {
                 if (toggle)
                     toggle = false;
                 else
                     sb1.Append("|");
-                sb1.Append(ipc.classname + ":" + ipc.login.uname + ":" + ipc.login.pass + ":" + ipc.sid);
+                sb1.Append(uclass.classname + ":" + uclass.login.uname + ":" + uclass.login.pass + ":" + uclass.sid);
             }
             return sb1.ToString();
         }
