@@ -7,7 +7,7 @@ using System;
 
     public class userclasses : ObservableCollection<userclass> {
 
-        public userclass AddUser(string uname, string pass) {
+        public userclass FindClass(string uname, string pass) {
             foreach (userclass uc in Items) {
                 if (uc.login.uname == uname && uc.login.pass == pass)
                     return uc;
