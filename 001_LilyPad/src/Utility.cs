@@ -412,22 +412,22 @@ namespace LilyPad
         }
 
         /// <summary>
-        /// Copies each field from uri by plain assignment. sid, dltotal and ultotal are not copied
-        /// and stay zero in the new object. Passing a null uri throws NullReferenceException on the
+        /// Copies each field from inrights by plain assignment. sid, dltotal and ultotal are not copied
+        /// and stay zero in the new object. Passing a null inrights throws NullReferenceException on the
         /// first field read.
         /// </summary>
-        public userRights(userRights uri)
+        public userRights(userRights inrights)
         {
-            this.usertype = uri.usertype;
-            this.uname = uri.uname;
-            this.pwd = uri.pwd;
-            this.shares = uri.shares;
-            this.enabled = uri.enabled;
-            this.maxusers = uri.maxusers;
-            this.maxuperip = uri.maxuperip;
-            this.dlspeed = uri.dlspeed;
-            this.ulspeed = uri.ulspeed;
-            this.searches = uri.searches;
+            this.usertype = inrights.usertype;
+            this.uname = inrights.uname;
+            this.pwd = inrights.pwd;
+            this.shares = inrights.shares;
+            this.enabled = inrights.enabled;
+            this.maxusers = inrights.maxusers;
+            this.maxuperip = inrights.maxuperip;
+            this.dlspeed = inrights.dlspeed;
+            this.ulspeed = inrights.ulspeed;
+            this.searches = inrights.searches;
         }
 
         /// <summary>
