@@ -26,12 +26,12 @@ namespace LilyPad
         {
             if(fileserver.SelectedItem != null){
                 results.Clear();
-                conninfo f = (conninfo)fileserver.SelectedItem;
-                string ss = searchtextbox.Text.ToLower();
-                foreach (userRights ur in f.fur) {
+                conninfo fserver = (conninfo)fileserver.SelectedItem;
+                string searchtext = searchtextbox.Text.ToLower();
+                foreach (userRights ur in fserver.fur) {
                     foreach (foldersearch fs in ur.searches)
                     {
-                        dirsearch2.dosearch(ss, fs.foldname, int.Parse(fs.depth), 0, ur.shares, results);
+                        dirsearch2.dosearch(searchtext, fs.foldname, int.Parse(fs.depth), 0, ur.shares, results);
                     }
                 }
             }
