@@ -18,7 +18,7 @@ namespace LilyPad
         
         public void runaddroom()
         {
-            inconn.addmsg2(Convert.ToString(5) + "/" + rname + "/" + uname + "/" + pass);
+            inconn.addmsg2(((int)MsgMode.chat.joinusertoroom).ToString() + "/" + rname + "/" + uname + "/" + pass);
         }
     }
 }
