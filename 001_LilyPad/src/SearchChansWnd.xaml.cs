@@ -28,19 +28,19 @@ namespace LilyPad
         private void searchresultslistview_MouseRightButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ContextMenu cm = new ContextMenu();
-            MenuItem mi1 = new MenuItem();
-            mi1.Header = "Join";
-            mi1.Click += new System.Windows.RoutedEventHandler(menuitem1_Click);
-            cm.Items.Add(mi1);
-            MenuItem mi2 = new MenuItem();
-            mi2.Header = "Add";
-            mi2.Click += new System.Windows.RoutedEventHandler(menuitem2_Click);
-            cm.Items.Add(mi2);
+            MenuItem joinitem = new MenuItem();
+            joinitem.Header = "Join";
+            joinitem.Click += new System.Windows.RoutedEventHandler(joinmenuitem_Click);
+            cm.Items.Add(joinitem);
+            MenuItem additem = new MenuItem();
+            additem.Header = "Add";
+            additem.Click += new System.Windows.RoutedEventHandler(addmenuitem_Click);
+            cm.Items.Add(additem);
            
             this.ContextMenu = cm;
         }
 
-        private void menuitem2_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void addmenuitem_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (searchresultslistview.SelectedItem != null)
             {
@@ -48,7 +48,7 @@ namespace LilyPad
             }
         }
 
-        private void menuitem1_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void joinmenuitem_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (wnd1.selccsubfolder != null && wnd1.selccsubfolder.conndomain.isconnected.bool1 && searchresultslistview.SelectedItem != null)
             {
