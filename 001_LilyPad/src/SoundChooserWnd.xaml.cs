@@ -33,17 +33,17 @@ namespace LilyPad
 
         private void addsound_Click(object sender, RoutedEventArgs e)
         {
-            soundfile sname = (soundfile)((Button)sender).Tag;
-            favs.Add(sname);
+            soundfile sfile = (soundfile)((Button)sender).Tag;
+            favs.Add(sfile);
         }
 
         private void playsound_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                soundfile sname = (soundfile)((Button)sender).Tag;
+                soundfile sfile = (soundfile)((Button)sender).Tag;
                 WindowsMediaPlayer sound = new WindowsMediaPlayerClass();
-                sound.URL = @sname.path;
+                sound.URL = sfile.path;
                 sound.controls.play();
 
             }
