@@ -47,13 +47,13 @@ namespace LilyPad
 		}
 		private void addchatserverbutton_Click(object sender, System.Windows.RoutedEventArgs e)
 		{
-			string tmp1="";
-			string tmp2="";
+			string fonttype="";
+			string fontcolor="";
 			if (fonttypecombobox.SelectedValue != null)
-				tmp1=fonttypecombobox.SelectedValue.ToString();
+				fonttype=fonttypecombobox.SelectedValue.ToString();
 			if (fontcolorcombobox.SelectedValue != null)
-				tmp2=fontcolorcombobox.SelectedValue.ToString();
-			((citems)parentwnd.Resources["citemsall1"]).Add(new citem(new StringObject(cservernametextbox.Text),new StringObject(displaynametextbox.Text),cserveraddresstextbox.Text,cserverporttextbox.Text,cserverfoldertextbox.Text,new loginpw(logintextbox.Text,passtextbox.Password),dlpathtextbox.Text,tmp1,tmp2,soundpathtextbox.Text));
+				fontcolor=fontcolorcombobox.SelectedValue.ToString();
+			((citems)parentwnd.Resources["citemsall1"]).Add(new citem(new StringObject(cservernametextbox.Text),new StringObject(displaynametextbox.Text),cserveraddresstextbox.Text,cserverporttextbox.Text,cserverfoldertextbox.Text,new loginpw(logintextbox.Text,passtextbox.Password),dlpathtextbox.Text,fonttype,fontcolor,soundpathtextbox.Text));
 			
 		}
 		private void applychatserverbutton_Click(object sender, System.Windows.RoutedEventArgs e)
