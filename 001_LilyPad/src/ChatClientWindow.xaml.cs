@@ -80,22 +80,22 @@ namespace LilyPad
 			folders folders1=(folders)parentwnd.Resources ["folders1"];
 			if(prevusername!=displaynametextbox.Text)
 			{
-				foreach(folder tmp1 in folders1)
+				foreach(folder fold in folders1)
 				{
-					if(tmp1.conntype1==0)
+					if(fold.conntype1==0)
 					{
-						foreach(subfolder tmp2 in tmp1.subfolds)
+						foreach(subfolder subfold in fold.subfolds)
 						{
-							if(tmp2.citem1==(citem)navchatserverlistbox.SelectedItem)
+							if(subfold.citem1==(citem)navchatserverlistbox.SelectedItem)
 							{
-								if(tmp2.conndomain.isconnected.bool1)
+								if(subfold.conndomain.isconnected.bool1)
 								{
-									var tmp=((ClientChatConn)tmp2.conndomain).swriter;
-									lock(((ClientChatConn)tmp2.conndomain).msgbox)
+									var tmp=((ClientChatConn)subfold.conndomain).swriter;
+									lock(((ClientChatConn)subfold.conndomain).msgbox)
 									{
-										((ClientChatConn)tmp2.conndomain).msgbox.Add(((int)MsgMode.chat.changeusername).ToString()+"/"+displaynametextbox.Text);
-										System.Threading.Monitor.Pulse(((ClientChatConn)tmp2.conndomain).msgbox);
-										System.Threading.Monitor.Wait(((ClientChatConn)tmp2.conndomain).msgbox);
+										((ClientChatConn)subfold.conndomain).msgbox.Add(((int)MsgMode.chat.changeusername).ToString()+"/"+displaynametextbox.Text);
+										System.Threading.Monitor.Pulse(((ClientChatConn)subfold.conndomain).msgbox);
+										System.Threading.Monitor.Wait(((ClientChatConn)subfold.conndomain).msgbox);
 									}
 								}
 								break;
