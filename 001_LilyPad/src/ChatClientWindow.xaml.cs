@@ -115,8 +115,8 @@ namespace LilyPad
 		private void browsedlpath_Click (object sender, System.Windows.RoutedEventArgs e)
 		{
 			var folderBrowserDlg1=new System.Windows.Forms.FolderBrowserDialog();
-			System.Windows.Forms.DialogResult tmp1= folderBrowserDlg1.ShowDialog();
-			if(tmp1==System.Windows.Forms.DialogResult.OK)
+			System.Windows.Forms.DialogResult result= folderBrowserDlg1.ShowDialog();
+			if(result==System.Windows.Forms.DialogResult.OK)
 			{
 				dlpathtextbox.Text=folderBrowserDlg1.SelectedPath;
 			}
@@ -124,8 +124,8 @@ namespace LilyPad
 		private void browsesoundpath_Click (object sender, System.Windows.RoutedEventArgs e)
 		{
 			var folderBrowserDlg1=new System.Windows.Forms.FolderBrowserDialog();
-			System.Windows.Forms.DialogResult tmp1= folderBrowserDlg1.ShowDialog();
-			if(tmp1==System.Windows.Forms.DialogResult.OK)
+			System.Windows.Forms.DialogResult result= folderBrowserDlg1.ShowDialog();
+			if(result==System.Windows.Forms.DialogResult.OK)
 			{
 				soundpathtextbox.Text=folderBrowserDlg1.SelectedPath;
 			}
