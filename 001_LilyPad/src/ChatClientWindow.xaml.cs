@@ -132,9 +132,9 @@ namespace LilyPad
 		}
 		private void newchatserverbutton_Click(object sender, System.Windows.RoutedEventArgs e)
 		{
-			string temptext=((citems)parentwnd.Resources["citemsall1"]).findavailname();
+			string newname=((citems)parentwnd.Resources["citemsall1"]).findavailname();
 			citem newsite=new citem();
-			newsite.name.Str=temptext;
+			newsite.name.Str=newname;
 			newsite.Displayname.Str="Unnamed";
 			newsite.Foldername="New Folder";
 			newsite.Port="1024";
