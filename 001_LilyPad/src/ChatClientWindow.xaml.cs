@@ -31,7 +31,6 @@ namespace LilyPad
 					citem citem1=(citem)navchatserverlistbox.SelectedItem;
 					parentwnd.chatclientaddfolder(ref citem1,true);
 					((citems)parentwnd.Resources["citems1"]).Add(citem1);
-					var tmp =(citems)this.Resources["citems1"];
 				}
 				else
 				{
@@ -90,7 +89,6 @@ namespace LilyPad
 							{
 								if(subfold.conndomain.isconnected.bool1)
 								{
-									var tmp=((ClientChatConn)subfold.conndomain).swriter;
 									lock(((ClientChatConn)subfold.conndomain).msgbox)
 									{
 										((ClientChatConn)subfold.conndomain).msgbox.Add(((int)MsgMode.chat.changeusername).ToString()+"/"+displaynametextbox.Text);
