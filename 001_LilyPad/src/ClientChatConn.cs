@@ -370,7 +370,7 @@ namespace LilyPad
             if (site.isadmin.bool1)
             {
                 string[] headers = { "Kick", "Ban", "Make op", "Make voice" };
-                RoutedEventHandler[] handlers = { rg.kickmenuitem_Click, rg.banmenuitem_Click, rg.menu3_Click, rg.menu4_Click };
+                RoutedEventHandler[] handlers = { rg.kickmenuitem_Click, rg.banmenuitem_Click, rg.opmenuitem_Click, rg.voicemenuitem_Click };
                 for (int i = 0; i < headers.Length; i++)
                 {
                     MenuItem mi = new MenuItem();

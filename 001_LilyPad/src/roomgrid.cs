@@ -123,7 +123,7 @@ namespace LilyPad
         }
 
 
-        public void menu3_Click(object sender, RoutedEventArgs e)
+        public void opmenuitem_Click(object sender, RoutedEventArgs e)
         {
             
             ClientChatConn selconn = (ClientChatConn)wnd1.selccsubfolder.conndomain;
@@ -132,7 +132,7 @@ namespace LilyPad
                 addmsg(((int)chatMsgBeginnings.RoomMakeOp).ToString() + "/" + roomname1 + "/" + ((userinchan)userslisbox.SelectedItem).uname);
           
         }
-        public void menu4_Click(object sender, RoutedEventArgs e)
+        public void voicemenuitem_Click(object sender, RoutedEventArgs e)
         {
            
             if (userslisbox.SelectedItem != null)
