@@ -359,12 +359,12 @@ namespace LilyPad
                 Button open1 = new Button();
                 open1.Content = "Open " + lname;
                 open1.Tag = lname;
-                open1.Click += new RoutedEventHandler(rg.button1_Click);
+                open1.Click += new RoutedEventHandler(rg.openloginbutton_Click);
                 rg.popupcontextmenu.Items.Add(open1);
                 Button save1 = new Button();
                 save1.Content = "Save " + lname;
                 save1.Tag = lname;
-                save1.Click += new RoutedEventHandler(rg.button2_Click);
+                save1.Click += new RoutedEventHandler(rg.saveloginbutton_Click);
                 rg.popupcontextmenu.Items.Add(save1);
             }
             if (site.isadmin.bool1)

@@ -139,7 +139,7 @@ namespace LilyPad
                 addmsg(((int)chatMsgBeginnings.RoomMakeVoice).ToString() + "/" + roomname1 + "/" + ((userinchan)userslisbox.SelectedItem).uname);
 
         }
-        public void button1_Click(object sender, RoutedEventArgs e)
+        public void openloginbutton_Click(object sender, RoutedEventArgs e)
         {
 
             for (int i = 0; i < selfilesiteinfo.loginname.Count && i < selfilesiteinfo.loginpass.Count; i++)
@@ -158,7 +158,7 @@ namespace LilyPad
 
         }
 
-        public void button2_Click(object sender, RoutedEventArgs e)
+        public void saveloginbutton_Click(object sender, RoutedEventArgs e)
         {
 
             for (int i = 0; i < selfilesiteinfo.loginname.Count && i < selfilesiteinfo.loginpass.Count; i++)
