@@ -64,7 +64,7 @@ namespace LilyPad
         public soundfiles maindir;
         public int roomtype;
         public ibox wmpvolume;
-        public Object locker3;
+        public Object locker;
         public ClientChatConn curconndomain;
 
         #region IDisposable Members
@@ -75,11 +75,11 @@ namespace LilyPad
 
         #endregion
 
-        public roomgrid(ref Canvas canvas1,Window1 wnd1,ref citem cinfo1,string roomname1,ref siteinfo selfilesiteinfo,List<string> fontlist,int roomtype,ref ibox wmpvolume,ref Object locker3,ClientChatConn curconndomain)
+        public roomgrid(ref Canvas canvas1,Window1 wnd1,ref citem cinfo1,string roomname1,ref siteinfo selfilesiteinfo,List<string> fontlist,int roomtype,ref ibox wmpvolume,ref Object locker,ClientChatConn curconndomain)
         {
             this.curconndomain = curconndomain;
 
-            this.locker3 = locker3;
+            this.locker = locker;
             Resources["wmpvolume"] = wmpvolume;
             this.roomtype = roomtype;
             Resources["defaultfonts"] = fontlist;
