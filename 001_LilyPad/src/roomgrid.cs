@@ -83,7 +83,6 @@ namespace LilyPad
             Resources["wmpvolume"] = wmpvolume;
             this.roomtype = roomtype;
             Resources["defaultfonts"] = fontlist;
-            siteinfo sitedata1 = new siteinfo();
    
             this.selfilesiteinfo = selfilesiteinfo;
           
