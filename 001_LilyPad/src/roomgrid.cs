@@ -65,7 +65,7 @@ namespace LilyPad
         public int roomtype;
         public ibox wmpvolume;
         public Object locker;
-        public ClientChatConn curconndomain;
+        public ClientChatConn conndomain;
 
         #region IDisposable Members
 
@@ -75,9 +75,9 @@ namespace LilyPad
 
         #endregion
 
-        public roomgrid(ref Canvas canvas1,Window1 wnd1,ref citem cinfo1,string roomname1,ref siteinfo selfilesiteinfo,List<string> fontlist,int roomtype,ref ibox wmpvolume,ref Object locker,ClientChatConn curconndomain)
+        public roomgrid(ref Canvas canvas1,Window1 wnd1,ref citem cinfo1,string roomname1,ref siteinfo selfilesiteinfo,List<string> fontlist,int roomtype,ref ibox wmpvolume,ref Object locker,ClientChatConn conndomain)
         {
-            this.curconndomain = curconndomain;
+            this.conndomain = conndomain;
 
             this.locker = locker;
             Resources["wmpvolume"] = wmpvolume;
@@ -348,7 +348,7 @@ namespace LilyPad
         }
         public void addmsg(string inmsg)
         {
-            curconndomain.addmsg(inmsg);
+            conndomain.addmsg(inmsg);
         }
     }
 
