@@ -207,9 +207,9 @@ namespace LilyPad
                 tb1.TextWrapping = TextWrapping.Wrap;
                 tb1.Text = suname + ": " + inmsg;
                 tb1.FontSize = 16d;
-                BrushConverter brushConverter2;
-                brushConverter2 = new BrushConverter();
-                tb1.Foreground = (Brush)brushConverter2.ConvertFromString(fontcolor); ;
+                BrushConverter brushConverter;
+                brushConverter = new BrushConverter();
+                tb1.Foreground = (Brush)brushConverter.ConvertFromString(fontcolor); ;
                
 
                 FontFamilyConverter fontConverter;
