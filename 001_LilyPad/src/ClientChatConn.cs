@@ -332,11 +332,11 @@ namespace LilyPad
                             fillmenu(rg2, site);
                     break;
                 case (int)MsgMode.chat.showallrooms:        // 12/{name}:{count}/...
-                    foreach (string room1 in rem.Split('/'))
+                    foreach (string entry in rem.Split('/'))
                     {
-                        int colon = room1.LastIndexOf(':'), count;
-                        if (colon > 0 && int.TryParse(room1.Substring(colon + 1), out count))
-                            ((roominfos)parentwnd.Resources["roomsearchresults"]).Add(new roominfo(room1.Substring(0, colon), count));
+                        int colon = entry.LastIndexOf(':'), count;
+                        if (colon > 0 && int.TryParse(entry.Substring(colon + 1), out count))
+                            ((roominfos)parentwnd.Resources["roomsearchresults"]).Add(new roominfo(entry.Substring(0, colon), count));
                     }
                     break;
                 case (int)MsgMode.chat.fileuserstats:       // 8/{user}/{1or0}
