@@ -24,8 +24,8 @@ namespace LilyPad
 		{
 			if (navchatserverlistbox.SelectedItem != null )
 			{
-				bool precheck=((citems)parentwnd.Resources["citems1"]).Contains((citem)navchatserverlistbox.SelectedItem);
-				if(!precheck)
+				bool isopen=((citems)parentwnd.Resources["citems1"]).Contains((citem)navchatserverlistbox.SelectedItem);
+				if(!isopen)
 				{
 					parentwnd.Resources["selcitem1"]=(citem)navchatserverlistbox.SelectedItem;
 					citem citem1=(citem)navchatserverlistbox.SelectedItem;
