@@ -886,34 +886,34 @@ namespace LilyPad
         public int getClientNum()
         {
             bool goodone = false;
-            int retval13 = 1;
+            int clientnum = 1;
             while (goodone == false)
             {
-                if (msgs2.Keys.Contains<int>(retval13))
-                    retval13=retval13+1;
+                if (msgs2.Keys.Contains<int>(clientnum))
+                    clientnum=clientnum+1;
                 else
                 {
                     goodone = true;
-                    return retval13;
+                    return clientnum;
                 }
             }
-            return retval13;
+            return clientnum;
         }
         public int  getClientNum2()
         {
             bool goodone = false;
-            int retval13 = 1;
+            int clientnum = 1;
             while (goodone == false)
             {
-                if (msgs3.Keys.Contains<int>(retval13))
-                    retval13++;
+                if (msgs3.Keys.Contains<int>(clientnum))
+                    clientnum++;
                 else
                 {
                     goodone = true;
-                    return retval13;
+                    return clientnum;
                 }
             }
-            return retval13;
+            return clientnum;
         }
         public subfolder chatclientaddfolder(ref citem addcitem, bool ismain)
         {
