@@ -58,8 +58,8 @@ namespace LilyPad
         public System.IO.StreamWriter connlog;
         public int numstatreply;
         public int numstatsent;
-        public Dictionary<int, List<string>> msgs2 = new Dictionary<int, List<string>>();
-        public Dictionary<int, List<string>> msgs3 = new Dictionary<int, List<string>>();
+        public Dictionary<int, List<string>> chatmsgs = new Dictionary<int, List<string>>();
+        public Dictionary<int, List<string>> filemsgs = new Dictionary<int, List<string>>();
         public string rname1, uname1, pass1;
         public object locker = new object();
         public List<object> lockers1 = new List<object>();
@@ -754,7 +754,7 @@ namespace LilyPad
             folders folders1;
             bool sentstats = false;
             StringBuilder sb1;
-            lock (msgs2)
+            lock (chatmsgs)
             {
                 sentstats = false;
                 sb1 = new StringBuilder();
@@ -889,7 +889,7 @@ namespace LilyPad
             int clientnum = 1;
             while (goodone == false)
             {
-                if (msgs2.Keys.Contains<int>(clientnum))
+                if (chatmsgs.Keys.Contains<int>(clientnum))
                     clientnum=clientnum+1;
                 else
                 {
@@ -905,7 +905,7 @@ namespace LilyPad
             int clientnum = 1;
             while (goodone == false)
             {
-                if (msgs3.Keys.Contains<int>(clientnum))
+                if (filemsgs.Keys.Contains<int>(clientnum))
                     clientnum++;
                 else
                 {
@@ -921,10 +921,10 @@ namespace LilyPad
             MainChatWindow newmain1 = new MainChatWindow(ref Canvas1);
             items items1 = new items();
             int intclnum = getClientNum();
-            msgs2.Add(intclnum, new List<string>());
+            chatmsgs.Add(intclnum, new List<string>());
             object lock1 = new object();
             ClientChatConn ccd1 = new ClientChatConn(this, ref addcitem, ref selfilesiteinfo, newmain1,
-                ref msgs2, intclnum,lock1);
+                ref chatmsgs, intclnum,lock1);
             subfolder subfolder1 = new subfolder(0,1, newmain1,
                 items1, true, (BaseUserConn)ccd1, ref addcitem);
             ccd1.subfold1 = subfolder1;
@@ -944,9 +944,9 @@ namespace LilyPad
             BoxBool clientfilexfer1 = new BoxBool(false);
             FileBrowser filebrowser1 = new FileBrowser(ref Canvas1, this, ref clientfilexfer1);
             int intclnum = getClientNum2();
-            msgs3.Add(intclnum, new List<string>());
+            filemsgs.Add(intclnum, new List<string>());
             ClientFileConn ccd1 = new ClientFileConn(this, ref addcitem,
-                ref filebrowser1, ref msgs3,intclnum,ref clientfilexfer1);
+                ref filebrowser1, ref filemsgs,intclnum,ref clientfilexfer1);
             subfolder subfolder1 = new subfolder(1,12,
                 addcitem.name, filebrowser1, null, true, (BaseUserConn)ccd1, ref addcitem);
             selfcsubfolder = subfolder1;
