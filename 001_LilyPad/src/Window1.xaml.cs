@@ -883,7 +883,7 @@ namespace LilyPad
                 }
             }
         }
-        public int getClientNum()
+        public int getChatClientNum()
         {
             bool goodone = false;
             int clientnum = 1;
@@ -899,7 +899,7 @@ namespace LilyPad
             }
             return clientnum;
         }
-        public int  getClientNum2()
+        public int  getFileClientNum()
         {
             bool goodone = false;
             int clientnum = 1;
@@ -920,7 +920,7 @@ namespace LilyPad
                        Resources["selcitem1"] = addcitem;
             MainChatWindow newmain1 = new MainChatWindow(ref Canvas1);
             items items1 = new items();
-            int intclnum = getClientNum();
+            int intclnum = getChatClientNum();
             chatmsgs.Add(intclnum, new List<string>());
             object lock1 = new object();
             ClientChatConn ccd1 = new ClientChatConn(this, ref addcitem, ref selfilesiteinfo, newmain1,
@@ -943,7 +943,7 @@ namespace LilyPad
             Resources["selfitem1"] = addcitem;
             BoxBool clientfilexfer1 = new BoxBool(false);
             FileBrowser filebrowser1 = new FileBrowser(ref Canvas1, this, ref clientfilexfer1);
-            int intclnum = getClientNum2();
+            int intclnum = getFileClientNum();
             filemsgs.Add(intclnum, new List<string>());
             ClientFileConn ccd1 = new ClientFileConn(this, ref addcitem,
                 ref filebrowser1, ref filemsgs,intclnum,ref clientfilexfer1);
