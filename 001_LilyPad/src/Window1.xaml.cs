@@ -548,23 +548,23 @@ namespace LilyPad
                 }
             }
         }
-        public void removeallrooms(ClientChatConn ccd5)
+        public void removeallrooms(ClientChatConn ccdomain)
         {
             for (int i = 0, n = ((folders)Resources["folders1"]).Count; i < n; i++)
             {
                 for (int j = 0; j < ((folders)Resources["folders1"])[i].subfolds.Count; j++)
                 {
-                    if (((folders)Resources["folders1"])[i].subfolds[j].conndomain == ccd5)
+                    if (((folders)Resources["folders1"])[i].subfolds[j].conndomain == ccdomain)
                     {
                         for (int k = 0; k < ((folders)Resources["folders1"])[i].subfolds[j].items1.Count; k++)
                         {
                             item cur1 = ((folders)Resources["folders1"])[i].subfolds[j].items1[k];
                             if (cur1.name.str == "Rooms")
                             {
-                                int cursitems1 =0;
-                                while ( cursitems1 < cur1.sitems1.Count)
+                                int idx =0;
+                                while ( idx < cur1.sitems1.Count)
                                 {
-                                    subitem cur2 = cur1.sitems1[cursitems1];
+                                    subitem cur2 = cur1.sitems1[idx];
                                     ((ClientChatConn)((folders)Resources["folders1"])[i].subfolds[j].conndomain).roomslist.Remove((roomgrid)cur2.panel1);
                                     Canvas1.Children.Remove(cur2.panel1);
                                     cur1.sitems1.Remove(cur2);
