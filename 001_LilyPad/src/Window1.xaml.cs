@@ -840,21 +840,21 @@ namespace LilyPad
             }
             return false;
         }
-        public void changeUserStat1(string username2, string issrvr3)
+        public void changeUserStat1(string username, string issrvr)
         {
             if (!Dispatcher.CheckAccess())
             {
                 Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send,
-                    new changeUserStat1Delegate(changeUserStat1), username2, issrvr3);
+                    new changeUserStat1Delegate(changeUserStat1), username, issrvr);
                 return;
             }
-            changeUserStat(username2, issrvr3);
+            changeUserStat(username, issrvr);
             numstatreply++;
         }
-        public void changeUserStat(string username2, string issrvr3)
+        public void changeUserStat(string username, string issrvr)
         {
             bool isserver = false;
-            if (issrvr3 == "1")
+            if (issrvr == "1")
             {
                 isserver = true;
             }
@@ -872,7 +872,7 @@ namespace LilyPad
                             for (int i = 0; i < curroomgrid1.userslisbox.Items.Count; i++)
                             {
                                 userinchan cur = (userinchan)curroomgrid1.userslisbox.Items[i];
-                                if (cur.uname == username2)
+                                if (cur.uname == username)
                                 {
                                     cur.Isserver.Bool1 = isserver;
                                 }
@@ -1610,7 +1610,7 @@ namespace LilyPad
         private delegate roomgrid addprivateroomfinalDelegate(ClientChatConn curdomain, string username);
         private delegate void addroomInfoDelegate(SrvrChatConn ccdom3, string roomname, SrvrUserStats sus3);
         private delegate void addroomfinalDelegate(string rname, ClientChatConn inccdom);
-        private delegate void changeUserStat1Delegate(string username2, string issrvr3);
+        private delegate void changeUserStat1Delegate(string username, string issrvr);
         private delegate void closeWindowCallback();
         private delegate void openroomcontrolsDelegate(string roomname, IPNames banslist1, userclasses uclasses1, StreamWriter swriter, ref Dictionary<int, List<string>> msgs);
         private delegate void removeRoomDelegate(roomgrid room1, ClientChatConn userconnitem);
