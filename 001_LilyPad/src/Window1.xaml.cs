@@ -1565,16 +1565,16 @@ namespace LilyPad
             About aboutwindow1 = new About();
             aboutwindow1.ShowDialog();
         }
-         public void addroominfoitem(SrvrChatConn csdom3, string roomname,SrvrUserStats sus3)
+         public void addroominfoitem(SrvrChatConn csdomain, string roomname,SrvrUserStats stats)
          {
              if (!Dispatcher.CheckAccess())
              {
                  Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
-                 new addroomInfoDelegate(addroominfoitem), csdom3, roomname, sus3);
+                 new addroomInfoDelegate(addroominfoitem), csdomain, roomname, stats);
                  return;
              }
-             roomInfo newRoomInfo1 = new roomInfo(roomname,sus3);
-             csdom3.rooms.Add(newRoomInfo1);
+             roomInfo newRoomInfo1 = new roomInfo(roomname,stats);
+             csdomain.rooms.Add(newRoomInfo1);
          }
          private void helpmenuitem_Click(object sender, RoutedEventArgs e)
          {
@@ -1608,7 +1608,7 @@ namespace LilyPad
         private delegate void DispatcherOperationAddRoomCallback3(DispatcherFrame frame, string rname, ClientChatConn inccdom);
         private delegate void RemoveUserStatCallback(DispatcherFrame frame, SrvrUserStats1 coll12, int idx);
         private delegate roomgrid addprivateroomfinalDelegate(ClientChatConn curdomain, string username);
-        private delegate void addroomInfoDelegate(SrvrChatConn ccdom3, string roomname, SrvrUserStats sus3);
+        private delegate void addroomInfoDelegate(SrvrChatConn csdomain, string roomname, SrvrUserStats stats);
         private delegate void addroomfinalDelegate(string rname, ClientChatConn inccdom);
         private delegate void changeUserStat1Delegate(string username, string issrvr);
         private delegate void closeWindowCallback();
