@@ -1582,17 +1582,17 @@ namespace LilyPad
                  "http://lilypad.example/lilypadhelp.html");
          }
 
-         public void DoRemoveUserStat(SrvrUserStats1 coll12, int idx)
+         public void DoRemoveUserStat(SrvrUserStats1 statslist, int idx)
          {
              DispatcherFrame frame = new DispatcherFrame();
              var exitFrameOperation = Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
-                 new RemoveUserStatCallback(ExitDoRemoveUstatFrame), frame, coll12, idx);
+                 new RemoveUserStatCallback(ExitDoRemoveUstatFrame), frame, statslist, idx);
              Dispatcher.PushFrame(frame);
          }
-         public void ExitDoRemoveUstatFrame(Object f, SrvrUserStats1 coll12, int idx)
+         public void ExitDoRemoveUstatFrame(Object f, SrvrUserStats1 statslist, int idx)
          {
              ((DispatcherFrame)f).Continue = false;
-             coll12.RemoveAt(idx);
+             statslist.RemoveAt(idx);
          }
          public void closeMainWindow()
          {
@@ -1606,7 +1606,7 @@ namespace LilyPad
          }
 
         private delegate void DispatcherOperationAddRoomCallback3(DispatcherFrame frame, string rname, ClientChatConn inccdom);
-        private delegate void RemoveUserStatCallback(DispatcherFrame frame, SrvrUserStats1 coll12, int idx);
+        private delegate void RemoveUserStatCallback(DispatcherFrame frame, SrvrUserStats1 statslist, int idx);
         private delegate roomgrid addprivateroomfinalDelegate(ClientChatConn curdomain, string username);
         private delegate void addroomInfoDelegate(SrvrChatConn csdomain, string roomname, SrvrUserStats stats);
         private delegate void addroomfinalDelegate(string rname, ClientChatConn inccdom);
