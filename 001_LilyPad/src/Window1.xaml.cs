@@ -785,14 +785,14 @@ namespace LilyPad
                 folders folders2 = (folders)Resources["folders1"];
                 numstatreply = 0;
                 numstatsent = 0;
-                foreach (folder cur1 in folders2)
+                foreach (folder curfolder in folders2)
                 {
-                    if (cur1.conntype1 == 0)
+                    if (curfolder.conntype1 == 0)
                     {
-                        foreach (subfolder arcsf in cur1.subfolds)
+                        foreach (subfolder cursubfolder in curfolder.subfolds)
                         {
 
-                            ClientChatConn ccdomain = (ClientChatConn)arcsf.conndomain;
+                            ClientChatConn ccdomain = (ClientChatConn)cursubfolder.conndomain;
                             if (ccdomain.Isconnected.Bool1)
                             {
 
