@@ -1081,12 +1081,12 @@ namespace LilyPad
                 {
                     foreach (subfolder cursf in curfolder.subfolds)
                     {
-                        subfolder arcsf = new subfolder();
+                        subfolder foundsf = new subfolder();
                         if (ccd1 == cursf.conndomain)
                         {
                             cursf.removegrids(ref Canvas1, ref mainNavTreeView);
-                            arcsf = cursf;
-                            removeItem(arcsf, (int)MyEnums.subfoldertypes.chatclient);
+                            foundsf = cursf;
+                            removeItem(foundsf, (int)MyEnums.subfoldertypes.chatclient);
                             ((BoxBool)Resources["ccselconnstatus"]).Bool1 = false;
                             break;
                         }
@@ -1106,12 +1106,12 @@ namespace LilyPad
                 {
                     foreach (subfolder cursf in curfolder.subfolds)
                     {
-                        subfolder arcsf = new subfolder();
+                        subfolder foundsf = new subfolder();
                         if (ccd1 == cursf.conndomain)
                         {
                             cursf.removegrids(ref Canvas1, ref mainNavTreeView);
-                            arcsf = cursf;
-                            removeItem(arcsf, (int)MyEnums.subfoldertypes.fileclient);
+                            foundsf = cursf;
+                            removeItem(foundsf, (int)MyEnums.subfoldertypes.fileclient);
                             ((BoxBool)Resources["ccselconnstatus"]).Bool1 = false;
                             break;
                         }
