@@ -351,10 +351,10 @@ namespace LilyPad
                     }
                 }
             }
-            foreach (roomconninfo arc1 in so1.favrooms)
+            foreach (roomconninfo favroom in so1.favrooms)
             {
                 favroomslist favroomslist1 = (favroomslist)Resources["favrooms"];
-                favroomslist1.Add(arc1);
+                favroomslist1.Add(favroom);
             }
             if (ismain)
             {
