@@ -1414,12 +1414,12 @@ namespace LilyPad
                     if (curcsf.conndomain == conn)
                     {
                         chatselstreamwriter = ((ClientChatConn)(curcsf.conndomain)).swriter;
-                        favroomslist cure = (favroomslist)Resources["favrooms"];
-                        foreach (roomconninfo curexp in cure)
+                        favroomslist favrooms = (favroomslist)Resources["favrooms"];
+                        foreach (roomconninfo favroom in favrooms)
                         {
-                            if (curexp.autoJoin == true)
+                            if (favroom.autoJoin == true)
                             {
-                                addroom(curexp.roomname, curexp.loginuname, curexp.loginpass, conn);
+                                addroom(favroom.roomname, favroom.loginuname, favroom.loginpass, conn);
                             }
                         }
                     }
