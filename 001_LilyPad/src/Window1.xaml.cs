@@ -427,8 +427,8 @@ namespace LilyPad
                                 ref selfilesiteinfo, fontlist, 0, ref wmpvolume, ref lock1,
                                 (ClientChatConn)inccdom.subfold1.conndomain);
             Canvas1.Children.Add(newroomgrid);
-            subitem initem2 = new subitem(0,2,new StringObject(rname),newroomgrid,true,inccdom.subfold1);
-            inccdom.subfold1.items1.AddItem("Rooms", initem2, inccdom.subfold1, (int)MyEnums.subfoldertypes.chatclientsubfolder);
+            subitem newitem = new subitem(0,2,new StringObject(rname),newroomgrid,true,inccdom.subfold1);
+            inccdom.subfold1.items1.AddItem("Rooms", newitem, inccdom.subfold1, (int)MyEnums.subfoldertypes.chatclientsubfolder);
             ((ClientChatConn)inccdom.subfold1.conndomain).roomslist.Add(newroomgrid);
             Panel.SetZIndex(newroomgrid, ++highzidx);
             isfserverstarted();
@@ -974,8 +974,8 @@ namespace LilyPad
                                 ref selfilesiteinfo, fontlist, 0, ref wmpvolume, ref lock1,
                                 (ClientChatConn)inccdom.subfold1.conndomain);
             Canvas1.Children.Add(newroomgrid);
-            subitem initem2 = new subitem(0, 2, new StringObject(rname), newroomgrid, true, inccdom.subfold1);
-            inccdom.subfold1.items1.AddItem("Rooms", initem2, inccdom.subfold1, (int)MyEnums.subfoldertypes.chatclientsubfolder);
+            subitem newitem = new subitem(0, 2, new StringObject(rname), newroomgrid, true, inccdom.subfold1);
+            inccdom.subfold1.items1.AddItem("Rooms", newitem, inccdom.subfold1, (int)MyEnums.subfoldertypes.chatclientsubfolder);
 
             ((ClientChatConn)inccdom.subfold1.conndomain).roomslist.Add(newroomgrid);
             Panel.SetZIndex(newroomgrid, ++highzidx);
