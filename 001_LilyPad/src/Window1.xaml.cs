@@ -620,10 +620,10 @@ namespace LilyPad
                     new openroomcontrolsDelegate(openroomcontrols), roomname, banslist1, uclasses1, swriter,msgs);
                 return;
             }
-            RoomControls rooms1 = new RoomControls(roomname, banslist1, uclasses1, 
+            RoomControls roomcontrolswnd = new RoomControls(roomname, banslist1, uclasses1, 
                 (ClientChatConn)selccsubfolder.conndomain,ref msgs);
 
-            rooms1.Show();
+            roomcontrolswnd.Show();
         }
         private void fileclientbutton_Click_1(object sender, RoutedEventArgs e)
         {
