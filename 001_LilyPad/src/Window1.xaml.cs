@@ -502,17 +502,17 @@ namespace LilyPad
                 subfolder cursubfold1 = (subfolder)selccsubfolder;
                 for (int i = 0; i < cursubfold1.items1.Count; i++)
                 {
-                    item cur1 = cursubfold1.items1[i];
-                    if (cur1.name.str == "Rooms")
+                    item curitem = cursubfold1.items1[i];
+                    if (curitem.name.str == "Rooms")
                     {
-                        for (int j = 0; j < cur1.sitems1.Count; j++)
+                        for (int j = 0; j < curitem.sitems1.Count; j++)
                         {
-                            subitem cur2 = cur1.sitems1[j];
-                            if (cur2.name.str == rname)
+                            subitem cursubitem = curitem.sitems1[j];
+                            if (cursubitem.name.str == rname)
                             {
-                                ((ClientChatConn)cursubfold1.conndomain).roomslist.Remove((roomgrid)cur2.panel1);
-                                Canvas1.Children.Remove(cur2.panel1);
-                                cursubfold1.items1.RemoveItem("Rooms", cur2);
+                                ((ClientChatConn)cursubfold1.conndomain).roomslist.Remove((roomgrid)cursubitem.panel1);
+                                Canvas1.Children.Remove(cursubitem.panel1);
+                                cursubfold1.items1.RemoveItem("Rooms", cursubitem);
                                 return;
                             }
                         }
@@ -528,18 +528,18 @@ namespace LilyPad
                 subfolder cursubfold1 = (subfolder)selccsubfolder;
                 for (int i = 0; i < cursubfold1.items1.Count; i++)
                 {
-                    item cur1 = cursubfold1.items1[i];
-                    if (cur1.name.str == "Private Rooms")
+                    item curitem = cursubfold1.items1[i];
+                    if (curitem.name.str == "Private Rooms")
                     {
-                        for (int j = 0; j < cur1.sitems1.Count; j++)
+                        for (int j = 0; j < curitem.sitems1.Count; j++)
                         {
-                            subitem cur2 = cur1.sitems1[j];
-                            if (cur2.name.str == rname)
+                            subitem cursubitem = curitem.sitems1[j];
+                            if (cursubitem.name.str == rname)
                             {
-                                Canvas1.Children.Remove(cur2.panel1);
+                                Canvas1.Children.Remove(cursubitem.panel1);
 
-                                ((ClientChatConn)cursubfold1.conndomain).privroomslist.Remove((roomgrid)cur2.panel1);
-                                cursubfold1.items1.RemoveItem("Private Rooms", cur2);
+                                ((ClientChatConn)cursubfold1.conndomain).privroomslist.Remove((roomgrid)cursubitem.panel1);
+                                cursubfold1.items1.RemoveItem("Private Rooms", cursubitem);
                                 return;
                             }
                         }
@@ -558,18 +558,18 @@ namespace LilyPad
                     {
                         for (int k = 0; k < ((folders)Resources["folders1"])[i].subfolds[j].items1.Count; k++)
                         {
-                            item cur1 = ((folders)Resources["folders1"])[i].subfolds[j].items1[k];
-                            if (cur1.name.str == "Rooms")
+                            item curitem = ((folders)Resources["folders1"])[i].subfolds[j].items1[k];
+                            if (curitem.name.str == "Rooms")
                             {
                                 int idx =0;
-                                while ( idx < cur1.sitems1.Count)
+                                while ( idx < curitem.sitems1.Count)
                                 {
-                                    subitem cur2 = cur1.sitems1[idx];
-                                    ((ClientChatConn)((folders)Resources["folders1"])[i].subfolds[j].conndomain).roomslist.Remove((roomgrid)cur2.panel1);
-                                    Canvas1.Children.Remove(cur2.panel1);
-                                    cur1.sitems1.Remove(cur2);
+                                    subitem cursubitem = curitem.sitems1[idx];
+                                    ((ClientChatConn)((folders)Resources["folders1"])[i].subfolds[j].conndomain).roomslist.Remove((roomgrid)cursubitem.panel1);
+                                    Canvas1.Children.Remove(cursubitem.panel1);
+                                    curitem.sitems1.Remove(cursubitem);
                                 }
-                                ((folders)Resources["folders1"])[i].subfolds[j].items1.Remove(cur1);
+                                ((folders)Resources["folders1"])[i].subfolds[j].items1.Remove(curitem);
                                 break;
                             }
                         }
@@ -587,20 +587,20 @@ namespace LilyPad
             }
             for (int i = 0; i < userconnitem.subfold1.items1.Count; i++)
             {
-                item cur1 = userconnitem.subfold1.items1[i];
-                if (cur1.name.str == "Rooms")
+                item curitem = userconnitem.subfold1.items1[i];
+                if (curitem.name.str == "Rooms")
                 {
-                    for (int j = 0; j < cur1.sitems1.Count; j++)
+                    for (int j = 0; j < curitem.sitems1.Count; j++)
                     {
-                        subitem cur2 = cur1.sitems1[j];
-                        if (cur2.name.str == room1.roomname1)
+                        subitem cursubitem = curitem.sitems1[j];
+                        if (cursubitem.name.str == room1.roomname1)
                         {
-                            userconnitem.roomslist.Remove((roomgrid)cur2.panel1);
+                            userconnitem.roomslist.Remove((roomgrid)cursubitem.panel1);
                             Canvas1.Children.Remove(room1);
-                            cur1.sitems1.Remove(cur2);
-                            if (cur1.sitems1.Count == 0)
+                            curitem.sitems1.Remove(cursubitem);
+                            if (curitem.sitems1.Count == 0)
                             {
-                                userconnitem.subfold1.items1.RemoveItem("Rooms", cur2);
+                                userconnitem.subfold1.items1.RemoveItem("Rooms", cursubitem);
                             }
                             break;
                         }
