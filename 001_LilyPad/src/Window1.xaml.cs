@@ -463,11 +463,11 @@ namespace LilyPad
             if (findsubfolder != null)
             {
                 bool privroomfound = false;
-                foreach (item curitem1 in findsubfolder.items1)
+                foreach (item curitem in findsubfolder.items1)
                 {
-                    foreach (subitem curitem2 in curitem1.sitems1)
+                    foreach (subitem cursubitem in curitem.sitems1)
                     {
-                        if (curitem2.name.str == username)
+                        if (cursubitem.name.str == username)
                         {
                             privroomfound = true;
                         }
