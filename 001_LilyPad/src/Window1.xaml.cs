@@ -499,7 +499,7 @@ namespace LilyPad
         {
             if (selccsubfolder != null)
             {
-                subfolder cursubfold1 = (subfolder)selccsubfolder;
+                subfolder cursubfold1 = selccsubfolder;
                 for (int i = 0; i < cursubfold1.items1.Count; i++)
                 {
                     item curitem = cursubfold1.items1[i];
@@ -525,7 +525,7 @@ namespace LilyPad
         {
             if (selccsubfolder != null)
             {
-                subfolder cursubfold1 = (subfolder)selccsubfolder;
+                subfolder cursubfold1 = selccsubfolder;
                 for (int i = 0; i < cursubfold1.items1.Count; i++)
                 {
                     item curitem = cursubfold1.items1[i];
@@ -926,7 +926,7 @@ namespace LilyPad
             ClientChatConn ccd1 = new ClientChatConn(this, ref addcitem, ref selfilesiteinfo, newmain1,
                 ref chatmsgs, intclnum,lock1);
             subfolder subfolder1 = new subfolder(0,1, newmain1,
-                items1, true, (BaseUserConn)ccd1, ref addcitem);
+                items1, true, ccd1, ref addcitem);
             ccd1.subfold1 = subfolder1;
             selccsubfolder = subfolder1;
             subfolder1.subf1 = subfolder1;
@@ -948,7 +948,7 @@ namespace LilyPad
             ClientFileConn ccd1 = new ClientFileConn(this, ref addcitem,
                 ref filebrowser1, ref filemsgs,intclnum,ref clientfilexfer1);
             subfolder subfolder1 = new subfolder(1,12,
-                addcitem.name, filebrowser1, null, true, (BaseUserConn)ccd1, ref addcitem);
+                addcitem.name, filebrowser1, null, true, ccd1, ref addcitem);
             selfcsubfolder = subfolder1;
             fileselstreamwriter = ((ClientFileConn)selfcsubfolder.conndomain).swriter;
             AddItem(subfolder1, 1);
