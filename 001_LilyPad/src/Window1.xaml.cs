@@ -831,7 +831,7 @@ namespace LilyPad
                     foreach (subfolder cursf in curf.subfolds)
                     {
                         SrvrFileConn curconn = ((SrvrFileConn)cursf.conndomain);
-                        if (((SrvrFileConn)cursf.conndomain).isconnected.bool1)
+                        if (curconn.isconnected.bool1)
                         {
                             return true;
                         }
