@@ -319,8 +319,7 @@ namespace LilyPad
             Resources["selcitem1"] = so1.selcitem;
             foreach (citem curitem in so1.citemsall1)
             {
-                citems tempcitems = (citems)Resources["citemsall1"];
-                tempcitems.Add(curitem);
+                ((citems)Resources["citemsall1"]).Add(curitem);
             }
             int firstimported = ((citems)Resources["citems1"]).Count;
             foreach (citem curitem1 in so1.citems1)
@@ -329,16 +328,14 @@ namespace LilyPad
                 {
                     if (curitem1.Name.Str == curitem2.Name.Str)
                     {
-                        citems temp1 = (citems)Resources["citems1"];
-                        temp1.Add(curitem2);
+                        ((citems)Resources["citems1"]).Add(curitem2);
                     }
                 }
             }
             Resources["selfitem1"] = so1.selfitem;
             foreach (citem curitem in so1.fitemsall1)
             {
-                citems tempfitems = (citems)Resources["fitemsall1"];
-                tempfitems.Add(curitem);
+                ((citems)Resources["fitemsall1"]).Add(curitem);
             }
             foreach (citem curitem1 in so1.fitems1)
             {
@@ -346,8 +343,7 @@ namespace LilyPad
                 {
                     if (curitem1.Name.Str == curitem2.name.str)
                     {
-                        citems temp1 = (citems)Resources["fitems1"];
-                        temp1.Add(curitem2);
+                        ((citems)Resources["fitems1"]).Add(curitem2);
                     }
                 }
             }
