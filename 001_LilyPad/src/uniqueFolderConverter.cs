@@ -9,10 +9,10 @@ namespace LilyPad {
 		{
 			citems obj = value as citems;
 			List<String> foldernames = new List<string>();
-			foreach (citem str in obj) {
-				if (!foldernames.Contains(str.foldername))
+			foreach (citem curitem in obj) {
+				if (!foldernames.Contains(curitem.foldername))
 				{
-					foldernames.Add(str.foldername);
+					foldernames.Add(curitem.foldername);
 				}
 			}
 			return foldernames;
