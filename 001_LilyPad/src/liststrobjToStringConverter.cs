@@ -9,8 +9,8 @@ namespace LilyPad {
 		{
 			ObservableCollection<StringObject> obj = value as ObservableCollection<StringObject>;
 			String ret = String.Empty;
-			foreach (StringObject str in obj) {
-				ret += str.str;
+			foreach (StringObject strobj in obj) {
+				ret += strobj.str;
 			}
 			return ret;
 		}
