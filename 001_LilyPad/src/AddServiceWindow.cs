@@ -7,7 +7,7 @@ using System.Windows.Controls;
 namespace LilyPad
 {
     /// <summary>
-    /// AddServiceWindow.xaml ¿¡ ´ëÇÑ »óÈ£ÀÛ¿ë ³í¸®
+    /// Interaction logic for AddServiceWindow.xaml
     /// </summary>
     public partial class AddServiceWindow : Window
     {
