@@ -44,7 +44,7 @@ namespace LilyPad.Tests
             admin.sid = 7;
             classes.Add(admin);
             classes.Add(new userclass("everyone", new loginpw("", "")));
-            userclasses back = userclasses.GetIPNames(classes.MakeString());
+            userclasses back = userclasses.GetUserClasses(classes.MakeString());
             Assert.Equal(2, back.Count);
             Assert.Equal("admin", back[0].classname);
             Assert.Equal("admin", back[0].login.uname);

@@ -307,7 +307,7 @@ namespace LilyPad
                         // RoomControls sends its 19/ through the selected chat connection: this one
                         parentwnd.selccsubfolder = subfold1;
                         parentwnd.openroomcontrols(rem.Substring(0, first), IPNames.GetIPNames(rem.Substring(first + 1, last - first - 1)),
-                            userclasses.GetIPNames(rem.Substring(last + 1)), swriter, ref msgs);
+                            userclasses.GetUserClasses(rem.Substring(last + 1)), swriter, ref msgs);
                     }
                     break;
                 case (int)MsgMode.chat.queryfilestatus:     // 3/{user}/{address}/{isadmin}/{u}:{p}:{port}/...

@@ -227,7 +227,7 @@ namespace LilyPad {
                     // room rights apply: "19/{room}/{bans}/{classes}"
                     if (isop && a.Length == 4) {
                         ri.banlist = IPNames.GetIPNames(a[2]);
-                        ri.classes = userclasses.GetIPNames(a[3]);
+                        ri.classes = userclasses.GetUserClasses(a[3]);
                         tellrelays(((int)MsgMode.relay.setroomstats).ToString() + "/" + a[1] + "/" + ri.banlist.MakeString() + "/" + ri.classes.MakeString());
                     }
                     break;

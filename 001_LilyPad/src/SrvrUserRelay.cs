@@ -193,7 +193,7 @@ namespace LilyPad {
                 case MsgMode.relay.setroomstats:
                     // "012/{room}/{bans}/{classes}"
                     if (f.Length == 4)
-                        (recv.rooms.getRoom(f[1]) ?? newroom(f[1])).mergesettings(IPNames.GetIPNames(f[2]), userclasses.GetIPNames(f[3]));
+                        (recv.rooms.getRoom(f[1]) ?? newroom(f[1])).mergesettings(IPNames.GetIPNames(f[2]), userclasses.GetUserClasses(f[3]));
                     break;
                 case MsgMode.relay.fileuserstats:
                     // "016/{1or0}/{disp}/{u}:{p}:{port}/..."

@@ -29,7 +29,7 @@ using System;
             return sb1.ToString();
         }
 
-        public static userclasses GetIPNames(string str) {
+        public static userclasses GetUserClasses(string str) {
             userclasses classes = new userclasses();
             string[] lines = str.Split('|');
             string[] items;
