@@ -70,7 +70,7 @@ namespace LilyPad {
                 cmd.streamWriter.WriteLine("0");
                 cmd.streamWriter.Flush();
             }
-            cmd.sockl.Close();
+            cmd.sock.Close();
         }
 
         // True when host, resolved, is one of ips (an address typed as a number resolves to itself).

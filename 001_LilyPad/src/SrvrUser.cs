@@ -44,8 +44,8 @@ namespace LilyPad {
             } catch (Exception) {
             }
             foreach (commObjects co in new commObjects[] { cmdchan, pushchan }) {
-                if (co != null && co.sockl != null)
-                    co.sockl.Close();
+                if (co != null && co.sock != null)
+                    co.sock.Close();
             }
             if (pushchan != null && pushchan.server != null)
                 pushchan.server.Stop();
@@ -70,14 +70,14 @@ namespace LilyPad {
         bool acceptpush() {
             while (!pushchan.server.Pending()) {
                 // the peer gave up (its login socket closed) or the server stops
-                if (isstop3.ab || (cmdchan.sockl.Poll(0, SelectMode.SelectRead) && cmdchan.sockl.Available == 0))
+                if (isstop3.ab || (cmdchan.sock.Poll(0, SelectMode.SelectRead) && cmdchan.sock.Available == 0))
                     return false;
                 Thread.Sleep(50);
             }
             Socket sock = pushchan.server.AcceptSocket();
             NetworkStream ns = new NetworkStream(sock, true);
             lock (pushchan) {
-                pushchan.sockl = sock;
+                pushchan.sock = sock;
                 pushchan.netStream = ns;
                 pushchan.streamReader = new StreamReader(ns);
                 pushchan.streamWriter = new StreamWriter(ns);
@@ -94,7 +94,7 @@ namespace LilyPad {
                     + "/" + stats.extip + "/" + stats.intip + "/" + stats.netid + "/" + stats.initport);
             }
             while (!isstop3.ab) {
-                if (!cmdchan.sockl.Poll(100000, SelectMode.SelectRead))
+                if (!cmdchan.sock.Poll(100000, SelectMode.SelectRead))
                     continue;
                 string line = cmdchan.streamReader.ReadLine();
                 if (line == null || line == "end2")
@@ -108,7 +108,7 @@ namespace LilyPad {
             lock (pushchan) {
                 pushchan.streamWriter.WriteLine("end");
                 pushchan.streamWriter.Flush();
-                if (pushchan.sockl.Poll(5000000, SelectMode.SelectRead))
+                if (pushchan.sock.Poll(5000000, SelectMode.SelectRead))
                     pushchan.streamReader.ReadLine();
             }
         }

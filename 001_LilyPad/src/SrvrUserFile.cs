@@ -17,7 +17,7 @@ namespace LilyPad {
             try {
                 DateTime waitstart = DateTime.Now;
                 while (true) {
-                    if (!cmdchan.sockl.Poll(100000, SelectMode.SelectRead)) {
+                    if (!cmdchan.sock.Poll(100000, SelectMode.SelectRead)) {
                         // a stop ends the session at once, except in the client's transfer mode, which it leaves
                         // only when a transfer is stopped (or, its queue done, by falling silent)
                         if (isstop3.ab && (!filexfer || (DateTime.Now - waitstart).TotalSeconds > 5)) {
@@ -86,7 +86,7 @@ namespace LilyPad {
                 do { a = filereadline(pushchan); } while (a != null && a != "end2");
             }
             string l;
-            while (cmdchan.sockl.Poll(1000000, SelectMode.SelectRead) && (l = filereadline(cmdchan)) != null && l != "end2")
+            while (cmdchan.sock.Poll(1000000, SelectMode.SelectRead) && (l = filereadline(cmdchan)) != null && l != "end2")
                 fileanswer("1");
         }
 
@@ -240,7 +240,7 @@ namespace LilyPad {
                     fs.Position = startpos;
                 lock (pushchan) {
                     while (done < length && !stop) {
-                        while (pushchan.sockl.Poll(0, SelectMode.SelectRead)) {
+                        while (pushchan.sock.Poll(0, SelectMode.SelectRead)) {
                             string l = filereadline(pushchan);
                             if (l == null)
                                 throw new IOException("push channel closed");
@@ -315,7 +315,7 @@ namespace LilyPad {
         // waits for data, polling; once isstop3 is set it gives up after 5 s of silence
         bool filewait(commObjects c) {
             DateTime start = DateTime.Now;
-            while (!c.sockl.Poll(100000, SelectMode.SelectRead))
+            while (!c.sock.Poll(100000, SelectMode.SelectRead))
                 if (isstop3.ab && (DateTime.Now - start).TotalSeconds > 5)
                     return false;
             return true;

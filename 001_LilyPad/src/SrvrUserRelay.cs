@@ -267,7 +267,7 @@ namespace LilyPad {
         public static string pollline(commObjects c, bbox stop) {
             List<byte> bytes = new List<byte>();
             while (true) {
-                if (!c.sockl.Poll(100000, SelectMode.SelectRead)) {
+                if (!c.sock.Poll(100000, SelectMode.SelectRead)) {
                     if (stop.ab)
                         return null;
                     continue;

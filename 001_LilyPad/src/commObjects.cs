@@ -6,7 +6,7 @@ namespace LilyPad
     public class commObjects
     {
         public TcpListener server;
-        public Socket sockl;
+        public Socket sock;
         public NetworkStream netStream;
         public StreamWriter streamWriter;
         public StreamReader streamReader;
@@ -14,7 +14,7 @@ namespace LilyPad
         public commObjects()
         {
             server = null;
-            sockl = null;
+            sock = null;
             netStream = null;
             streamWriter = null;
             streamReader = null;
@@ -23,7 +23,7 @@ namespace LilyPad
         public commObjects(TcpListener server, Socket sock, NetworkStream netStream, StreamWriter streamWriter, StreamReader streamReader)
         {
             this.server = server;
-            this.sockl = sock;
+            this.sock = sock;
             this.netStream = netStream;
             this.streamWriter = streamWriter;
             this.streamReader = streamReader;
