@@ -369,16 +369,16 @@ namespace LilyPad
                                 remotepath = curpath.ToString();
                                 clearremotefile();
                                 string spath = fb3.queuelist[0].file.path + "\\" + fb3.queuelist[0].file.name;
-                                System.IO.DirectoryInfo ac = new System.IO.DirectoryInfo(spath);
-                                System.IO.DirectoryInfo[] ad = ac.GetDirectories("*.*");
+                                System.IO.DirectoryInfo updir = new System.IO.DirectoryInfo(spath);
+                                System.IO.DirectoryInfo[] subdirs = updir.GetDirectories("*.*");
                                 int j = 1;
-                                foreach (System.IO.DirectoryInfo di in ad)
+                                foreach (System.IO.DirectoryInfo di in subdirs)
                                 {
                                     inserttoqueue(j, new queueitem(new fileinfo(di.Name, spath, 0, (int)FileType.Directory, fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name), fb3.queuelist[0].dest, true));
                                     j++;
                                 }
-                                System.IO.FileInfo[] af = ac.GetFiles("*.*");
-                                foreach (System.IO.FileInfo fi in af)
+                                System.IO.FileInfo[] files = updir.GetFiles("*.*");
+                                foreach (System.IO.FileInfo fi in files)
                                 {
                                     inserttoqueue(j, new queueitem(new fileinfo(fi.Name, spath, fi.Length, (int)FileType.File, fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name), fb3.queuelist[0].dest, true));
                                     j++;
@@ -403,8 +403,8 @@ namespace LilyPad
                                     prevpath = remotepath;
                                 }
                                 
-                                System.IO.FileInfo fi3 = new System.IO.FileInfo(fb3.queuelist[0].file.path + "\\" + fb3.queuelist[0].file.name);
-                                fs = fi3.OpenRead();
+                                System.IO.FileInfo upfile = new System.IO.FileInfo(fb3.queuelist[0].file.path + "\\" + fb3.queuelist[0].file.name);
+                                fs = upfile.OpenRead();
                                 
                                 try
                                 {
@@ -419,8 +419,8 @@ namespace LilyPad
                                 }
 
 
-                                string tempmsgline = sreaderRecv.ReadLine();
-                                if (tempmsgline == "011")
+                                string reply = sreaderRecv.ReadLine();
+                                if (reply == "011")
                                 {
                                     curpath.Remove(0, curpath.Length);
                                     curpath.Append(fb3.queuelist[0].dest);
@@ -524,15 +524,15 @@ namespace LilyPad
                             }
                             else
                             {
-                                string subsubdir = "";
+                                string remotesubdir = "";
                                 if (fb3.queuelist[0].file.subdir.Length > 0)
                                 {
-                                    subsubdir = "/" + fb3.queuelist[0].file.subdir.Remove(fb3.queuelist[0].file.subdir.Length - 1);
+                                    remotesubdir = "/" + fb3.queuelist[0].file.subdir.Remove(fb3.queuelist[0].file.subdir.Length - 1);
                                 }
-                                if (prevpath != fb3.queuelist[0].file.path + subsubdir)
+                                if (prevpath != fb3.queuelist[0].file.path + remotesubdir)
                                 {
                                     clearremotefile();
-                                    swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + fb3.queuelist[0].file.path + subsubdir);
+                                    swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + fb3.queuelist[0].file.path + remotesubdir);
                                     swriter.Flush();
                                     msg = sreaderRecv.ReadLine();
                                     messageParser2(msg, false);
@@ -540,14 +540,14 @@ namespace LilyPad
                                     swriterRecv.WriteLine("affirm8");
                                     swriterRecv.Flush();
                                     reloadLocalList();
-                                    remotepath = fb3.queuelist[0].file.path + subsubdir;
+                                    remotepath = fb3.queuelist[0].file.path + remotesubdir;
                                     prevpath = remotepath;
                                 }
                                 string userdestpath = "";
                                 if (fb3.queuelist[0].file.subdir.Length > 0)
                                 {
-                                    string tempur = fb3.queuelist[0].file.subdir.Replace('/', '\\');
-                                    userdestpath = "\\" + tempur.Remove(tempur.Length - 1);
+                                    string winsubdir = fb3.queuelist[0].file.subdir.Replace('/', '\\');
+                                    userdestpath = "\\" + winsubdir.Remove(winsubdir.Length - 1);
                                 }
                                 if (!isunderfolder(fb3.queuelist[0].dest, fb3.queuelist[0].dest + userdestpath + "\\" + fb3.queuelist[0].file.name))
                                 {
@@ -565,21 +565,21 @@ namespace LilyPad
                                 }
                                 long startpos = 0;
                                 string fpath = dlpath.ToString() + "\\" + fb3.queuelist[0].file.name;
-                                bool dlstatus = false;
+                                bool resuming = false;
                                 if (File.Exists(fpath))
                                 {
                                     fs = new FileStream(fpath, FileMode.Open);
                                     fi2 = new System.IO.FileInfo(fpath);
                                     startpos = fi2.Length;
                                     fs.Position = fi2.Length;
-                                    dlstatus = true;
+                                    resuming = true;
                                 }
                                 swriter.WriteLine(((int)FileCommands.recvfile).ToString() + "/" + startpos.ToString() + "/" + fb3.queuelist[0].file.path + "/" + fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name);
                                 swriter.Flush();
-                                string tempmsgline = sreader.ReadLine();
-                                if (tempmsgline == "011")
+                                string reply = sreader.ReadLine();
+                                if (reply == "011")
                                 {
-                                    if (!dlstatus)
+                                    if (!resuming)
                                     {
                                         fs = new FileStream(fpath, FileMode.OpenOrCreate);
                                         fi2 = new System.IO.FileInfo(fpath);
@@ -609,8 +609,8 @@ namespace LilyPad
                                     Int32 len = 0;
                                     Int32 activelen = 0;
                                     Int32 activecommand = 0;
-                                    Int32 i1 = 0;
-                                    Int32 i2 = 0;
+                                    Int32 endlen = 0;
+                                    Int32 partlen = 0;
 
                                     while (longdowntotal > downloaded && !stop)
                                     {
@@ -656,15 +656,15 @@ namespace LilyPad
                                             {
                                                 iout = iin;
                                                 iin = iin + len - prevlen;
-                                                i1 = iin - iout;
+                                                endlen = iin - iout;
                                                 readyh = true;
                                                 flag = true;
                                                 prevlen = 0;
-                                                fs.Write(data, iout, i1);
+                                                fs.Write(data, iout, endlen);
                                                 fs.Flush();
-                                                downloaded += i1;
-                                                rates.ratetemp += i1;
-                                                rates.totalread += i1;
+                                                downloaded += endlen;
+                                                rates.ratetemp += endlen;
+                                                rates.totalread += endlen;
                                                 if (activecommand == 21)
                                                 {
                                                     stop = true;
@@ -678,19 +678,19 @@ namespace LilyPad
                                                     flag = false;
                                                 }
                                                 iin = recvbytes;
-                                                i2 = iin - iout;
-                                                fs.Write(data, iout, i2);
+                                                partlen = iin - iout;
+                                                fs.Write(data, iout, partlen);
                                                 fs.Flush();
-                                                downloaded += i2;
-                                                prevlen += i2;
-                                                rates.ratetemp += i2;
-                                                rates.totalread += i2;
+                                                downloaded += partlen;
+                                                prevlen += partlen;
+                                                rates.ratetemp += partlen;
+                                                rates.totalread += partlen;
                                             }
                                         }
                                     }
                                     fs.Close();
                                 }
-                                else if (dlstatus)
+                                else if (resuming)
                                 {
                                     fs.Close();
                                 }
