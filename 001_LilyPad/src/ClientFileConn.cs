@@ -44,7 +44,7 @@ namespace LilyPad
         public Dictionary<int, List<string>> msgs;
         private intholder ih;
         private FileStream fs;
-        private System.IO.FileInfo fi2;
+        private System.IO.FileInfo dlfile;
         private bool errorcaught;
         public fileinfos1 sresults = new fileinfos1();
         private StringBuilder curpath;
@@ -569,9 +569,9 @@ namespace LilyPad
                                 if (File.Exists(fpath))
                                 {
                                     fs = new FileStream(fpath, FileMode.Open);
-                                    fi2 = new System.IO.FileInfo(fpath);
-                                    startpos = fi2.Length;
-                                    fs.Position = fi2.Length;
+                                    dlfile = new System.IO.FileInfo(fpath);
+                                    startpos = dlfile.Length;
+                                    fs.Position = dlfile.Length;
                                     resuming = true;
                                 }
                                 swriter.WriteLine(((int)FileCommands.recvfile).ToString() + "/" + startpos.ToString() + "/" + fb3.queuelist[0].file.path + "/" + fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name);
@@ -582,7 +582,7 @@ namespace LilyPad
                                     if (!resuming)
                                     {
                                         fs = new FileStream(fpath, FileMode.OpenOrCreate);
-                                        fi2 = new System.IO.FileInfo(fpath);
+                                        dlfile = new System.IO.FileInfo(fpath);
                                         reloadLocalList();
                                     }
 
