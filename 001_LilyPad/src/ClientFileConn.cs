@@ -586,8 +586,7 @@ namespace LilyPad
                                         reloadLocalList();
                                     }
 
-                                    string templ = sreader.ReadLine();
-                                    long longdowntotal = Int64.Parse(templ);
+                                    long longdowntotal = Int64.Parse(sreader.ReadLine());
                                     rates.dtstart = DateTime.Now;
                                     rates.filelength = longdowntotal;
                                     rates.ratetemp = 0;
@@ -848,8 +847,7 @@ namespace LilyPad
                 }
 
                 string fe = string.Format("{0:00}:{1:00}:{2:00}:{3:00}", daystotal, hourstotal, minutestotal, secondstotal);
-                DateTime datetemp = DateTime.Now;
-                TimeSpan tspantemp = datetemp - rates.dtstart;
+                TimeSpan tspantemp = DateTime.Now - rates.dtstart;
                 string fg = string.Format("{0:00}:{1:00}:{2:00}:{3:00}", (tspantemp.Days), (tspantemp.Hours), (tspantemp.Minutes), (tspantemp.Seconds));
                 setprogress(perc1, fb, fe, fg);
 
