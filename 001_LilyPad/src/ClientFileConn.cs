@@ -814,42 +814,42 @@ namespace LilyPad
                 rateunit = " Bytes/s";
                 finalbytes = rates.ratefinal;
             }
-            string fb = string.Format("{0:0.00} {1}", finalbytes, rateunit);
+            string ratetext = string.Format("{0:0.00} {1}", finalbytes, rateunit);
             if (rates.ratefinal > 0)
             {
-                long daystotal, hourstotal, minutestotal, secondstotal, timedivby;
-                timedivby = (long)(rates.filelength - rates.totalread) / rates.ratefinal;
+                long daystotal, hourstotal, minutestotal, secondstotal, secsleft;
+                secsleft = (long)(rates.filelength - rates.totalread) / rates.ratefinal;
                 daystotal = 0;
                 hourstotal = 0;
                 minutestotal = 0;
                 secondstotal = 0;
-                if (timedivby > 86400)
+                if (secsleft > 86400)
                 {
-                    daystotal = timedivby / 24 / 60 / 60;
-                    hourstotal = timedivby / 60 / 60 - (daystotal * 24);
-                    minutestotal = timedivby / 60 - (hourstotal * 60) - (daystotal * 24 * 60);
-                    secondstotal = timedivby - (minutestotal * 60) - (hourstotal * 60 * 60) - (daystotal * 24 * 60 * 60);
+                    daystotal = secsleft / 24 / 60 / 60;
+                    hourstotal = secsleft / 60 / 60 - (daystotal * 24);
+                    minutestotal = secsleft / 60 - (hourstotal * 60) - (daystotal * 24 * 60);
+                    secondstotal = secsleft - (minutestotal * 60) - (hourstotal * 60 * 60) - (daystotal * 24 * 60 * 60);
                 }
-                else if (timedivby > 3600)
+                else if (secsleft > 3600)
                 {
-                    hourstotal = timedivby / 60 / 60;
-                    minutestotal = timedivby / 60 - (hourstotal * 60);
-                    secondstotal = timedivby - (minutestotal * 60) - (hourstotal * 60 * 60);
+                    hourstotal = secsleft / 60 / 60;
+                    minutestotal = secsleft / 60 - (hourstotal * 60);
+                    secondstotal = secsleft - (minutestotal * 60) - (hourstotal * 60 * 60);
                 }
-                else if (timedivby > 60)
+                else if (secsleft > 60)
                 {
-                    minutestotal = timedivby / 60;
-                    secondstotal = timedivby - (minutestotal * 60);
+                    minutestotal = secsleft / 60;
+                    secondstotal = secsleft - (minutestotal * 60);
                 }
                 else
                 {
-                    secondstotal = timedivby;
+                    secondstotal = secsleft;
                 }
 
-                string fe = string.Format("{0:00}:{1:00}:{2:00}:{3:00}", daystotal, hourstotal, minutestotal, secondstotal);
-                TimeSpan tspantemp = DateTime.Now - rates.dtstart;
-                string fg = string.Format("{0:00}:{1:00}:{2:00}:{3:00}", (tspantemp.Days), (tspantemp.Hours), (tspantemp.Minutes), (tspantemp.Seconds));
-                setprogress(perc1, fb, fe, fg);
+                string lefttext = string.Format("{0:00}:{1:00}:{2:00}:{3:00}", daystotal, hourstotal, minutestotal, secondstotal);
+                TimeSpan elapsed = DateTime.Now - rates.dtstart;
+                string elapsedtext = string.Format("{0:00}:{1:00}:{2:00}:{3:00}", (elapsed.Days), (elapsed.Hours), (elapsed.Minutes), (elapsed.Seconds));
+                setprogress(perc1, ratetext, lefttext, elapsedtext);
 
             
             }
