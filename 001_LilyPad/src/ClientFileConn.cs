@@ -170,7 +170,7 @@ namespace LilyPad
                     curpath.Append("/");
                     addmsg(((int)FileCommands.showdir).ToString() + "//");
                     reloadLocalList();
-                    ((FileBrowser)(object)parentwnd.selfcsubfolder.panel1).swriter = swriter;
+                    ((FileBrowser)parentwnd.selfcsubfolder.panel1).swriter = swriter;
                     (parentwnd.Resources["ccselconnstatus"] as BoxBool).Bool1 = true;
                     isconnected.Bool1 = true;
                     parentwnd.fileselstreamwriter = swriter;
@@ -818,7 +818,7 @@ namespace LilyPad
             if (rates.ratefinal > 0)
             {
                 long daystotal, hourstotal, minutestotal, secondstotal, secsleft;
-                secsleft = (long)(rates.filelength - rates.totalread) / rates.ratefinal;
+                secsleft = (rates.filelength - rates.totalread) / rates.ratefinal;
                 daystotal = 0;
                 hourstotal = 0;
                 minutestotal = 0;
