@@ -1014,12 +1014,12 @@ namespace LilyPad
 
         public void messageParser2(string msg1, bool toqueue)
         {
-            int len1 = msg1.IndexOf('/', 0);
-            int firstnum = Int32.Parse(msg1.Substring(0, len1));
+            int slash = msg1.IndexOf('/', 0);
+            int code = Int32.Parse(msg1.Substring(0, slash));
             string rem = "";
-            if (len1 >= 1)
+            if (slash >= 1)
             {
-                rem = msg1.Substring(len1 + 1);
+                rem = msg1.Substring(slash + 1);
             }
             string usesubdir = "";
             string destdir = "";
@@ -1039,7 +1039,7 @@ namespace LilyPad
             int i = 0;
             int j = 0;
             string name, size, type;
-            switch (firstnum)
+            switch (code)
             {
                 case (int)FileCommands.showdir:
                     i = 0;
@@ -1135,11 +1135,11 @@ namespace LilyPad
                         {
                             j = rem.Length;
                         }
-                        int slash3 = rem.LastIndexOf('/', j - 1);
-                        int slash4 = rem.LastIndexOf('/', slash3 - 1);
-                        size = rem.Substring(slash3 + 1, j - slash3 - 1);
-                        name = rem.Substring(slash4 + 1, slash3 - slash4 - 1);
-                        string path = rem.Substring(i + 2, slash4 - i - 2);
+                        int sizeslash = rem.LastIndexOf('/', j - 1);
+                        int nameslash = rem.LastIndexOf('/', sizeslash - 1);
+                        size = rem.Substring(sizeslash + 1, j - sizeslash - 1);
+                        name = rem.Substring(nameslash + 1, sizeslash - nameslash - 1);
+                        string path = rem.Substring(i + 2, nameslash - i - 2);
                         type = rem.Substring(i + 1, 1);
                         addsearchresults(new fileinfo(name, path, long.Parse(size), int.Parse(type), ""));
                         i = j;
