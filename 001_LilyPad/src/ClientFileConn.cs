@@ -752,16 +752,16 @@ namespace LilyPad
 
 
 
-        delegate void findandremovegridsfileDelegate(ClientFileConn ccd2);
-        private void findandremovefilegrids(ClientFileConn ccd2)
+        delegate void findandremovegridsfileDelegate(ClientFileConn conn);
+        private void findandremovefilegrids(ClientFileConn conn)
         {
             if (!parentwnd.Dispatcher.CheckAccess())
             {
                 parentwnd.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
-                    new findandremovegridsfileDelegate(findandremovefilegrids), ccd2);
+                    new findandremovegridsfileDelegate(findandremovefilegrids), conn);
                 return;
             }
-            parentwnd.Dispatcher.BeginInvoke(new Action(() => { parentwnd.findandremovegridsfile(ref ccd2); }));
+            parentwnd.Dispatcher.BeginInvoke(new Action(() => { parentwnd.findandremovegridsfile(ref conn); }));
         }
 
 
