@@ -108,8 +108,8 @@ namespace LilyPad
                     MessageBox.Show("Error: Connection requires a valid port.");
                     return;
                 }
-                int usport;
-                if (!Int32.TryParse(connitem.port, out usport) || usport > 65535 || usport < 0)
+                int portnum;
+                if (!Int32.TryParse(connitem.port, out portnum) || portnum > 65535 || portnum < 0)
                 {
                     MessageBox.Show("Error: Connection requires a valid port.");
                     return;
