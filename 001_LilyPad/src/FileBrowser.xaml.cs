@@ -191,7 +191,7 @@ namespace LilyPad
             conn = (ClientFileConn)(parentwnd.selfcsubfolder.conndomain);
             lock (conn.msgs[conn.clientnum])
             {
-                conn.msgs[conn.clientnum].Add(3.ToString() + "/");
+                conn.msgs[conn.clientnum].Add(((int)FileCommands.beginxfer).ToString() + "/");
                 Monitor.Pulse(conn.msgs[conn.clientnum]);
             }
         }
@@ -207,7 +207,7 @@ namespace LilyPad
             conn = (ClientFileConn)(parentwnd.selfcsubfolder.conndomain);
             lock (conn.msgs[conn.clientnum])
             {
-                conn.msgs[conn.clientnum].Add(3.ToString() + "/");
+                conn.msgs[conn.clientnum].Add(((int)FileCommands.beginxfer).ToString() + "/");
                 Monitor.Pulse(conn.msgs[conn.clientnum]);
             }
         }
@@ -247,7 +247,7 @@ namespace LilyPad
             conn = (ClientFileConn)(parentwnd.selfcsubfolder.conndomain);
             lock (conn.msgs[conn.clientnum])
             {
-                conn.msgs[conn.clientnum].Add(3.ToString() + "/");
+                conn.msgs[conn.clientnum].Add(((int)FileCommands.beginxfer).ToString() + "/");
                 Monitor.Pulse(conn.msgs[conn.clientnum]);
             }
         }
@@ -321,7 +321,7 @@ namespace LilyPad
                 ClientFileConn conn;
 
                 conn = (ClientFileConn)(parentwnd.selfcsubfolder.conndomain);
-                conn.addmsg(1.ToString() + "/" + (string)remotecombobox.SelectedItem);
+                conn.addmsg(((int)FileCommands.showdir).ToString() + "/" + (string)remotecombobox.SelectedItem);
             }
         }
 
