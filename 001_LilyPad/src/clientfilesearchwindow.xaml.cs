@@ -40,7 +40,7 @@ namespace LilyPad
         {
             lock (parentdom.msgs[parentdom.clientnum])
             {
-                parentdom.msgs[parentdom.clientnum].Add(((int)4).ToString() + "/" + searchtextbox.Text);
+                parentdom.msgs[parentdom.clientnum].Add(((int)FileCommands.searchdir).ToString() + "/" + searchtextbox.Text);
                 Monitor.Pulse(parentdom.msgs[parentdom.clientnum]);
             }
         }
