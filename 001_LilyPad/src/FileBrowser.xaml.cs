@@ -48,7 +48,7 @@ namespace LilyPad
 
         protected void RemoteHandleDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (RemoteListView.SelectedItem != null && ((fileinfo)RemoteListView.SelectedItem).type != 3 && isxfer.bool1 == false)
+            if (RemoteListView.SelectedItem != null && ((fileinfo)RemoteListView.SelectedItem).type != (int)filetype.file && isxfer.bool1 == false)
             {
                 if (curpath.ToString() == "/")
                 {
@@ -56,7 +56,7 @@ namespace LilyPad
                 }
                 else
                 {
-                    if (((fileinfo)RemoteListView.SelectedItem).type == 0)
+                    if (((fileinfo)RemoteListView.SelectedItem).type == (int)filetype.drivemaster)
                     {
                         int index = curpath.ToString().LastIndexOf('/');
                         curpath.Remove(index, curpath.ToString().Length - index);
@@ -66,7 +66,7 @@ namespace LilyPad
                             curpath.Append("/");
                         }
                     }
-                    else if (((fileinfo)RemoteListView.SelectedItem).type == 2)
+                    else if (((fileinfo)RemoteListView.SelectedItem).type == (int)filetype.folder)
                     {
                         curpath.Append("/" + ((fileinfo)RemoteListView.SelectedItem).name);
                     }
@@ -81,7 +81,7 @@ namespace LilyPad
 
         protected void LocalHandleDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (LocalListView.SelectedItem != null && ((fileinfo)LocalListView.SelectedItem).type != 3)
+            if (LocalListView.SelectedItem != null && ((fileinfo)LocalListView.SelectedItem).type != (int)filetype.file)
             {
                 if (isxfer.bool1 == false)
                 {
@@ -94,7 +94,7 @@ namespace LilyPad
                     {
                         int check = dlpath.ToString().LastIndexOf("\\");
                         int check2 = dlpath.ToString().LastIndexOf("\\", check - 1);
-                        if (((fileinfo)LocalListView.SelectedItem).type == 0)
+                        if (((fileinfo)LocalListView.SelectedItem).type == (int)filetype.drivemaster)
                         {
                             if (check == 2 && dlpath.Length <= check + 1)
                             {
@@ -138,7 +138,7 @@ namespace LilyPad
         public void reloadListViews3()
         {
             locallist.Clear();
-            locallist.Add(new fileinfo("", "", 0, 0, ""));
+            locallist.Add(new fileinfo("", "", 0, (int)filetype.drivemaster, ""));
             if (dlpath.ToString() == "")
             {
                 string[] locallogicaldrives1;
@@ -146,7 +146,7 @@ namespace LilyPad
                 locallogicaldrives1 = Environment.GetLogicalDrives();
                 foreach (string drive in locallogicaldrives1)
                 {
-                    locallist.Add(new fileinfo(drive, "", 0, 1, ""));
+                    locallist.Add(new fileinfo(drive, "", 0, (int)filetype.drive, ""));
                 }
             }
             else
@@ -161,12 +161,12 @@ namespace LilyPad
                     localsubfolders = localdir.GetDirectories("*.*");
                     foreach (DirectoryInfo subfolder in localsubfolders)
                     {
-                        locallist.Add(new fileinfo(subfolder.Name, dlpath.ToString(), 0, 2, ""));
+                        locallist.Add(new fileinfo(subfolder.Name, dlpath.ToString(), 0, (int)filetype.folder, ""));
                     }
                     localfiles1 = localdir.GetFiles("*.*");
                     foreach (FileInfo localfile1 in localfiles1)
                     {
-                        locallist.Add(new fileinfo(localfile1.Name, dlpath.ToString(), localfile1.Length, 3, ""));
+                        locallist.Add(new fileinfo(localfile1.Name, dlpath.ToString(), localfile1.Length, (int)filetype.file, ""));
                     }
                 }
                 catch (UnauthorizedAccessException e)
