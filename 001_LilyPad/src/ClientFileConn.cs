@@ -1044,7 +1044,7 @@ namespace LilyPad
                 case (int)FileCommands.showdir:
                     i = 0;
                     j = 0;
-                    addremotefile(new fileinfo("", "", 0, 0, ""));
+                    addremotefile(new fileinfo("", "", 0, (int)filetype.drivemaster, ""));
                     int k = 0;
                     for (i = 0; i < rem.Length; )
                     {
@@ -1147,7 +1147,7 @@ namespace LilyPad
                     break;
 
                 case (int)FileCommands.confirmupdate:
-                    addremotefile(new fileinfo("", "", 0, 0, ""));
+                    addremotefile(new fileinfo("", "", 0, (int)filetype.drivemaster, ""));
                     break;
                 case (int)FileCommands.createdir:
                     break;
