@@ -92,23 +92,23 @@ namespace LilyPad
                     }
                     else
                     {
-                        int check = dlpath.ToString().LastIndexOf("\\");
-                        int check2 = dlpath.ToString().LastIndexOf("\\", check - 1);
+                        int lastsep = dlpath.ToString().LastIndexOf("\\");
+                        int prevsep = dlpath.ToString().LastIndexOf("\\", lastsep - 1);
                         if (((fileinfo)LocalListView.SelectedItem).type == (int)filetype.drivemaster)
                         {
-                            if (check == 2 && dlpath.Length <= check + 1)
+                            if (lastsep == 2 && dlpath.Length <= lastsep + 1)
                             {
                                 dlpath.Remove(0, dlpath.Length);
                             }
-                            else if (check2 == -1)
+                            else if (prevsep == -1)
                             {
-                                string directorystring = dlpath.ToString().Substring(0, check + 1);
+                                string directorystring = dlpath.ToString().Substring(0, lastsep + 1);
                                 dlpath.Remove(0, dlpath.Length);
                                 dlpath.Append(directorystring);
                             }
                             else
                             {
-                                string directorystring = dlpath.ToString().Substring(0, check);
+                                string directorystring = dlpath.ToString().Substring(0, lastsep);
                                 dlpath.Remove(0, dlpath.Length);
                                 dlpath.Append(directorystring);
                             }
@@ -119,7 +119,7 @@ namespace LilyPad
                             {
                                 dlpath.Append(((fileinfo)LocalListView.SelectedItem).name);
                             }
-                            else if (check == 2 && dlpath.Length <= check + 1)
+                            else if (lastsep == 2 && dlpath.Length <= lastsep + 1)
                             {
                                 dlpath.Append(((fileinfo)LocalListView.SelectedItem).name);
                             }
