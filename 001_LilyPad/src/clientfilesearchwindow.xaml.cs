@@ -19,12 +19,12 @@ namespace LilyPad
         public StreamWriter swriter;
         public fileinfos1 searchresults;
         public string dlpath;
-        FileBrowser parentwnd;
+        FileBrowser browser;
         public ClientFileConn parentdom;
-        public FileSearchWindow(ref BaseUserConn parentwnd, ref StreamWriter swriter, ref queueitems1 queuelist, ref fileinfos1 filelist,ref fileinfos1 resultslist, string dlpath)
+        public FileSearchWindow(ref BaseUserConn conn, ref StreamWriter swriter, ref queueitems1 queuelist, ref fileinfos1 filelist,ref fileinfos1 resultslist, string dlpath)
         {
-            this.parentdom = (ClientFileConn)parentwnd;
-            this.parentwnd = ((ClientFileConn)parentwnd).fb3;
+            this.parentdom = (ClientFileConn)conn;
+            this.browser = ((ClientFileConn)conn).fb3;
             this.dlpath = dlpath;
             this.swriter = swriter;
             this.queuelist = queuelist;
@@ -64,8 +64,8 @@ namespace LilyPad
         {
             if (this.searchfiles.SelectedItem == null)
                 return;
-            parentwnd.curpath.Remove(0, parentwnd.curpath.Length);
-            parentwnd.curpath.Append(((fileinfo)this.searchfiles.SelectedItem).path);
+            browser.curpath.Remove(0, browser.curpath.Length);
+            browser.curpath.Append(((fileinfo)this.searchfiles.SelectedItem).path);
             filelist.Clear();
             swriter.WriteLine("001" + ((fileinfo)this.searchfiles.SelectedItem).path);
             swriter.Flush();
