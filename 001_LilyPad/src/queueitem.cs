@@ -37,7 +37,7 @@ using System;
             }
         }
 
-        public bool Isuplead {
+        public bool Isupload {
             get {
                 return isupload;
             }
