@@ -38,7 +38,7 @@ namespace LilyPad
         public bbox isstop2;
         public citem connitem;
         public Window1 parentwnd;
-        public FileBrowser fb3;
+        public FileBrowser browser;
         public FileSearchWindow fsw3;
         public string sitename;
         public Dictionary<int, List<string>> msgs;
@@ -78,17 +78,17 @@ namespace LilyPad
         public BoxBool isxfer;
 
 
-        public ClientFileConn(Window1 parentwnd, ref citem connitem, ref FileBrowser fb3, ref Dictionary<int, List<string>> msgs, int clientnum, ref BoxBool isxfer)
+        public ClientFileConn(Window1 parentwnd, ref citem connitem, ref FileBrowser browser, ref Dictionary<int, List<string>> msgs, int clientnum, ref BoxBool isxfer)
         {
             this.isxfer = isxfer;
             this.clientnum = clientnum;
             this.msgs = msgs;
             this.isconnected = new BoxBool(false);
-            this.dlpath = fb3.dlpath;
-            this.curpath = fb3.curpath;
+            this.dlpath = browser.dlpath;
+            this.curpath = browser.curpath;
             this.parentwnd = parentwnd;
             this.connitem = connitem;
-            this.fb3 = fb3;
+            this.browser = browser;
         }
 
         public override bool connect()
@@ -347,15 +347,15 @@ namespace LilyPad
                     isstopstats.ab = false;
                     athread2 = new Thread(speedMonitor);
                     athread2.Start();
-                    while (fb3.queuelist.Count > 0 && !stop && !stopped)
+                    while (browser.queuelist.Count > 0 && !stop && !stopped)
                     {
-                        if (fb3.queuelist[0].isupload)
+                        if (browser.queuelist[0].isupload)
                         {
-                            if (fb3.queuelist[0].file.type == (int)FileType.Directory)
+                            if (browser.queuelist[0].file.type == (int)FileType.Directory)
                             {
                                 try
                                 {
-                                    swriter.WriteLine(((int)FileCommands.createdir).ToString() + "/" + fb3.queuelist[0].file.type.ToString() + fb3.queuelist[0].dest + fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name);
+                                    swriter.WriteLine(((int)FileCommands.createdir).ToString() + "/" + browser.queuelist[0].file.type.ToString() + browser.queuelist[0].dest + browser.queuelist[0].file.subdir + "/" + browser.queuelist[0].file.name);
                                     swriter.Flush();
                                     sreader.ReadLine();
                                 }
@@ -365,29 +365,29 @@ namespace LilyPad
                                     break;
                                 }
                                 curpath.Remove(0, curpath.Length);
-                                curpath.Append(fb3.queuelist[0].dest + fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name);
+                                curpath.Append(browser.queuelist[0].dest + browser.queuelist[0].file.subdir + "/" + browser.queuelist[0].file.name);
                                 remotepath = curpath.ToString();
                                 clearremotefile();
-                                string spath = fb3.queuelist[0].file.path + "\\" + fb3.queuelist[0].file.name;
+                                string spath = browser.queuelist[0].file.path + "\\" + browser.queuelist[0].file.name;
                                 System.IO.DirectoryInfo updir = new System.IO.DirectoryInfo(spath);
                                 System.IO.DirectoryInfo[] subdirs = updir.GetDirectories("*.*");
                                 int j = 1;
                                 foreach (System.IO.DirectoryInfo di in subdirs)
                                 {
-                                    inserttoqueue(j, new queueitem(new fileinfo(di.Name, spath, 0, (int)FileType.Directory, fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name), fb3.queuelist[0].dest, true));
+                                    inserttoqueue(j, new queueitem(new fileinfo(di.Name, spath, 0, (int)FileType.Directory, browser.queuelist[0].file.subdir + "/" + browser.queuelist[0].file.name), browser.queuelist[0].dest, true));
                                     j++;
                                 }
                                 System.IO.FileInfo[] files = updir.GetFiles("*.*");
                                 foreach (System.IO.FileInfo fi in files)
                                 {
-                                    inserttoqueue(j, new queueitem(new fileinfo(fi.Name, spath, fi.Length, (int)FileType.File, fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name), fb3.queuelist[0].dest, true));
+                                    inserttoqueue(j, new queueitem(new fileinfo(fi.Name, spath, fi.Length, (int)FileType.File, browser.queuelist[0].file.subdir + "/" + browser.queuelist[0].file.name), browser.queuelist[0].dest, true));
                                     j++;
                                 }
                             }
-                            else if (fb3.queuelist[0].file.type == (int)FileType.File)
+                            else if (browser.queuelist[0].file.type == (int)FileType.File)
                             {
                                 curpath.Remove(0, curpath.Length);
-                                curpath.Append(fb3.queuelist[0].dest + fb3.queuelist[0].file.subdir);
+                                curpath.Append(browser.queuelist[0].dest + browser.queuelist[0].file.subdir);
                                 remotepath = curpath.ToString();
 
                                 if (prevpath != remotepath)
@@ -403,12 +403,12 @@ namespace LilyPad
                                     prevpath = remotepath;
                                 }
                                 
-                                System.IO.FileInfo upfile = new System.IO.FileInfo(fb3.queuelist[0].file.path + "\\" + fb3.queuelist[0].file.name);
+                                System.IO.FileInfo upfile = new System.IO.FileInfo(browser.queuelist[0].file.path + "\\" + browser.queuelist[0].file.name);
                                 fs = upfile.OpenRead();
                                 
                                 try
                                 {
-                                    swriter.WriteLine(((int)FileCommands.beginupload).ToString() + "/" + fb3.queuelist[0].file.type.ToString() + fb3.queuelist[0].dest + fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name + ":" + fs.Length.ToString());
+                                    swriter.WriteLine(((int)FileCommands.beginupload).ToString() + "/" + browser.queuelist[0].file.type.ToString() + browser.queuelist[0].dest + browser.queuelist[0].file.subdir + "/" + browser.queuelist[0].file.name + ":" + fs.Length.ToString());
                                     swriter.Flush();
                                 }
                                 catch (IOException)
@@ -423,12 +423,12 @@ namespace LilyPad
                                 if (reply == "011")
                                 {
                                     curpath.Remove(0, curpath.Length);
-                                    curpath.Append(fb3.queuelist[0].dest);
-                                    if (fb3.queuelist[0].file.subdir.Length > 0)
+                                    curpath.Append(browser.queuelist[0].dest);
+                                    if (browser.queuelist[0].file.subdir.Length > 0)
                                     {
-                                        curpath.Append(fb3.queuelist[0].file.subdir);
+                                        curpath.Append(browser.queuelist[0].file.subdir);
                                     }
-                                    addremotefile(new fileinfo(fb3.queuelist[0].file));
+                                    addremotefile(new fileinfo(browser.queuelist[0].file));
 
                                     Int32 readbytes = 0;
                                     Int32 bufferlength = 60000;
@@ -491,28 +491,28 @@ namespace LilyPad
                         }
                         else
                         {
-                            if (fb3.queuelist[0].file.type == (int)FileType.Directory)
+                            if (browser.queuelist[0].file.type == (int)FileType.Directory)
                             {
-                                string localdir = fb3.queuelist[0].dest + "\\" + fb3.queuelist[0].file.subdir.Replace('/', '\\') + fb3.queuelist[0].file.name;
-                                if (!isunderfolder(fb3.queuelist[0].dest, localdir))
+                                string localdir = browser.queuelist[0].dest + "\\" + browser.queuelist[0].file.subdir.Replace('/', '\\') + browser.queuelist[0].file.name;
+                                if (!isunderfolder(browser.queuelist[0].dest, localdir))
                                 {
                                     popfrontqueue();
                                     continue;
                                 }
-                                System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(fb3.queuelist[0].dest + "\\" + fb3.queuelist[0].file.subdir.Replace('/', '\\'));
-                                di.CreateSubdirectory(fb3.queuelist[0].file.name);
+                                System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(browser.queuelist[0].dest + "\\" + browser.queuelist[0].file.subdir.Replace('/', '\\'));
+                                di.CreateSubdirectory(browser.queuelist[0].file.name);
                                 string usesubdir = "";
-                                if (fb3.queuelist[0].file.subdir.Length > 0)
+                                if (browser.queuelist[0].file.subdir.Length > 0)
                                 {
-                                    usesubdir = fb3.queuelist[0].file.subdir;
+                                    usesubdir = browser.queuelist[0].file.subdir;
                                 }
                                 dlpath.Remove(0, dlpath.Length);
-                                dlpath.Append(fb3.queuelist[0].dest + "\\" + fb3.queuelist[0].file.subdir.Replace('/', '\\') + fb3.queuelist[0].file.name);
+                                dlpath.Append(browser.queuelist[0].dest + "\\" + browser.queuelist[0].file.subdir.Replace('/', '\\') + browser.queuelist[0].file.name);
                                 clearlocalfile();
                                 reloadLocalList();
-                                remotepath = fb3.queuelist[0].file.path + "/" + usesubdir + fb3.queuelist[0].file.name;
+                                remotepath = browser.queuelist[0].file.path + "/" + usesubdir + browser.queuelist[0].file.name;
                                 prevpath = remotepath;
-                                swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + fb3.queuelist[0].file.path + "/" + usesubdir + fb3.queuelist[0].file.name);
+                                swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + browser.queuelist[0].file.path + "/" + usesubdir + browser.queuelist[0].file.name);
                                 swriter.Flush();
                                 clearremotefile();
                                 msg = sreaderRecv.ReadLine();
@@ -520,19 +520,19 @@ namespace LilyPad
                                 sreader.ReadLine();
                                 swriterRecv.WriteLine("affirm9");
                                 swriterRecv.Flush();
-                                fb3.insertToLocalCombobox(dlpath.ToString());
+                                browser.insertToLocalCombobox(dlpath.ToString());
                             }
                             else
                             {
                                 string remotesubdir = "";
-                                if (fb3.queuelist[0].file.subdir.Length > 0)
+                                if (browser.queuelist[0].file.subdir.Length > 0)
                                 {
-                                    remotesubdir = "/" + fb3.queuelist[0].file.subdir.Remove(fb3.queuelist[0].file.subdir.Length - 1);
+                                    remotesubdir = "/" + browser.queuelist[0].file.subdir.Remove(browser.queuelist[0].file.subdir.Length - 1);
                                 }
-                                if (prevpath != fb3.queuelist[0].file.path + remotesubdir)
+                                if (prevpath != browser.queuelist[0].file.path + remotesubdir)
                                 {
                                     clearremotefile();
-                                    swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + fb3.queuelist[0].file.path + remotesubdir);
+                                    swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + browser.queuelist[0].file.path + remotesubdir);
                                     swriter.Flush();
                                     msg = sreaderRecv.ReadLine();
                                     messageParser2(msg, false);
@@ -540,31 +540,31 @@ namespace LilyPad
                                     swriterRecv.WriteLine("affirm8");
                                     swriterRecv.Flush();
                                     reloadLocalList();
-                                    remotepath = fb3.queuelist[0].file.path + remotesubdir;
+                                    remotepath = browser.queuelist[0].file.path + remotesubdir;
                                     prevpath = remotepath;
                                 }
                                 string userdestpath = "";
-                                if (fb3.queuelist[0].file.subdir.Length > 0)
+                                if (browser.queuelist[0].file.subdir.Length > 0)
                                 {
-                                    string winsubdir = fb3.queuelist[0].file.subdir.Replace('/', '\\');
+                                    string winsubdir = browser.queuelist[0].file.subdir.Replace('/', '\\');
                                     userdestpath = "\\" + winsubdir.Remove(winsubdir.Length - 1);
                                 }
-                                if (!isunderfolder(fb3.queuelist[0].dest, fb3.queuelist[0].dest + userdestpath + "\\" + fb3.queuelist[0].file.name))
+                                if (!isunderfolder(browser.queuelist[0].dest, browser.queuelist[0].dest + userdestpath + "\\" + browser.queuelist[0].file.name))
                                 {
                                     popfrontqueue();
                                     sreader.ReadLine();
                                     continue;
                                 }
                                 dlpath.Remove(0, dlpath.Length);
-                                dlpath.Append(fb3.queuelist[0].dest + userdestpath);
+                                dlpath.Append(browser.queuelist[0].dest + userdestpath);
                                 reloadLocalList();
-                                string usedestpath = fb3.queuelist[0].dest + userdestpath;
+                                string usedestpath = browser.queuelist[0].dest + userdestpath;
                                 if (!Directory.Exists(usedestpath))
                                 {
                                     Directory.CreateDirectory(usedestpath);
                                 }
                                 long startpos = 0;
-                                string fpath = dlpath.ToString() + "\\" + fb3.queuelist[0].file.name;
+                                string fpath = dlpath.ToString() + "\\" + browser.queuelist[0].file.name;
                                 bool resuming = false;
                                 if (File.Exists(fpath))
                                 {
@@ -574,7 +574,7 @@ namespace LilyPad
                                     fs.Position = dlfile.Length;
                                     resuming = true;
                                 }
-                                swriter.WriteLine(((int)FileCommands.recvfile).ToString() + "/" + startpos.ToString() + "/" + fb3.queuelist[0].file.path + "/" + fb3.queuelist[0].file.subdir + "/" + fb3.queuelist[0].file.name);
+                                swriter.WriteLine(((int)FileCommands.recvfile).ToString() + "/" + startpos.ToString() + "/" + browser.queuelist[0].file.path + "/" + browser.queuelist[0].file.subdir + "/" + browser.queuelist[0].file.name);
                                 swriter.Flush();
                                 string reply = sreader.ReadLine();
                                 if (reply == "011")
@@ -711,7 +711,7 @@ namespace LilyPad
                         isxfer.Bool1 = false;
                         Monitor.Pulse(isxfer);
                     }
-                    fb3.insertToRemoteCombobox(curpath.ToString());
+                    browser.insertToRemoteCombobox(curpath.ToString());
                 }
             }
             lock (locker) { Monitor.Pulse(locker); }
@@ -876,90 +876,90 @@ namespace LilyPad
 
         private void addremotefile(fileinfo infile)
         {
-            if (!fb3.Dispatcher.CheckAccess())
+            if (!browser.Dispatcher.CheckAccess())
             {
-                fb3.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                browser.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new addremotefileDelegate(addremotefile), infile);
                 return;
             }
             else
             {
-                fb3.filelist.Add(infile);
+                browser.filelist.Add(infile);
             }
         }
         private delegate void addlocalfileDelegate(fileinfo infile);
         private delegate void addremotefileDelegate(fileinfo infile);
         private void addlocalfile(fileinfo infile)
         {
-            if (!fb3.Dispatcher.CheckAccess())
+            if (!browser.Dispatcher.CheckAccess())
             {
-                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                browser.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new addremotefileDelegate(addlocalfile), infile);
                 return;
             }
             else
             {
-                fb3.Dispatcher.Invoke(new Action(() =>{ fb3.locallist.Add(infile);}));
+                browser.Dispatcher.Invoke(new Action(() =>{ browser.locallist.Add(infile);}));
             }
         }
         private delegate void clearremotefileDelegate();
         private void clearremotefile()
         {
-            if (!fb3.Dispatcher.CheckAccess())
+            if (!browser.Dispatcher.CheckAccess())
             {
-                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                browser.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new clearremotefileDelegate(clearremotefile));
                 return;
             }
             else
             {
-                fb3.Dispatcher.Invoke(new Action(() => { fb3.filelist.Clear(); }));
+                browser.Dispatcher.Invoke(new Action(() => { browser.filelist.Clear(); }));
             }
         }
         
         private delegate void clearlocalfileDelegate();
         private void clearlocalfile()
         {
-            if (!fb3.Dispatcher.CheckAccess())
+            if (!browser.Dispatcher.CheckAccess())
             {
-                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                browser.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new clearremotefileDelegate(clearlocalfile));
                 return;
             }
             else
             {
-                fb3.Dispatcher.Invoke(new Action(() => { fb3.locallist.Clear(); }));
+                browser.Dispatcher.Invoke(new Action(() => { browser.locallist.Clear(); }));
             }
         }
 
         public delegate void popfrontqueueDelegate();
         public void popfrontqueue()
         {
-            if (!fb3.Dispatcher.CheckAccess())
+            if (!browser.Dispatcher.CheckAccess())
             {
-                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                browser.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new popfrontqueueDelegate(popfrontqueue));
                 return;
             }
             else
             {
-                fb3.Dispatcher.Invoke(new Action(() => { fb3.queuelist.RemoveAt(0); }));
+                browser.Dispatcher.Invoke(new Action(() => { browser.queuelist.RemoveAt(0); }));
             }
         }
 
         public delegate void inserttoqueueDelegate(int idx, queueitem item);
         public void inserttoqueue(int idx, queueitem item)
         {
-            if (!fb3.Dispatcher.CheckAccess())
+            if (!browser.Dispatcher.CheckAccess())
             {
-                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                browser.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new inserttoqueueDelegate(inserttoqueue), idx, item);
                 return;
             }
 
             else
             {
-                fb3.Dispatcher.Invoke(new Action(() => { fb3.queuelist.Insert(idx, item); }));
+                browser.Dispatcher.Invoke(new Action(() => { browser.queuelist.Insert(idx, item); }));
             }
 
         }
@@ -967,13 +967,13 @@ namespace LilyPad
         private delegate void setprogressDelegate(int completed, string rateout, string remainingtime, string elapsedtime);
         private void setprogress(int completed, string rateout, string remainingtime, string elapsedtime)
         {
-            if (!fb3.Dispatcher.CheckAccess())
+            if (!browser.Dispatcher.CheckAccess())
             {
-                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                browser.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new setprogressDelegate(setprogress), completed, rateout, remainingtime, elapsedtime);
                 return;
             }
-            fb3.Dispatcher.Invoke(new Action(() => { fb3.rates.settimes(completed, rateout, remainingtime, elapsedtime); }));
+            browser.Dispatcher.Invoke(new Action(() => { browser.rates.settimes(completed, rateout, remainingtime, elapsedtime); }));
         }
         private delegate void addsearchresultsDelegate(fileinfo finfo1);
         private void addsearchresults(fileinfo finfo1)
@@ -1000,13 +1000,13 @@ namespace LilyPad
 
         private void reloadLocalList()
         {
-            if (!fb3.Dispatcher.CheckAccess())
+            if (!browser.Dispatcher.CheckAccess())
             {
-                fb3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                browser.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new reloadLocalListDelegate(reloadLocalList));
                 return;
             }
-            fb3.Dispatcher.Invoke(new Action(() => { fb3.reloadListViews3(); }));
+            browser.Dispatcher.Invoke(new Action(() => { browser.reloadListViews3(); }));
         }
         private delegate void reloadLocalListDelegate();
 
@@ -1025,15 +1025,15 @@ namespace LilyPad
             string destdir = "";
             if (toqueue)
             {
-                if (fb3.queuelist[0].file.subdir.Length > 0)
+                if (browser.queuelist[0].file.subdir.Length > 0)
                 {
-                    usesubdir = fb3.queuelist[0].file.subdir;
+                    usesubdir = browser.queuelist[0].file.subdir;
                 }
-                destdir = fb3.queuelist[0].dest;
+                destdir = browser.queuelist[0].dest;
                 curpath.Remove(0, curpath.Length);
-                curpath.Append(fb3.queuelist[0].file.path);
-                remotepath = curpath.ToString() + "/" + usesubdir + fb3.queuelist[0].file.name;
-                usesubdir = usesubdir + fb3.queuelist[0].file.name + '/';
+                curpath.Append(browser.queuelist[0].file.path);
+                remotepath = curpath.ToString() + "/" + usesubdir + browser.queuelist[0].file.name;
+                usesubdir = usesubdir + browser.queuelist[0].file.name + '/';
                 popfrontqueue();
             }
             int i = 0;

@@ -24,7 +24,7 @@ namespace LilyPad
         public FileSearchWindow(ref BaseUserConn conn, ref StreamWriter swriter, ref queueitems1 queuelist, ref fileinfos1 filelist,ref fileinfos1 resultslist, string dlpath)
         {
             this.parentdom = (ClientFileConn)conn;
-            this.browser = ((ClientFileConn)conn).fb3;
+            this.browser = ((ClientFileConn)conn).browser;
             this.dlpath = dlpath;
             this.swriter = swriter;
             this.queuelist = queuelist;
