@@ -67,7 +67,7 @@ namespace LilyPad
         public bool sendstopul;
         private Dictionary<string, siteinfo> recentsites;
         private Thread athread;
-        private Thread athread2;
+        private Thread statsthread;
         private string strcode;
         public List<string> msgbox;
         private object locker = new object();
@@ -345,8 +345,8 @@ namespace LilyPad
                     sendstopdl = false;
                     sendstopul = false;
                     isstopstats.ab = false;
-                    athread2 = new Thread(speedMonitor);
-                    athread2.Start();
+                    statsthread = new Thread(speedMonitor);
+                    statsthread.Start();
                     while (browser.queuelist.Count > 0 && !stop && !stopped)
                     {
                         if (browser.queuelist[0].isupload)
@@ -705,7 +705,7 @@ namespace LilyPad
                     }
                     (parentwnd.Resources["fcseltransstatus"] as BoxBool).Bool1 = false;
                     isstopstats.ab = true;
-                    athread2.Join();
+                    statsthread.Join();
                     lock (isxfer)
                     {
                         isxfer.Bool1 = false;
