@@ -855,7 +855,7 @@ namespace LilyPad
             }
         }
 
-        public void Beta3()
+        public void closeonstop()
         {
             while (!isstop2.ab)
             {
