@@ -232,7 +232,7 @@ if(chatdomain1.isconnected.bool1 == true)
                 {
                     SrvrUser.send(msgs2[relayconn.num][0], "0" + (int)MsgMode.relay.stoprelay + "/" + chatdomain1.localnum.num);
                 }
-                foreach(SrvrUserStats user in chatdomain1.sus14)
+                foreach(SrvrUserStats user in chatdomain1.userStats)
                 {
                     user.servernum = chatdomain1.localnum.num;
                 }
@@ -352,14 +352,14 @@ if(chatdomain1.isconnected.bool1 == true)
                 }
                 foreach(relayconninfo newconn in relconnlist)
                 {
-                    foreach(SrvrUserStats user in chatdomain1.sus14)
+                    foreach(SrvrUserStats user in chatdomain1.userStats)
                     {
                         msgs[newconn.num][0].Add((int)MsgMode.relay.adduser + "/" + user.servernum + "/" + user.threadnum + "/" + user.dispuname + "/" + user.uname + "/" + user.domain + "/" + user.extip + "/" + user.intip + "/" + user.netid + "/" + user.initport);
                     }
                 }
                 foreach(relayconninfo newconn in relconnlist)
                 {
-                    foreach(SrvrUserStats user in chatdomain1.sus14)
+                    foreach(SrvrUserStats user in chatdomain1.userStats)
                     {
                         StringBuilder loginsline = new StringBuilder((int)MsgMode.relay.fileuserstats + "/1/" + user.dispuname);
                         bool haslogins = false;

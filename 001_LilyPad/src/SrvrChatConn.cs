@@ -33,7 +33,7 @@ namespace LilyPad
         private delegate void AddItemCallback(SrvrUserStats item);
         ChatServerActivityWindow sactwnd1;
         public Thread aThread;
-        public SrvrUserStats1 sus14;
+        public SrvrUserStats1 userStats;
         public ServerRelayWindow csrelaywnd1;
         public bool relaystarted;
         public object locker9;
@@ -119,12 +119,12 @@ namespace LilyPad
                 actRelays = new List<int>();
                 actRelays.Add(1);
                 relayconns = new List<relayconninfo>();
-                sus14 = new SrvrUserStats1();
-                sus14.parentwnd = parentwnd;
-                sus14.dispatcherUIThread = parentwnd.Dispatcher;
-                sactwnd1.Resources["SrvrUserStats12"] = sus14;
+                userStats = new SrvrUserStats1();
+                userStats.parentwnd = parentwnd;
+                userStats.dispatcherUIThread = parentwnd.Dispatcher;
+                sactwnd1.Resources["SrvrUserStats12"] = userStats;
                 fileuserrights furs = conninfo1.Fur;
-                aServer = new SrvrBase(conninfo1.name, conninfo1.welcomemsg, ref sus14, ref rooms, ref conninfo1.banslist, conninfo1.initport, conninfo1.begport, conninfo1.endport, conninfo1.maxusers, smode.chat, ref isstop3, ref stopList, ref furs, ref msgs, ref actRelays, ref relayconns, ref localnum, ref csrelaywnd1, (ringsites)csrelaywnd1.Resources["ringsites"], ref msgs2, ref locker9, parentwnd, ref gm1, ref gm2);
+                aServer = new SrvrBase(conninfo1.name, conninfo1.welcomemsg, ref userStats, ref rooms, ref conninfo1.banslist, conninfo1.initport, conninfo1.begport, conninfo1.endport, conninfo1.maxusers, smode.chat, ref isstop3, ref stopList, ref furs, ref msgs, ref actRelays, ref relayconns, ref localnum, ref csrelaywnd1, (ringsites)csrelaywnd1.Resources["ringsites"], ref msgs2, ref locker9, parentwnd, ref gm1, ref gm2);
                 ThreadStart tstart = new ThreadStart(aServer.Beta);
 
                 aThread = new Thread(tstart);
@@ -217,7 +217,7 @@ namespace LilyPad
                 return;
             }
 
-            sus14.Add(item);
+            userStats.Add(item);
 
         }
     }
