@@ -25,7 +25,7 @@ namespace LilyPad
         public Dictionary<int,Dictionary<int, List<string>>> msgs;
         public Dictionary<int, Dictionary<int, commObjects>> msgs2;
         public ibox localnum = new ibox(1);
-        public List<Mutex> gm1 = new List<Mutex>();
+        public List<Mutex> usermutexes = new List<Mutex>();
         public Mutex gm2 = new Mutex(true);
 
         public SrvrBase aServer;
@@ -124,7 +124,7 @@ namespace LilyPad
                 userStats.dispatcherUIThread = parentwnd.Dispatcher;
                 sactwnd1.Resources["SrvrUserStats12"] = userStats;
                 fileuserrights furs = conninfo1.Fur;
-                aServer = new SrvrBase(conninfo1.name, conninfo1.welcomemsg, ref userStats, ref rooms, ref conninfo1.banslist, conninfo1.initport, conninfo1.begport, conninfo1.endport, conninfo1.maxusers, smode.chat, ref isstop3, ref stopList, ref furs, ref msgs, ref actRelays, ref relayconns, ref localnum, ref csrelaywnd1, (ringsites)csrelaywnd1.Resources["ringsites"], ref msgs2, ref locker9, parentwnd, ref gm1, ref gm2);
+                aServer = new SrvrBase(conninfo1.name, conninfo1.welcomemsg, ref userStats, ref rooms, ref conninfo1.banslist, conninfo1.initport, conninfo1.begport, conninfo1.endport, conninfo1.maxusers, smode.chat, ref isstop3, ref stopList, ref furs, ref msgs, ref actRelays, ref relayconns, ref localnum, ref csrelaywnd1, (ringsites)csrelaywnd1.Resources["ringsites"], ref msgs2, ref locker9, parentwnd, ref usermutexes, ref gm2);
                 ThreadStart tstart = new ThreadStart(aServer.Beta);
 
                 aThread = new Thread(tstart);

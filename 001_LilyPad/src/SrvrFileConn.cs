@@ -58,7 +58,7 @@ namespace LilyPad {
         // time for receiving status updates
         public ibox localnum = new ibox(1);
 
-        public List<Mutex> gm1 = new List<Mutex>();
+        public List<Mutex> usermutexes = new List<Mutex>();
         public Mutex gm2 = new Mutex(true);
 
         bool isxfer;
@@ -166,7 +166,7 @@ namespace LilyPad {
                     ref msgs2, 
                     ref startlocker1,
                     this.parentwnd,
-                    ref gm1,
+                    ref usermutexes,
                     ref gm2);
 
                 ThreadStart aStart1 = new ThreadStart(aServer.Beta);
