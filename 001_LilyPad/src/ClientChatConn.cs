@@ -118,8 +118,8 @@ namespace LilyPad
                 return;
             (parentwnd.Resources["ccselconnstatus"] as BoxBool).Bool1 = true;
             parentwnd.chatselstreamwriter = swriter;
-            parentwnd.joinroom2(this);
-            parentwnd.changeStats2();
+            parentwnd.autojoinrooms(this);
+            parentwnd.sendfilestats();
         }
 
         public override void disconnect()

@@ -731,21 +731,21 @@ namespace LilyPad
                                 if (((SrvrFileConn)selfssubfolder.conndomain).connect())
                                 {
                                     ((BoxBool)Resources["fsselconnstatus"]).Bool1 = true;
-                                    changeStats2();
+                                    sendfilestats();
                                 }
                             }
                             else
                             {
                                 ((BoxBool)Resources["fsselconnstatus"]).Bool1 = false;
                                 ((SrvrFileConn)selfssubfolder.conndomain).disconnect();
-                                changeStats2();
+                                sendfilestats();
                             }
                             break;
                     }
                 }
             }
         }
-        public void changeStats2()
+        public void sendfilestats()
         {
             folders folders1;
             bool sentstats = false;
@@ -1399,7 +1399,7 @@ namespace LilyPad
                 }
             }
         }
-        public void joinroom2(ClientChatConn conn)
+        public void autojoinrooms(ClientChatConn conn)
         {
             folders folders1 = (folders)Resources["folders1"];
             foreach (folder ccf in folders1)
