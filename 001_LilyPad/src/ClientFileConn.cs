@@ -39,7 +39,7 @@ namespace LilyPad
         public citem connitem;
         public Window1 parentwnd;
         public FileBrowser browser;
-        public FileSearchWindow fsw3;
+        public FileSearchWindow searchwnd;
         public string sitename;
         public Dictionary<int, List<string>> msgs;
         private intholder ih;
@@ -978,24 +978,24 @@ namespace LilyPad
         private delegate void addsearchresultsDelegate(fileinfo finfo1);
         private void addsearchresults(fileinfo finfo1)
         {
-            if (!fsw3.Dispatcher.CheckAccess())
+            if (!searchwnd.Dispatcher.CheckAccess())
             {
-                fsw3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                searchwnd.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new addsearchresultsDelegate(addsearchresults), finfo1);
                 return;
             }
-            fsw3.Dispatcher.Invoke(new Action(() => { fsw3.searchresults.Add(new fileinfo(finfo1)); }));
+            searchwnd.Dispatcher.Invoke(new Action(() => { searchwnd.searchresults.Add(new fileinfo(finfo1)); }));
         }
         private delegate void clearsearchresultsDelegate();
         private void clearsearchresults()
         {
-            if (!fsw3.Dispatcher.CheckAccess())
+            if (!searchwnd.Dispatcher.CheckAccess())
             {
-                fsw3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                searchwnd.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new clearsearchresultsDelegate(clearsearchresults));
                 return;
             }
-            fsw3.Dispatcher.Invoke(new Action(() => { fsw3.searchresults.Clear(); }));
+            searchwnd.Dispatcher.Invoke(new Action(() => { searchwnd.searchresults.Clear(); }));
         }
 
         private void reloadLocalList()

@@ -1058,13 +1058,13 @@ namespace LilyPad
         {
             if ((selfcsubfolder != null) && ((ClientFileConn)selfcsubfolder.conndomain).isconnected.bool1 == true)
             {
-                ((ClientFileConn)selfcsubfolder.conndomain).fsw3 = new FileSearchWindow (ref selfcsubfolder.conndomain,
+                ((ClientFileConn)selfcsubfolder.conndomain).searchwnd = new FileSearchWindow (ref selfcsubfolder.conndomain,
                     ref fileselstreamwriter, 
                     ref ((FileBrowser)selfcsubfolder.panel1).queuelist,
                     ref ((FileBrowser)selfcsubfolder.panel1).filelist,
                     ref ((ClientFileConn)selfcsubfolder.conndomain).sresults,
                     (((ClientFileConn)selfcsubfolder.conndomain).dlpath.ToString()));
-                ((ClientFileConn)selfcsubfolder.conndomain).fsw3.ShowDialog();
+                ((ClientFileConn)selfcsubfolder.conndomain).searchwnd.ShowDialog();
             }
         }
         public bool findandremovegrids(ref ClientChatConn ccd1)
@@ -1539,13 +1539,13 @@ namespace LilyPad
         {
             if ((selfcsubfolder != null) && ((ClientFileConn)selfcsubfolder.conndomain).isconnected.bool1 == true)
             {
-                ((ClientFileConn)selfcsubfolder.conndomain).fsw3 = new FileSearchWindow(ref selfcsubfolder.conndomain,
+                ((ClientFileConn)selfcsubfolder.conndomain).searchwnd = new FileSearchWindow(ref selfcsubfolder.conndomain,
                     ref fileselstreamwriter,
                     ref ((FileBrowser)selfcsubfolder.panel1).queuelist,
                     ref ((FileBrowser)selfcsubfolder.panel1).filelist,
                     ref ((ClientFileConn)selfcsubfolder.conndomain).sresults,
                     (((ClientFileConn)selfcsubfolder.conndomain).dlpath.ToString()));
-                ((ClientFileConn)selfcsubfolder.conndomain).fsw3.ShowDialog();
+                ((ClientFileConn)selfcsubfolder.conndomain).searchwnd.ShowDialog();
             }
         }
 
