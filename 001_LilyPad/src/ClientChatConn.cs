@@ -54,12 +54,12 @@ namespace LilyPad
 
         public override bool connect(bool isstart, object locker)
         {
-            Thread athread = new Thread(ConnectThread2);
+            Thread athread = new Thread(ConnectThread);
             athread.Start();
             return true;
         }
 
-        public void ConnectThread2()
+        public void ConnectThread()
         {
             Thread prev;
             lock (msgbox) { prev = closeThread; }

@@ -93,12 +93,12 @@ namespace LilyPad
 
         public override bool connect()
         {
-            Thread athread = new Thread(ConnectThread2);
+            Thread athread = new Thread(ConnectThread);
             athread.Start();
             return true;
         }
 
-        public void ConnectThread2()
+        public void ConnectThread()
         {
             this.isstop = new bbox(false);
             try
@@ -333,7 +333,7 @@ namespace LilyPad
                             }
                             else if (msg != null && msg.Length > 0)
                             {
-                                messageParser2(msg, false);
+                                messageParser(msg, false);
                             }
                         }
                     }
@@ -396,7 +396,7 @@ namespace LilyPad
                                     swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + remotepath);
                                     swriter.Flush();
                                     msg = sreaderRecv.ReadLine();
-                                    messageParser2(msg, false);
+                                    messageParser(msg, false);
                                     sreader.ReadLine();
                                     swriterRecv.WriteLine("affirm7");
                                     swriterRecv.Flush();
@@ -516,7 +516,7 @@ namespace LilyPad
                                 swriter.Flush();
                                 clearremotefile();
                                 msg = sreaderRecv.ReadLine();
-                                messageParser2(msg, true);
+                                messageParser(msg, true);
                                 sreader.ReadLine();
                                 swriterRecv.WriteLine("affirm9");
                                 swriterRecv.Flush();
@@ -535,7 +535,7 @@ namespace LilyPad
                                     swriter.WriteLine(((int)FileCommands.showdir).ToString() + "/" + browser.queuelist[0].file.path + remotesubdir);
                                     swriter.Flush();
                                     msg = sreaderRecv.ReadLine();
-                                    messageParser2(msg, false);
+                                    messageParser(msg, false);
                                     sreader.ReadLine();
                                     swriterRecv.WriteLine("affirm8");
                                     swriterRecv.Flush();
@@ -1012,7 +1012,7 @@ namespace LilyPad
 
         private delegate void SetXferButtonsCallback(bool first, bool second);
 
-        public void messageParser2(string msg1, bool toqueue)
+        public void messageParser(string msg1, bool toqueue)
         {
             int slash = msg1.IndexOf('/', 0);
             int code = Int32.Parse(msg1.Substring(0, slash));
