@@ -11,7 +11,7 @@ namespace LilyPad
     {
 
 
-        public object Convert(object value, System.Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (((byte)value & 0x1) > 0)
                 return true;
@@ -21,7 +21,7 @@ namespace LilyPad
         }
 
 
-        public object ConvertBack(object value, System.Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
 
             throw new NotSupportedException();
@@ -34,7 +34,7 @@ namespace LilyPad
     {
 
 
-        public object Convert(object value, System.Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (((byte)value & 0x2) > 0)
                 return true;
@@ -44,7 +44,7 @@ namespace LilyPad
         }
 
 
-        public object ConvertBack(object value, System.Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
 
             throw new NotSupportedException();
@@ -57,7 +57,7 @@ namespace LilyPad
     {
 
 
-        public object Convert(object value, System.Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (((byte)value & 0x4) > 0)
                 return true;
@@ -67,7 +67,7 @@ namespace LilyPad
         }
 
 
-        public object ConvertBack(object value, System.Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
 
             throw new NotSupportedException();

@@ -369,7 +369,7 @@ namespace LilyPad
     public class typetoimageConverter2 : System.Windows.Data.IValueConverter
     {
         public object Convert(object value, System.Type targetType,
-        object sender, System.Globalization.CultureInfo culture)
+        object parameter, System.Globalization.CultureInfo culture)
         {
             int type1 = (int)value;
             string uri = string.Empty;
@@ -392,7 +392,7 @@ namespace LilyPad
             return uri;
         }
         public object ConvertBack(object value, System.Type targetType,
-        object sender, System.Globalization.CultureInfo culture)
+        object parameter, System.Globalization.CultureInfo culture)
         {
             throw new System.NotImplementedException();
         }

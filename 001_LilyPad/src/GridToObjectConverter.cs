@@ -6,11 +6,11 @@ namespace LilyPad
     public class GridToObjectConverter : System.Windows.Data.IValueConverter
     {
 
-        public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             return value;
         }
-        public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotImplementedException();
         }

@@ -7,7 +7,7 @@ namespace LilyPad
     public class NumToFolderConverter : System.Windows.Data.IValueConverter
     {
         
-        public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             int num = int.Parse(value.ToString());
             String ret = String.Empty;
@@ -19,7 +19,7 @@ namespace LilyPad
             }
             return ret;
         }
-        public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotImplementedException();
         }

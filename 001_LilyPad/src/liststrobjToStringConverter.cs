@@ -5,7 +5,7 @@ using System.Windows.Data;
 namespace LilyPad {
 	public class liststrobjToStringConverter : System.Windows.Data.IValueConverter
 	{
-		public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			ObservableCollection<StringObject> obj = value as ObservableCollection<StringObject>;
 			String ret = String.Empty;
@@ -14,7 +14,7 @@ namespace LilyPad {
 			}
 			return ret;
 		}
-		public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			throw new NotImplementedException();
 		}

@@ -6,12 +6,12 @@ namespace LilyPad {
 	{
 
 
-		public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			StringObject obj = (StringObject) value;
 			return obj.str;
 		}
-		public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			String str = (String) value;
 			return new StringObject(str);

@@ -5,26 +5,26 @@ namespace LilyPad
 {
     public class TopValueConverterClass : System.Windows.Data.IValueConverter
     {
-        public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             twodoubles td= (twodoubles)value;
             return td.add();
         }
 
-        public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotSupportedException();
         }
     }
     public class TopValueConverterClass2 : System.Windows.Data.IValueConverter
     {
-        public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             twodoubles td = (twodoubles)value;
             return td.add().ToString();
         }
 
-        public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotSupportedException();
         }

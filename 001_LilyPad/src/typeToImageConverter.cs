@@ -6,7 +6,7 @@ namespace LilyPad
     public class typeToImageConverter : System.Windows.Data.IValueConverter
     {
 
-        public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             String ret = String.Empty;
             switch ((int)value)
@@ -16,7 +16,7 @@ namespace LilyPad
             }
             return ret;
         }
-        public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotImplementedException();
         }

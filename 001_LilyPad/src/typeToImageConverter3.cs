@@ -4,7 +4,7 @@ using System.Windows.Data;
 namespace LilyPad {
 	public class typeToImageConverter3 : System.Windows.Data.IValueConverter
 	{
-		public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			String ret = String.Empty;
 			switch ((int)value)
@@ -33,7 +33,7 @@ namespace LilyPad {
 			}
 			return ret;
 		}
-		public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			throw new NotImplementedException();
 		}

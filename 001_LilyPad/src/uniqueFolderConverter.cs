@@ -5,7 +5,7 @@ using System.Windows.Data;
 namespace LilyPad {
 	public class uniqueFolderConverter : System.Windows.Data.IValueConverter
 	{
-		public object Convert(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			citems obj = value as citems;
 			List<String> foldernames = new List<string>();
@@ -17,7 +17,7 @@ namespace LilyPad {
 			}
 			return foldernames;
 		}
-		public object ConvertBack(object value, Type targetType, object sender, System.Globalization.CultureInfo culture)
+		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			throw new NotImplementedException();
 		}
