@@ -318,7 +318,7 @@ namespace LilyPad
         /// </summary>
         public int usertype;//0-owner, 1-administrator, 2-channel moderator, 3-uploader, 4-leecher, 5-banned
         /// <summary>
-        /// Session id of the user for that particular server running
+        /// Rights bits of the user on that server: 0x01 make rooms, 0x02 change fonts, 0x04 make sounds
         /// </summary>
         public byte sid;
         /// <summary>
@@ -461,7 +461,7 @@ namespace LilyPad
         [System.Xml.Serialization.XmlIgnore]
         public byte Sid
         {
-            // sid is a byte, so a session id can only range from 0 to 255.
+            // sid is a byte of rights bits, so it can only range from 0 to 255.
             get { return sid; }
             set { sid = value; }
         }
