@@ -51,11 +51,11 @@ namespace LilyPad {
         // rooms collection
         public roomcollection rooms;
 
-        // device wait list
+        // numbers of the linked relay servers
         public List<int> actRelays;
         public List<relayconninfo> relayconns;
 
-        // time for receiving status updates
+        // this server's number in the relay ring
         public ibox localnum = new ibox(1);
 
         public List<Mutex> usermutexes = new List<Mutex>();
@@ -116,10 +116,10 @@ namespace LilyPad {
                 stopList = new List<ibox>();
                 isstop3 = new bbox(false);
 
-                // create list of devices awaiting
+                // create list of linked relay numbers
                 actRelays = new List<int>();
 
-                // create list of device info accepted
+                // create list of relay links
                 relayconns = new List<relayconninfo>();
 
                 // rooms
@@ -128,7 +128,7 @@ namespace LilyPad {
                 // message content
                 msgs = new Dictionary<int, Dictionary<int, List<string>>>();
 
-                // time to time out
+                // this server's ring number
                 localnum = new ibox(0);
 
                 // statistics
@@ -158,9 +158,9 @@ namespace LilyPad {
                     ref stopList, 
                     ref conninfo1.fur,      // verify
                     ref msgs, 
-                    ref actRelays,              // device wait list
-                    ref relayconns,   // device info grabbed
-                    ref localnum,                // time to time out
+                    ref actRelays,              // linked relay numbers
+                    ref relayconns,   // relay links
+                    ref localnum,                // ring number
                     ref relaywnd1, 
                     new ringsites(),
                     ref msgs2, 
