@@ -70,12 +70,12 @@ using System;
         /// official kick
         /// official ban
         /// </summary>
-        /// <param name="msgs2"></param>
+        /// <param name="channels"></param>
         /// <param name="roomname"></param>
         /// <param name="uname"></param>
         /// <param name="isban"></param>
         /// <param name="servernum"></param>
-        public void kickuser(Dictionary<int, Dictionary<int, commObjects>> msgs2, string roomname, string uname, bool isban, int servernum) {
+        public void kickuser(Dictionary<int, Dictionary<int, commObjects>> channels, string roomname, string uname, bool isban, int servernum) {
             roomInfo room = getRoom(roomname);
             if (room != null) {
                 SrvrUserStats target = finduserinroom(room, uname);
@@ -84,7 +84,7 @@ using System;
                         foreach (SrvrUserStats sus in sgs1.users) {
                             if ((sus.threadnum != target.threadnum) || (sus.servernum != target.servernum)) {
                                 if (sus.servernum == servernum) {
-                                    SrvrUser.send(msgs2[sus.servernum][sus.threadnum], ((int)comm.yourkickedout).ToString() + "/" + roomname + "/" + uname);
+                                    SrvrUser.send(channels[sus.servernum][sus.threadnum], ((int)comm.yourkickedout).ToString() + "/" + roomname + "/" + uname);
                                 }
                             }
                         }
@@ -102,9 +102,9 @@ using System;
                             room.banlist.Add(new IPName(target.uname.str, target.domain, target.extip, ""));
                     }
                     if (target.servernum == servernum) {
-                        SrvrUser.send(msgs2[target.servernum][target.threadnum], ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + target.dispuname.str);
+                        SrvrUser.send(channels[target.servernum][target.threadnum], ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + target.dispuname.str);
                     } else {
-                        SrvrUser.send(msgs2[target.servernum][target.threadnum], "1" + target.threadnum + "/" + ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + target.dispuname.str);
+                        SrvrUser.send(channels[target.servernum][target.threadnum], "1" + target.threadnum + "/" + ((int)comm.yourbannedfrmchan).ToString() + "/" + roomname + "/" + target.dispuname.str);
                     }
 
                     int totalcnt = 0;

@@ -36,18 +36,18 @@ public SrvrChatConn chatdomain1;
 private roomcollection peerrooms;
 private List<SrvrGroupStats> groupStats2;
 public Dictionary<int,Dictionary<int,List<string>>> msgs;
-public Dictionary<int,Dictionary<int,commObjects>> msgs2;
+public Dictionary<int,Dictionary<int,commObjects>> channels;
 private string selfipaddy1;
 private object locker9;
 public ServerRelayWindow()
 {
 }
 
-public ServerRelayWindow(ref Canvas canvas1,ref conninfo inconninfo1,SrvrChatConn chatdomain1,ref Dictionary<int,Dictionary<int,List<string>>> msgs,ref Dictionary<int,Dictionary<int,commObjects>> msgs2,ref object locker9)
+public ServerRelayWindow(ref Canvas canvas1,ref conninfo inconninfo1,SrvrChatConn chatdomain1,ref Dictionary<int,Dictionary<int,List<string>>> msgs,ref Dictionary<int,Dictionary<int,commObjects>> channels,ref object locker9)
 {
 this.locker9 = locker9; 	
 this.msgs = msgs;
-this.msgs2 = msgs2;
+this.channels = channels;
 this.chatdomain1 = chatdomain1;
 inconninfo1.ringsites1.dispatcherUIThread = this.Dispatcher;
 this.Resources["ringsites"] = inconninfo1.ringsites1;
@@ -230,27 +230,27 @@ if(chatdomain1.isconnected.bool1 == true)
                 chatdomain1.localnum.num = Convert.ToInt32(splitSlash1[1]);
                 foreach(relayconninfo relayconn in chatdomain1.relayconns)
                 {
-                    SrvrUser.send(msgs2[relayconn.num][0], "0" + (int)MsgMode.relay.stoprelay + "/" + chatdomain1.localnum.num);
+                    SrvrUser.send(channels[relayconn.num][0], "0" + (int)MsgMode.relay.stoprelay + "/" + chatdomain1.localnum.num);
                 }
                 foreach(SrvrUserStats user in chatdomain1.userStats)
                 {
                     user.servernum = chatdomain1.localnum.num;
                 }
-                    int[] servernums = msgs2.Keys.ToArray();
+                    int[] servernums = channels.Keys.ToArray();
                     for(int serverindex = 0; serverindex < servernums.Length; serverindex++)
                     {
                         if(servernums[serverindex] != oldlocalnum1)
                             continue;
-                        if(!msgs2.Keys.Contains(chatdomain1.localnum.num))
+                        if(!channels.Keys.Contains(chatdomain1.localnum.num))
                         {
                             Dictionary<int,commObjects> chans = new Dictionary<int,commObjects>();
                             chans.Add(0,new commObjects());
-                            msgs2.Add(chatdomain1.localnum.num,chans);
+                            channels.Add(chatdomain1.localnum.num,chans);
                             Dictionary<int,List<string>> queues = new Dictionary<int,List<string>>();
                             queues.Add(0,new List<string>());
                             msgs.Add(chatdomain1.localnum.num,queues);
                         }
-                        int[] threadnums = msgs2[servernums[serverindex]].Keys.ToArray();
+                        int[] threadnums = channels[servernums[serverindex]].Keys.ToArray();
                         for(int threadindex=0;threadindex < threadnums.Length;threadindex++)
                         {
                             if(threadnums[threadindex] != 0)
@@ -259,9 +259,9 @@ if(chatdomain1.isconnected.bool1 == true)
                                 {
                                     if(srvrobj.aUser.useNum == threadnums[threadindex])
                                     {
-                                        if(!msgs2[chatdomain1.localnum.num].Keys.Contains(threadnums[threadindex]))
+                                        if(!channels[chatdomain1.localnum.num].Keys.Contains(threadnums[threadindex]))
                                         {
-                                            msgs2[chatdomain1.localnum.num].Add(threadnums[threadindex],msgs2[oldlocalnum1][threadnums[threadindex]]);
+                                            channels[chatdomain1.localnum.num].Add(threadnums[threadindex],channels[oldlocalnum1][threadnums[threadindex]]);
                                         }
                                         srvrobj.aUser.selfnum = chatdomain1.localnum.num;
                                         srvrobj.aUser.relaynum = chatdomain1.localnum.num;
@@ -271,14 +271,14 @@ if(chatdomain1.isconnected.bool1 == true)
                         }     
                         if(servernums[serverindex] != chatdomain1.localnum.num)
                         {
-                        msgs2.Remove(servernums[serverindex]);
+                        channels.Remove(servernums[serverindex]);
                         }
                     }
                 
-                if(!msgs2.Keys.Contains(chatdomain1.localnum.num))
+                if(!channels.Keys.Contains(chatdomain1.localnum.num))
                 {
-                msgs2.Add(chatdomain1.localnum.num,new Dictionary<int,commObjects>());
-                msgs2[chatdomain1.localnum.num].Add(0,new commObjects(null,null,null,null,null));
+                channels.Add(chatdomain1.localnum.num,new Dictionary<int,commObjects>());
+                channels[chatdomain1.localnum.num].Add(0,new commObjects(null,null,null,null,null));
                 }
                 if(!msgs.Keys.Contains(chatdomain1.localnum.num))
                 {
@@ -296,23 +296,23 @@ if(chatdomain1.isconnected.bool1 == true)
                 relconnlist.Add(new relayconninfo(peernum,selrsite1.ip,Convert.ToInt32(selrsite1.port)));
                 foreach(relayconninfo relayconn in chatdomain1.relayconns)
                 {
-                    if(!msgs2.ContainsKey(relayconn.num))
+                    if(!channels.ContainsKey(relayconn.num))
                     {
-                    msgs2.Add(relayconn.num,new Dictionary<int,commObjects>());
-                    msgs2[relayconn.num].Add(0,new commObjects());
+                    channels.Add(relayconn.num,new Dictionary<int,commObjects>());
+                    channels[relayconn.num].Add(0,new commObjects());
                     chatdomain1.actRelays.Add(relayconn.num);
                     }
                 }
                 foreach(SrvrUserStats peeruser in peerusers)
                 {
-                if(!msgs2.Keys.Contains(peeruser.servernum))
+                if(!channels.Keys.Contains(peeruser.servernum))
                 {
-                    msgs2.Add(peeruser.servernum,new Dictionary<int,commObjects>());
-                    msgs2[peeruser.servernum].Add(0,new commObjects());
+                    channels.Add(peeruser.servernum,new Dictionary<int,commObjects>());
+                    channels[peeruser.servernum].Add(0,new commObjects());
                 }
-                if(!msgs2[peeruser.servernum].ContainsKey(peeruser.threadnum))
+                if(!channels[peeruser.servernum].ContainsKey(peeruser.threadnum))
                 {
-                msgs2[peeruser.servernum].Add(peeruser.threadnum,new commObjects());
+                channels[peeruser.servernum].Add(peeruser.threadnum,new commObjects());
                 }
                 }
                 foreach(relayconninfo relayconn in chatdomain1.relayconns)
@@ -347,7 +347,7 @@ if(chatdomain1.isconnected.bool1 == true)
                 {
                     foreach(SrvrUserStats peeruser in peerusers)
                     {
-                        SrvrUser.send(msgs2[relayconn.num][0], "0" + (int)MsgMode.relay.adduser + "/" + peeruser.servernum + "/" + peeruser.threadnum + "/" + peeruser.dispuname + "/" + peeruser.uname + "/" + peeruser.domain + "/" + peeruser.extip + "/" + peeruser.intip + "/" + peeruser.netid + "/" + peeruser.initport);
+                        SrvrUser.send(channels[relayconn.num][0], "0" + (int)MsgMode.relay.adduser + "/" + peeruser.servernum + "/" + peeruser.threadnum + "/" + peeruser.dispuname + "/" + peeruser.uname + "/" + peeruser.domain + "/" + peeruser.extip + "/" + peeruser.intip + "/" + peeruser.netid + "/" + peeruser.initport);
                     }
                 }
                 foreach(relayconninfo newconn in relconnlist)
@@ -434,7 +434,7 @@ if(chatdomain1.isconnected.bool1 == true)
                                             {
                                                 if(otheruser.servernum != chatdomain1.localnum.num)
                                                 {
-                                                SrvrUser.send(msgs2[user.servernum][user.threadnum], (int)MsgMode.chat.listuserinroom + "/" + localroom.roomname + "/" + otheruser.dispuname + "/" + otheruser.isserver);
+                                                SrvrUser.send(channels[user.servernum][user.threadnum], (int)MsgMode.chat.listuserinroom + "/" + localroom.roomname + "/" + otheruser.dispuname + "/" + otheruser.isserver);
                                                 msgs[otheruser.servernum][otheruser.threadnum].Add((int)MsgMode.chat.listuserinroom + "/" + localroom.roomname + "/" + user.dispuname + "/" + user.isserver);
                                                 }
                                             }
@@ -504,7 +504,7 @@ if(chatdomain1.isconnected.bool1 == true)
                                                 {
                                                     if(peeruser.servernum != chatdomain1.localnum.num)
                                                     {
-                                            SrvrUser.send(msgs2[user.servernum][user.threadnum], (int)MsgMode.chat.listuserinroom + "/" + localroom.roomname + "/" + peeruser.dispuname + "/" + peeruser.isserver);
+                                            SrvrUser.send(channels[user.servernum][user.threadnum], (int)MsgMode.chat.listuserinroom + "/" + localroom.roomname + "/" + peeruser.dispuname + "/" + peeruser.isserver);
                                                         msgs[peeruser.servernum][peeruser.threadnum].Add((int)MsgMode.chat.listuserinroom + "/" + localroom.roomname + "/" + user.dispuname + "/" + user.isserver);
                                                     }
                                                 }

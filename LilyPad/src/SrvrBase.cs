@@ -38,7 +38,7 @@ namespace LilyPad
         serverForm parentForm;
         List<int> actPorts, userNums;
         Dictionary<int, Dictionary<int, List<string>>> msgs;
-        Dictionary<int, Dictionary<int, commObjects>> msgs2;
+        Dictionary<int, Dictionary<int, commObjects>> channels;
         Thread aRecv, srvrInfoThread;
         roomcollection rooms;
         List<int> actRelays;
@@ -57,11 +57,11 @@ namespace LilyPad
             ref IPNames ipbans, int initPort, int begPort, int endPort, int maxUsers, 
             smode serverMode, ref bbox isstop, ref List<ibox> stopList, ref fileuserrights uRights, 
             ref Dictionary<int, Dictionary<int, List<string>>> msgs, ref List<int> actRelays, ref List<relayconninfo> relayconns, ref ibox localnum,
-            ref ServerRelayWindow relaywnd, ringsites ringsites1, ref Dictionary<int, Dictionary<int, commObjects>> msgs2, ref object locker9, Window1 srvrwnd, ref List<Mutex> usermutexes, ref Mutex gm2)
+            ref ServerRelayWindow relaywnd, ringsites ringsites1, ref Dictionary<int, Dictionary<int, commObjects>> channels, ref object locker9, Window1 srvrwnd, ref List<Mutex> usermutexes, ref Mutex gm2)
         {
             this.usermutexes = usermutexes;
             this.gm2 = gm2;
-            this.msgs2 = msgs2;
+            this.channels = channels;
             this.sitename = sitename;
             this.welcomemsg = welcomemsg;
             this.msgs = msgs;
@@ -104,7 +104,7 @@ namespace LilyPad
             srvrRecv = new SrvrRecv(sitename, welcomemsg, ref srvrObjects, ref userStats, ref relaynetworks, ref chatnetworks, ref uRights, ref ipbans, 
                 ref stopList, initPort, begPort, endPort, maxUsers, ref isstop2, serverMode,
                 ref parentForm, ref userNums, ref actPorts, ref msgs, ref rooms, ref actRelays,
-                ref relayconns, ref localnum, ref itemnums, ref relaywnd, ref ringsites1, ref msgs2, ref locker, ref usermutexes, ref gm2);
+                ref relayconns, ref localnum, ref itemnums, ref relaywnd, ref ringsites1, ref channels, ref locker, ref usermutexes, ref gm2);
             aRecv = new Thread(srvrRecv.Beta);
             aRecv.Start();
             while (!aRecv.IsAlive) ;
@@ -153,11 +153,11 @@ namespace LilyPad
                                                                         {
                                                                             if (member.servernum == localnum.num)
                                                                             {
-                                                                                SrvrUser.send(msgs2[member.servernum][member.threadnum], ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + sus.dispuname.str);
+                                                                                SrvrUser.send(channels[member.servernum][member.threadnum], ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + sus.dispuname.str);
                                                                             }
                                                                             else
                                                                             {
-                                                                                SrvrUser.send(msgs2[member.servernum][member.threadnum], "1" + member.threadnum + "/" + ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + sus.dispuname.str);
+                                                                                SrvrUser.send(channels[member.servernum][member.threadnum], "1" + member.threadnum + "/" + ((int)MsgMode.chat.removeuser).ToString() + "/" + ri.roomname + "/" + sus.dispuname.str);
                                                                             }
                                                                         }
                                                                     }
@@ -222,7 +222,7 @@ namespace LilyPad
                                                 }
 
                                                 msgs[srvrObjects[a].aUser.selfnum].Remove(srvrObjects[a].aUser.useNum);
-                                                msgs2[srvrObjects[a].aUser.selfnum].Remove(srvrObjects[a].aUser.useNum);
+                                                channels[srvrObjects[a].aUser.selfnum].Remove(srvrObjects[a].aUser.useNum);
                                                 foreach (relayconninfo rci in relayconns)
                                                 {
                                                     msgs[rci.num][0].Add(((int)MsgMode.relay.removeuser).ToString() + "/" + sus.servernum + "/" + sus.threadnum + "/");
@@ -273,7 +273,7 @@ namespace LilyPad
                                                                     {
                                                                         if (rooms[d].groups[e].users[f].threadnum != userStats[b].threadnum || userStats[b].servernum != rooms[d].groups[e].users[f].servernum)
                                                                         {
-                                                                            SrvrUser.send(msgs2[rooms[d].groups[e].users[f].servernum][rooms[d].groups[e].users[f].threadnum], ((int)MsgMode.chat.removeuser).ToString() + "/" + roomname + "/" + userStats[b].dispuname.str);
+                                                                            SrvrUser.send(channels[rooms[d].groups[e].users[f].servernum][rooms[d].groups[e].users[f].threadnum], ((int)MsgMode.chat.removeuser).ToString() + "/" + roomname + "/" + userStats[b].dispuname.str);
                                                                         }
                                                                     }
                                                                 }
@@ -334,7 +334,7 @@ namespace LilyPad
                                         }
                                         
                                         msgs.Remove(srvrObjects[a].aUser.relaynum);
-                                        msgs2.Remove(srvrObjects[a].aUser.relaynum);
+                                        channels.Remove(srvrObjects[a].aUser.relaynum);
                                         actRelays.Remove(srvrObjects[a].aUser.relaynum);
                                         actPorts.Remove(srvrObjects[a].aUser.usePort);
                                         itemnums.Remove(stopList[0]);

@@ -23,7 +23,7 @@ namespace LilyPad
 
         public ringsites ringsites1;
         public Dictionary<int,Dictionary<int, List<string>>> msgs;
-        public Dictionary<int, Dictionary<int, commObjects>> msgs2;
+        public Dictionary<int, Dictionary<int, commObjects>> channels;
         public ibox localnum = new ibox(1);
         public List<Mutex> usermutexes = new List<Mutex>();
         public Mutex gm2 = new Mutex(true);
@@ -43,7 +43,7 @@ namespace LilyPad
         {
             locker9 = new object();
             msgs = new Dictionary<int, Dictionary<int, List<string>>>();
-            msgs2 = new Dictionary<int, Dictionary<int, commObjects>>();
+            channels = new Dictionary<int, Dictionary<int, commObjects>>();
             relaystarted = false;
            
             isconnected = new BoxBool(false);
@@ -62,7 +62,7 @@ namespace LilyPad
             sactwnd1 = new ChatServerActivityWindow(ref conninfo1, ref parentwnd.Canvas1, this);
          
             ServerBansWindow bans = new ServerBansWindow(ref conninfo1, ref parentwnd.Canvas1);
-            csrelaywnd1 = new ServerRelayWindow(ref parentwnd.Canvas1, ref conninfo1, this, ref msgs, ref msgs2, ref locker9);
+            csrelaywnd1 = new ServerRelayWindow(ref parentwnd.Canvas1, ref conninfo1, this, ref msgs, ref channels, ref locker9);
             
             RelayRightsWindow rur = new RelayRightsWindow(ref conninfo1, ref parentwnd.Canvas1);
             items its = new items();
@@ -124,7 +124,7 @@ namespace LilyPad
                 userStats.dispatcherUIThread = parentwnd.Dispatcher;
                 sactwnd1.Resources["SrvrUserStats12"] = userStats;
                 fileuserrights furs = conninfo1.Fur;
-                aServer = new SrvrBase(conninfo1.name, conninfo1.welcomemsg, ref userStats, ref rooms, ref conninfo1.banslist, conninfo1.initport, conninfo1.begport, conninfo1.endport, conninfo1.maxusers, smode.chat, ref isstop3, ref stopList, ref furs, ref msgs, ref actRelays, ref relayconns, ref localnum, ref csrelaywnd1, (ringsites)csrelaywnd1.Resources["ringsites"], ref msgs2, ref locker9, parentwnd, ref usermutexes, ref gm2);
+                aServer = new SrvrBase(conninfo1.name, conninfo1.welcomemsg, ref userStats, ref rooms, ref conninfo1.banslist, conninfo1.initport, conninfo1.begport, conninfo1.endport, conninfo1.maxusers, smode.chat, ref isstop3, ref stopList, ref furs, ref msgs, ref actRelays, ref relayconns, ref localnum, ref csrelaywnd1, (ringsites)csrelaywnd1.Resources["ringsites"], ref channels, ref locker9, parentwnd, ref usermutexes, ref gm2);
                 ThreadStart tstart = new ThreadStart(aServer.Beta);
 
                 aThread = new Thread(tstart);

@@ -46,7 +46,7 @@ namespace LilyPad {
         //outgoing message queue
         // message type, port, queue
         Dictionary<int, Dictionary<int, List<string>>> msgs;
-        Dictionary<int, Dictionary<int, commObjects>> msgs2;
+        Dictionary<int, Dictionary<int, commObjects>> channels;
 
         // rooms collection
         public roomcollection rooms;
@@ -69,7 +69,7 @@ namespace LilyPad {
 
         public SrvrFileConn(ref conninfo conninfo1, Window1 parentwnd) {
 
-            msgs2 = new Dictionary<int, Dictionary<int, commObjects>>();
+            channels = new Dictionary<int, Dictionary<int, commObjects>>();
             
             this.conninfo1 = conninfo1;
             this.parentwnd = parentwnd;
@@ -163,7 +163,7 @@ namespace LilyPad {
                     ref localnum,                // ring number
                     ref relaywnd1, 
                     new ringsites(),
-                    ref msgs2, 
+                    ref channels, 
                     ref startlocker1,
                     this.parentwnd,
                     ref usermutexes,

@@ -31,7 +31,7 @@ namespace LilyPad {
         internal List<ibox> itemnums;
         internal ServerRelayWindow relaywnd;
         internal ringsites ringsites1;
-        internal Dictionary<int, Dictionary<int, commObjects>> msgs2;
+        internal Dictionary<int, Dictionary<int, commObjects>> channels;
         internal object locker;
         internal List<Mutex> usermutexes;
         internal Mutex gm2;
@@ -43,7 +43,7 @@ namespace LilyPad {
             ref List<ibox> stopList, int initPort, int begPort, int endPort, int maxUsers, ref bbox isstop2, smode serverMode,
             ref serverForm parentForm, ref List<int> userNums, ref List<int> actPorts, ref Dictionary<int, Dictionary<int, List<string>>> msgs,
             ref roomcollection rooms, ref List<int> actRelays, ref List<relayconninfo> relayconns, ref ibox localnum, ref List<ibox> itemnums,
-            ref ServerRelayWindow relaywnd, ref ringsites ringsites1, ref Dictionary<int, Dictionary<int, commObjects>> msgs2,
+            ref ServerRelayWindow relaywnd, ref ringsites ringsites1, ref Dictionary<int, Dictionary<int, commObjects>> channels,
             ref object locker, ref List<Mutex> usermutexes, ref Mutex gm2) {
             this.sitename = sitename;
             this.welcomemsg = welcomemsg;
@@ -71,7 +71,7 @@ namespace LilyPad {
             this.itemnums = itemnums;
             this.relaywnd = relaywnd;
             this.ringsites1 = ringsites1;
-            this.msgs2 = msgs2;
+            this.channels = channels;
             this.locker = locker;
             this.usermutexes = usermutexes;
             this.gm2 = gm2;
@@ -205,10 +205,10 @@ namespace LilyPad {
                         net.count++;
                     if (!msgs.ContainsKey(u.selfnum))
                         msgs.Add(u.selfnum, new Dictionary<int, List<string>> { { 0, new List<string>() } });
-                    if (!msgs2.ContainsKey(u.selfnum))
-                        msgs2.Add(u.selfnum, new Dictionary<int, commObjects> { { 0, new commObjects() } });
+                    if (!channels.ContainsKey(u.selfnum))
+                        channels.Add(u.selfnum, new Dictionary<int, commObjects> { { 0, new commObjects() } });
                     msgs[u.selfnum][u.useNum] = new List<string>();
-                    msgs2[u.selfnum][u.useNum] = u.pushchan;
+                    channels[u.selfnum][u.useNum] = u.pushchan;
                 }
                 return so;
             }

@@ -35,8 +35,8 @@ namespace LilyPad {
                             actRelays.Add(num);
                         if (!msgs.ContainsKey(num))
                             msgs.Add(num, new Dictionary<int, List<string>> { { 0, new List<string>() } });
-                        if (!msgs2.ContainsKey(num))
-                            msgs2.Add(num, new Dictionary<int, commObjects> { { 0, new commObjects() } });
+                        if (!channels.ContainsKey(num))
+                            channels.Add(num, new Dictionary<int, commObjects> { { 0, new commObjects() } });
                         SrvrObj so = addsession(null, account, smode.relay, null, remoteip, login[3], "");
                         so.aUser.relaynum = num;
                         so.aUser.ipaddy1 = f[0];

@@ -28,7 +28,7 @@ namespace LilyPad {
         // the account that logged in, and this session's entry in the server's stats
         public userRights account;
         public SrvrUserStats stats;
-        // the server's state (rooms, msgs, msgs2, userStats, relayconns, localnum, stopList, ...)
+        // the server's state (rooms, msgs, channels, userStats, relayconns, localnum, stopList, ...)
         public SrvrRecv recv;
 
         public void Beta() {
@@ -205,7 +205,7 @@ namespace LilyPad {
                 case (int)MsgMode.chat.banroomuser:
                     // kick, ban: "15/{room}/{user}", "16/{room}/{user}"
                     if (target != null && member && ri.checkUserRights(stats, code == (int)MsgMode.chat.kickroomuser ? (int)userstats.CanKick : (int)userstats.CanBan)) {
-                        recv.rooms.kickuser(recv.msgs2, a[1], a[2], code == (int)MsgMode.chat.banroomuser, recv.localnum.num);
+                        recv.rooms.kickuser(recv.channels, a[1], a[2], code == (int)MsgMode.chat.banroomuser, recv.localnum.num);
                         target.fillchanstr();
                         tellrelays(((int)MsgMode.relay.kickroomuser).ToString() + "/" + a[1] + "/" + a[2] + "/" + (code == (int)MsgMode.chat.banroomuser ? 1 : 0));
                     }
@@ -276,7 +276,7 @@ namespace LilyPad {
             commObjects co;
             if (sus.servernum != recv.localnum.num)
                 queue(sus.servernum, sus.threadnum, line);
-            else if (recv.msgs2.TryGetValue(sus.servernum, out d) && d.TryGetValue(sus.threadnum, out co))
+            else if (recv.channels.TryGetValue(sus.servernum, out d) && d.TryGetValue(sus.threadnum, out co))
                 send(co, line);
         }
 

@@ -7,7 +7,7 @@ namespace LilyPad {
     using System.Text;
     using System.Threading;
 
-    // Relay mode: one link to another chat server. The channel written here is msgs2[relaynum][0]
+    // Relay mode: one link to another chat server. The channel written here is channels[relaynum][0]
     // (the peer answers each line); the other channel is read here, each line answered at once and carried out after.
     public partial class SrvrUser {
         // kind 2: the login to dial back with; null for kind 3
@@ -27,9 +27,9 @@ namespace LilyPad {
                     recv.msgs.Add(relaynum, new Dictionary<int, List<string>>());
                 if (!recv.msgs[relaynum].ContainsKey(0))
                     recv.msgs[relaynum].Add(0, new List<string>());
-                if (!recv.msgs2.ContainsKey(relaynum))
-                    recv.msgs2.Add(relaynum, new Dictionary<int, commObjects>());
-                Dictionary<int, commObjects> d2 = recv.msgs2[relaynum];
+                if (!recv.channels.ContainsKey(relaynum))
+                    recv.channels.Add(relaynum, new Dictionary<int, commObjects>());
+                Dictionary<int, commObjects> d2 = recv.channels[relaynum];
                 foreach (int T in d2.Keys.ToList())
                     d2[T] = relaywr;
                 d2[0] = relaywr;
@@ -154,7 +154,7 @@ namespace LilyPad {
             int i = line.IndexOf('/'), T, S;
             if (line.StartsWith("1")) {
                 if (i > 1 && int.TryParse(line.Substring(1, i - 1), out T) && T != 0
-                    && recv.msgs2.TryGetValue(recv.localnum.num, out d2) && d2.TryGetValue(T, out co))
+                    && recv.channels.TryGetValue(recv.localnum.num, out d2) && d2.TryGetValue(T, out co))
                     send(co, line.Substring(i + 1));
                 return;
             }
@@ -179,8 +179,8 @@ namespace LilyPad {
                     if (!recv.msgs.ContainsKey(S))
                         recv.msgs.Add(S, new Dictionary<int, List<string>>());
                     recv.msgs[S][T] = new List<string>();
-                    if (!recv.msgs2.TryGetValue(S, out d2))
-                        recv.msgs2.Add(S, d2 = new Dictionary<int, commObjects>());
+                    if (!recv.channels.TryGetValue(S, out d2))
+                        recv.channels.Add(S, d2 = new Dictionary<int, commObjects>());
                     d2[T] = S != relaynum && d2.ContainsKey(0) ? d2[0] : relaywr;
                     recv.addstat(new SrvrUserStats((int)smode.chat, S, T, new StringObject(f[3]), new StringObject(f[4]), f[5], f[6], f[7], "", netid, f[9]));
                     break;
@@ -208,8 +208,8 @@ namespace LilyPad {
                         leaveroom(r, sus);
                     if (recv.msgs.ContainsKey(S))
                         recv.msgs[S].Remove(T);
-                    if (recv.msgs2.ContainsKey(S))
-                        recv.msgs2[S].Remove(T);
+                    if (recv.channels.ContainsKey(S))
+                        recv.channels[S].Remove(T);
                     recv.userStats.RemoveItem2(sus);
                     break;
                 case MsgMode.relay.removeuserfromroom:
@@ -221,7 +221,7 @@ namespace LilyPad {
                 case MsgMode.relay.kickroomuser:
                     // "014/{room}/{user}/{0or1}" (1 = banned)
                     if (f.Length > 3 && (ri = recv.rooms.getRoom(f[1])) != null && (sus = recv.rooms.finduserinroom(ri, f[2])) != null) {
-                        recv.rooms.kickuser(recv.msgs2, f[1], f[2], f[3] == "1", recv.localnum.num);
+                        recv.rooms.kickuser(recv.channels, f[1], f[2], f[3] == "1", recv.localnum.num);
                         sus.fillchanstr();
                     }
                     break;
@@ -249,9 +249,9 @@ namespace LilyPad {
                 recv.msgs.Remove(old);
                 recv.msgs[num] = d;
             }
-            if (recv.msgs2.TryGetValue(old, out d2)) {
-                recv.msgs2.Remove(old);
-                recv.msgs2[num] = d2;
+            if (recv.channels.TryGetValue(old, out d2)) {
+                recv.channels.Remove(old);
+                recv.channels[num] = d2;
             }
             recv.actRelays.Remove(old);
             if (!recv.actRelays.Contains(num))
