@@ -1077,12 +1077,10 @@ namespace LilyPad
                 {
                     foreach (subfolder cursf in curfolder.subfolds)
                     {
-                        subfolder foundsf = new subfolder();
                         if (ccd1 == cursf.conndomain)
                         {
                             cursf.removegrids(ref Canvas1, ref mainNavTreeView);
-                            foundsf = cursf;
-                            removeItem(foundsf, (int)MyEnums.subfoldertypes.chatclient);
+                            removeItem(cursf, (int)MyEnums.subfoldertypes.chatclient);
                             ((BoxBool)Resources["ccselconnstatus"]).Bool1 = false;
                             break;
                         }
@@ -1102,12 +1100,10 @@ namespace LilyPad
                 {
                     foreach (subfolder cursf in curfolder.subfolds)
                     {
-                        subfolder foundsf = new subfolder();
                         if (ccd1 == cursf.conndomain)
                         {
                             cursf.removegrids(ref Canvas1, ref mainNavTreeView);
-                            foundsf = cursf;
-                            removeItem(foundsf, (int)MyEnums.subfoldertypes.fileclient);
+                            removeItem(cursf, (int)MyEnums.subfoldertypes.fileclient);
                             ((BoxBool)Resources["ccselconnstatus"]).Bool1 = false;
                             break;
                         }
